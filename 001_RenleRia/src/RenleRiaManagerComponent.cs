@@ -33,8 +33,8 @@ public class RenleRiaManagerComponent : MonoBehaviour {
 		
 		Manager.Instance.ServerSettings.load_settings();
 
-		Leaderboards.Leaderboards.Instance.load_leaderboards();
-		Leaderboards.Leaderboards.Instance.load_server_settings();
+		RenleRia.Leaderboards.Leaderboards.Instance.load_leaderboards();
+		RenleRia.Leaderboards.Leaderboards.Instance.load_server_settings();
 		
 		GCLogging.log_trace("Leaving Awake");
 	}

@@ -23,7 +23,7 @@ public class DebugManager
 	{
 		if (UnityEngine.Debug.isDebugBuild)
 		{
-			GCPluginUtilities.log_msg(GCPluginUtilities.LOG_LEVEL.WARN, message.ToString());
+			GCPluginUtilities.log_msg(GCPluginUtilities.LOG_LEVEL.WARNING, message.ToString());
 			DebugDispatch.log_warning(message.ToString());
 		}
 	}

@@ -4,7 +4,6 @@ using UnityEngine.Assertions;
 
 using EZData;
 
-using KingsOfCoinDozer.Services.OpenGraph;
 
 /// <summary>
 /// Friend row in the gift list. A friend who has already been gifted cannot have their selection

@@ -681,7 +681,7 @@ public class InAppPurchasing : MonoBehaviour
 		
 		if (purchase_type == ProductType.Coins)
 		{
-			State.s_pan_player_script.add_coin_to_player(amount);
+			State.s_pan_player_script.add_coin_to_player(amount, true);
 		}
 		else if (purchase_type == ProductType.DozerDollars)
 		{

@@ -4,7 +4,6 @@ using UnityEngine.Assertions;
 
 using EZData;
 
-using KingsOfCoinDozer.Services.OpenGraph;
 
 /// <summary>
 /// Inbox row that redeems a single gift and then asks the inbox to refresh.

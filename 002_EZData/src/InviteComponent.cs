@@ -4,7 +4,6 @@ using UnityEngine.Assertions;
 
 using EZData;
 
-using KingsOfCoinDozer.Services.OpenGraph;
 
 /// <summary>
 /// Friend row in the invite list. Unlike a gift row, selection always toggles.

@@ -4,7 +4,6 @@ using UnityEngine.Assertions;
 
 using EZData;
 
-using KingsOfCoinDozer.Services.OpenGraph;
 
 /// <summary>
 /// Ranking row. Sorting puts the highest coin counts first.

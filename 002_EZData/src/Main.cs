@@ -92,7 +92,7 @@ public class Main : MonoBehaviour
 		// Make sure everything is initialized in the correct order so that we don't break the game.
 		if (Debug.isDebugBuild)
 		{
-			GCPluginUtilities.log_level = GCPluginUtilities.LOG_LEVEL.Log;
+			GCPluginUtilities.set_log_level(GCPluginUtilities.LOG_LEVEL.VERBOSE);
 		}
 
 		// One offer wall manager is shared by progression, game, ads, menus and metrics.

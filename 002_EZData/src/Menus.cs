@@ -497,7 +497,7 @@ public class Menus : MonoBehaviour
 	}
 
 	//-------------------------------------------------------------------------
-	public static void set_screen(ScreenType new_screen,bool screen_was_forced_to_changed)
+	public static void set_screen(ScreenType new_screen,bool screen_was_forced_to_changed = false)
 	{
 		// Asking for the screen already shown does nothing, so no change events fire. Default is
 		// used as "no screen" and is ignored too.

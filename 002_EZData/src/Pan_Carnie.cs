@@ -113,7 +113,7 @@ public class Pan_Carnie : MonoBehaviour
 		
 		bool can_gutter = false;
 		// Bronze coins never get a recovery roll or a popup.
-		if(coin_type != Coin.Type.Bronze)
+		if(coin_type != Coin.Type.Gold)
 		{
 			// Random.Range(0, 100) with ints returns 0 to 99 and the test is inclusive, so a
 			// chance of N percent succeeds in N+1 of 100 rolls; 0 still saves 1 in 100.

@@ -509,7 +509,7 @@ public class Pan_Player : MonoBehaviour
 
 		if (xp > 0)
 		{
-			m_progression.Add_XP(xp);
+			m_progression.Add_XP(xp, false);
 		}
 
 		GameplayItem g_item = prize_gameobject.GetComponent<GameplayItem>();

@@ -42,7 +42,7 @@ public class PopupWindowManager : MonoBehaviour {
 		return show_popup_window(popup_prefab, null);
 	}
 
-	public PopupWindowBase show_popup_window(GameObject popup_prefab, PopupWindowParam[] parameters)
+	public PopupWindowBase show_popup_window(GameObject popup_prefab, params PopupWindowParam[] parameters)
 	{
         if (m_dismissing_all_popups)
 		{

@@ -495,7 +495,7 @@ public class SocialScreen : MonoBehaviour
 	
 	public void leaderboard_get_installed_friends_coincount_callback(UserScore[] friends, GCErrorCodes error_codes)
 	{
-		if (error_codes != GCErrorCodes.None)
+		if (error_codes != GCErrorCodes.NoErr)
 		{
 			Debug.LogError("Error returned from leaderboard server: "+error_codes, this);
 			return;
@@ -1410,7 +1410,7 @@ public class SocialScreen : MonoBehaviour
 		{
 			show_panel();
 			// Any screen other than the main menu returns to MSM when the player exits.
-			m_return_screen = screen_before_change == ScreenType.Menu ? ScreenType.Menu : ScreenType.MSM;
+			m_return_screen = screen_before_change == ScreenType.Menu ? ScreenType.Menu : ScreenType.Main;
 		}
 		else if (screen_before_change == ScreenType.Social)
 		{

@@ -104,6 +104,6 @@ public class SystemInfoHelper : MonoBehaviour
 	}
 	
 	public static string get_kontagent_id() {
-		return RenleRia.Utility.SystemInfoUtils.kontagent_id.ToString();
+		return RenleRia.Utility.SystemInfoUtils.get_kontagent_id().ToString();
 	}
 }

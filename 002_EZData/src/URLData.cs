@@ -77,46 +77,46 @@ public class URLData : MonoBehaviour {
 			// Google
 			if(!Platforms.isAmazon)
 			{
-	            s_external_urls[(int)AdSystem.InternalAdType.INTERNAL_AD_HORSE_FRENZY] = HORSE_FRENZY_EXTERNAL_URL_GOOGLE;
-	            s_external_urls[(int)AdSystem.InternalAdType.INTERNAL_AD_PRIZE_CLAW] = PRIZE_CLAW_EXTERNAL_URL_GOOGLE;
-	            s_external_urls[(int)AdSystem.InternalAdType.INTERNAL_AD_PAPLINKO] = PAPLINKO_EXTERNAL_URL_GOOGLE;
-	            s_external_urls[(int)AdSystem.InternalAdType.INTERNAL_AD_COOKIE_DOZER] = COOKIE_DOZER_EXTERNAL_URL_GOOGLE;
-	            s_external_urls[(int)AdSystem.InternalAdType.INTERNAL_AD_COIN_DOZER] = COIN_DOZER_SEASONS_EXTERNAL_URL_GOOGLE;
-	            s_external_urls[(int)AdSystem.InternalAdType.INTERNAL_AD_COIN_DOZER_HD] = COIN_DOZER_WORLD_TOUR_EXTERNAL_URL_GOOGLE;
+	            s_external_urls[(int)AdSystem.InternalAdType.HorseFrenzy] = HORSE_FRENZY_EXTERNAL_URL_GOOGLE;
+	            s_external_urls[(int)AdSystem.InternalAdType.PrizeClaw] = PRIZE_CLAW_EXTERNAL_URL_GOOGLE;
+	            s_external_urls[(int)AdSystem.InternalAdType.Paplinko] = PAPLINKO_EXTERNAL_URL_GOOGLE;
+	            s_external_urls[(int)AdSystem.InternalAdType.CookieDozer] = COOKIE_DOZER_EXTERNAL_URL_GOOGLE;
+	            s_external_urls[(int)AdSystem.InternalAdType.CoinDozerSeasons] = COIN_DOZER_SEASONS_EXTERNAL_URL_GOOGLE;
+	            s_external_urls[(int)AdSystem.InternalAdType.CoinDozerWorldTour] = COIN_DOZER_WORLD_TOUR_EXTERNAL_URL_GOOGLE;
 				// An empty string means no listing on this store; callers get it back as a
 				// non-null empty value.
-				s_external_urls[(int)AdSystem.InternalAdType.INTERNAL_AD_COIN_DOZER_PRO] = string.Empty;
+				s_external_urls[(int)AdSystem.InternalAdType.CoinDozerPro] = string.Empty;
 			}
 			else
 			{
-				s_external_urls[(int)AdSystem.InternalAdType.INTERNAL_AD_HORSE_FRENZY] = string.Empty;
-	            s_external_urls[(int)AdSystem.InternalAdType.INTERNAL_AD_PRIZE_CLAW] = PRIZE_CLAW_EXTERNAL_URL_AMAZON;
-	            s_external_urls[(int)AdSystem.InternalAdType.INTERNAL_AD_PAPLINKO] = PAPLINKO_EXTERNAL_URL_AMAZON;
-	            s_external_urls[(int)AdSystem.InternalAdType.INTERNAL_AD_COOKIE_DOZER] = string.Empty;
-	            s_external_urls[(int)AdSystem.InternalAdType.INTERNAL_AD_COIN_DOZER] = string.Empty;
-	            s_external_urls[(int)AdSystem.InternalAdType.INTERNAL_AD_COIN_DOZER_HD] = string.Empty;
-				s_external_urls[(int)AdSystem.InternalAdType.INTERNAL_AD_COIN_DOZER_PRO] = string.Empty;
+				s_external_urls[(int)AdSystem.InternalAdType.HorseFrenzy] = string.Empty;
+	            s_external_urls[(int)AdSystem.InternalAdType.PrizeClaw] = PRIZE_CLAW_EXTERNAL_URL_AMAZON;
+	            s_external_urls[(int)AdSystem.InternalAdType.Paplinko] = PAPLINKO_EXTERNAL_URL_AMAZON;
+	            s_external_urls[(int)AdSystem.InternalAdType.CookieDozer] = string.Empty;
+	            s_external_urls[(int)AdSystem.InternalAdType.CoinDozerSeasons] = string.Empty;
+	            s_external_urls[(int)AdSystem.InternalAdType.CoinDozerWorldTour] = string.Empty;
+				s_external_urls[(int)AdSystem.InternalAdType.CoinDozerPro] = string.Empty;
 			}
         }
         else if (Platforms.platform == Platform.IPAD)
         {
-            s_external_urls[(int)AdSystem.InternalAdType.INTERNAL_AD_HORSE_FRENZY] = HORSE_FRENZY_EXTERNAL_URL_IPAD;
-            s_external_urls[(int)AdSystem.InternalAdType.INTERNAL_AD_PRIZE_CLAW] = PRIZE_CLAW_EXTERNAL_URL_IPAD;
-            s_external_urls[(int)AdSystem.InternalAdType.INTERNAL_AD_PAPLINKO] = PAPLINKO_EXTERNAL_URL_IPAD ;
-            s_external_urls[(int)AdSystem.InternalAdType.INTERNAL_AD_COOKIE_DOZER] = COOKIE_DOZER_EXTERNAL_URL_IPAD;
-            s_external_urls[(int)AdSystem.InternalAdType.INTERNAL_AD_COIN_DOZER] = COIN_DOZER_SEASONS_EXTERNAL_URL_IPAD;
-            s_external_urls[(int)AdSystem.InternalAdType.INTERNAL_AD_COIN_DOZER_HD] = COIN_DOZER_WORLD_TOUR_EXTERNAL_URL_IPAD;
-			s_external_urls[(int)AdSystem.InternalAdType.INTERNAL_AD_COIN_DOZER_PRO] = COIN_DOZER_PRO_EXTERNAL_URL_IPAD;
+            s_external_urls[(int)AdSystem.InternalAdType.HorseFrenzy] = HORSE_FRENZY_EXTERNAL_URL_IPAD;
+            s_external_urls[(int)AdSystem.InternalAdType.PrizeClaw] = PRIZE_CLAW_EXTERNAL_URL_IPAD;
+            s_external_urls[(int)AdSystem.InternalAdType.Paplinko] = PAPLINKO_EXTERNAL_URL_IPAD ;
+            s_external_urls[(int)AdSystem.InternalAdType.CookieDozer] = COOKIE_DOZER_EXTERNAL_URL_IPAD;
+            s_external_urls[(int)AdSystem.InternalAdType.CoinDozerSeasons] = COIN_DOZER_SEASONS_EXTERNAL_URL_IPAD;
+            s_external_urls[(int)AdSystem.InternalAdType.CoinDozerWorldTour] = COIN_DOZER_WORLD_TOUR_EXTERNAL_URL_IPAD;
+			s_external_urls[(int)AdSystem.InternalAdType.CoinDozerPro] = COIN_DOZER_PRO_EXTERNAL_URL_IPAD;
         }
         else if (Platforms.platform == Platform.IPHONE)
         {
-            s_external_urls[(int)AdSystem.InternalAdType.INTERNAL_AD_HORSE_FRENZY] = HORSE_FRENZY_EXTERNAL_URL_IPHONE;
-            s_external_urls[(int)AdSystem.InternalAdType.INTERNAL_AD_PRIZE_CLAW] = PRIZE_CLAW_EXTERNAL_URL_IPHONE;
-            s_external_urls[(int)AdSystem.InternalAdType.INTERNAL_AD_PAPLINKO] = PAPLINKO_EXTERNAL_URL_IPHONE ;
-            s_external_urls[(int)AdSystem.InternalAdType.INTERNAL_AD_COOKIE_DOZER] = COOKIE_DOZER_EXTERNAL_URL_IPHONE;
-            s_external_urls[(int)AdSystem.InternalAdType.INTERNAL_AD_COIN_DOZER] = COIN_DOZER_SEASONS_EXTERNAL_URL_IPHONE;
-            s_external_urls[(int)AdSystem.InternalAdType.INTERNAL_AD_COIN_DOZER_HD] = COIN_DOZER_WORLD_TOUR_EXTERNAL_URL_IPHONE;
-			s_external_urls[(int)AdSystem.InternalAdType.INTERNAL_AD_COIN_DOZER_PRO] = COIN_DOZER_PRO_EXTERNAL_URL_IPHONE;
+            s_external_urls[(int)AdSystem.InternalAdType.HorseFrenzy] = HORSE_FRENZY_EXTERNAL_URL_IPHONE;
+            s_external_urls[(int)AdSystem.InternalAdType.PrizeClaw] = PRIZE_CLAW_EXTERNAL_URL_IPHONE;
+            s_external_urls[(int)AdSystem.InternalAdType.Paplinko] = PAPLINKO_EXTERNAL_URL_IPHONE ;
+            s_external_urls[(int)AdSystem.InternalAdType.CookieDozer] = COOKIE_DOZER_EXTERNAL_URL_IPHONE;
+            s_external_urls[(int)AdSystem.InternalAdType.CoinDozerSeasons] = COIN_DOZER_SEASONS_EXTERNAL_URL_IPHONE;
+            s_external_urls[(int)AdSystem.InternalAdType.CoinDozerWorldTour] = COIN_DOZER_WORLD_TOUR_EXTERNAL_URL_IPHONE;
+			s_external_urls[(int)AdSystem.InternalAdType.CoinDozerPro] = COIN_DOZER_PRO_EXTERNAL_URL_IPHONE;
         }
         else
         {

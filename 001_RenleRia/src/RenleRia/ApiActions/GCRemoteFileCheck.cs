@@ -6,6 +6,7 @@ using RenleRia.Utility;
 
 namespace RenleRia.ApiActions
 {
+	using File = System.IO.File;
 	public class GCRemoteFileCheck : GCBaseAction
 	{
 		public GCRemoteFileCheck() {}

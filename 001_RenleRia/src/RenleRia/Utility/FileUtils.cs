@@ -3,6 +3,7 @@ using System.Text;
 
 namespace RenleRia.Utility
 {
+    using File = System.IO.File;
     public class FileUtils
     {
         protected const string  TEMP_SUFFIX = "_temp";

@@ -1,0 +1,436 @@
+// The start's commands: frames, time, touches, clicks, contacts, keys, tilt, network, pause/quit, and looking at the scene.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Reflection;
+using System.Text;
+using UnityEngine;
+
+namespace Host
+{
+	/// <summary>
+	/// One command a line (see <see cref="HELP"/>). Each result line goes to <see cref="Output"/>; what the game
+	/// logs goes to EngineHost.Log. Nothing here decides a game rule: it only plays the player's and the device's part.
+	/// </summary>
+	public class Commands
+	{
+		public const string HELP =
+			"run N            run N frames\n" +
+			"wait S           run S seconds of game time\n" +
+			"touch PATH [x y z]  a finger down and up on the object (its collider, at the point; default its position)\n" +
+			"click PATH       an NGUI press and click on the object\n" +
+			"trigger PATH OTHER  OnTriggerEnter(OTHER's collider) sent to the object\n" +
+			"collide PATH OTHER  OnCollisionEnter(contact with OTHER) sent to the object\n" +
+			"key back|menu    the device's back or menu key\n" +
+			"tilt X Y Z       the device's acceleration (stays until the next tilt; 0 0 -1 is at rest)\n" +
+			"offline | online the network\n" +
+			"pause | resume   the app goes to the background and comes back\n" +
+			"quit             the app quits (saves), the start ends\n" +
+			"show PATH        the object's components and their fields\n" +
+			"find NAME        the paths of the objects whose name contains NAME\n" +
+			"prefs            the PlayerPrefs, sorted\n" +
+			"PATH: /Root/Child/... or a name; inactive objects are found too.";
+
+		const BindingFlags INSTANCE = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
+
+		/// <summary>Where each result line goes (default: standard output).</summary>
+		public Action<string> Output = Console.WriteLine;
+
+		/// <summary>True once the game quit (the quit command, or the game called Application.Quit).</summary>
+		public bool Quitted { get; private set; }
+
+		/// <summary>Registers the scenes, loads "Loading" and runs frames until "Main" is loaded and started.</summary>
+		public static void StartGame(int max_frames = 600)
+		{
+			Scenes.Register();
+			EngineHost.LoadLevel(Scenes.LOADING);
+			int frames = 0;
+			while (Application.loadedLevelName != Scenes.MAIN && frames < max_frames)
+			{
+				EngineHost.Frame();
+				frames++;
+			}
+			// Main's Start (Main.initialize) runs in the first frame of the scene.
+			if (Application.loadedLevelName == Scenes.MAIN) EngineHost.Frame();
+		}
+
+		/// <summary>Runs one command line; false when the start should end (quit).</summary>
+		public bool Execute(string line)
+		{
+			if (Quitted) return false;
+			line = (line ?? string.Empty).Trim();
+			if (line.Length == 0 || line.StartsWith("#")) return true;
+			string[] args = line.Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
+			string command = args[0].ToLowerInvariant();
+			try
+			{
+				switch (command)
+				{
+					case "run": Run(Int(args, 1, 1)); break;
+					case "wait": Wait(Float(args, 1, 1f)); break;
+					case "touch": Touch(args); break;
+					case "click": Click(Arg(args, 1)); break;
+					case "trigger": Contact(Arg(args, 1), Arg(args, 2), false); break;
+					case "collide": Contact(Arg(args, 1), Arg(args, 2), true); break;
+					case "key": Key(Arg(args, 1)); break;
+					case "tilt": Tilt(Float(args, 1, 0f), Float(args, 2, 0f), Float(args, 3, -1f)); break;
+					case "offline": EngineHost.SetOnline(false); Output("network: offline"); break;
+					case "online": EngineHost.SetOnline(true); Output("network: online"); break;
+					case "pause": EngineHost.Pause(true); Output("paused"); break;
+					case "resume": EngineHost.Pause(false); Output("resumed"); break;
+					case "quit": Quit(); return false;
+					case "show": Show(Arg(args, 1)); break;
+					case "find": Find(Arg(args, 1)); break;
+					case "prefs": Prefs(); break;
+					case "help": foreach (string h in HELP.Split('\n')) Output(h); break;
+					default: Output("unknown command: " + command + " (help lists them)"); break;
+				}
+			}
+			catch (CommandError e)
+			{
+				Output("error: " + e.Message);
+			}
+			catch (Exception e)
+			{
+				Output("error: " + e);
+			}
+			if (EngineHost.QuitRequested && !Quitted)
+			{
+				Output("the game asked to quit");
+				Quit();
+				return false;
+			}
+			return true;
+		}
+
+		class CommandError : Exception { public CommandError(string message) : base(message) { } }
+
+		static string Arg(string[] args, int i)
+		{
+			if (i >= args.Length) throw new CommandError(args[0] + ": missing argument " + i);
+			return args[i];
+		}
+
+		static int Int(string[] args, int i, int fallback)
+		{
+			if (i >= args.Length) return fallback;
+			int v;
+			if (!int.TryParse(args[i], NumberStyles.Integer, CultureInfo.InvariantCulture, out v)) throw new CommandError("not a whole number: " + args[i]);
+			return v;
+		}
+
+		static float Float(string[] args, int i, float fallback)
+		{
+			if (i >= args.Length) return fallback;
+			float v;
+			if (!float.TryParse(args[i], NumberStyles.Float, CultureInfo.InvariantCulture, out v)) throw new CommandError("not a number: " + args[i]);
+			return v;
+		}
+
+		// ---- Time
+
+		void Run(int frames)
+		{
+			for (int i = 0; i < frames && !EngineHost.QuitRequested; i++) EngineHost.Frame();
+			Output("ran " + frames + " frames, game time " + Time.time.ToString("0.00", CultureInfo.InvariantCulture) + " s");
+		}
+
+		void Wait(float seconds)
+		{
+			EngineHost.RunSeconds(seconds);
+			Output("waited " + seconds.ToString(CultureInfo.InvariantCulture) + " s, game time " + Time.time.ToString("0.00", CultureInfo.InvariantCulture) + " s");
+		}
+
+		// ---- The player's input
+
+		void Touch(string[] args)
+		{
+			GameObject go = Resolve(Arg(args, 1));
+			Collider collider = go.GetComponent<Collider>();
+			if (collider == null) throw new CommandError(PathOf(go) + " has no collider to touch");
+			Vector3 point = go.transform.position;
+			if (args.Length >= 5) point = new Vector3(Float(args, 2, 0f), Float(args, 3, 0f), Float(args, 4, 0f));
+			Vector2 screen = ScreenPoint(point);
+			UICamera.hoveredObject = null;
+			Physics.SetRaycastHit(collider, point);
+			try
+			{
+				Input.SetTouches(new UnityEngine.Touch { fingerId = 0, position = screen, phase = TouchPhase.Began, tapCount = 1 });
+				EngineHost.Frame();
+				Input.SetTouches(new UnityEngine.Touch { fingerId = 0, position = screen, phase = TouchPhase.Ended, tapCount = 1 });
+				EngineHost.Frame();
+			}
+			finally
+			{
+				Input.SetTouches();
+				Physics.ClearRaycastHit();
+			}
+			Output("touched " + PathOf(go) + " at " + Format(point));
+		}
+
+		static Vector2 ScreenPoint(Vector3 world)
+		{
+			Camera camera = Camera.main;
+			if (camera != null)
+			{
+				Vector3 p = camera.WorldToScreenPoint(world);
+				if (!float.IsNaN(p.x) && !float.IsNaN(p.y) && !float.IsInfinity(p.x) && !float.IsInfinity(p.y)) return new Vector2(p.x, p.y);
+			}
+			return new Vector2(Screen.width / 2f, Screen.height / 2f);
+		}
+
+		void Click(string path)
+		{
+			GameObject go = Resolve(path);
+			if (!go.activeInHierarchy) throw new CommandError(PathOf(go) + " is not active, it can't be clicked");
+			UICamera.hoveredObject = go;
+			try
+			{
+				go.SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver);
+				go.SendMessage("OnPress", false, SendMessageOptions.DontRequireReceiver);
+				go.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
+				EngineHost.Frame();
+			}
+			finally
+			{
+				UICamera.hoveredObject = null;
+			}
+			Output("clicked " + PathOf(go));
+		}
+
+		void Contact(string path, string other_path, bool collision)
+		{
+			GameObject go = Resolve(path);
+			GameObject other = Resolve(other_path);
+			Collider other_collider = other.GetComponent<Collider>();
+			if (other_collider == null) throw new CommandError(PathOf(other) + " has no collider");
+			if (collision) go.SendMessage("OnCollisionEnter", new Collision(other_collider), SendMessageOptions.DontRequireReceiver);
+			else go.SendMessage("OnTriggerEnter", other_collider, SendMessageOptions.DontRequireReceiver);
+			EngineHost.Frame();
+			Output((collision ? "collided " : "triggered ") + PathOf(go) + " with " + PathOf(other));
+		}
+
+		void Key(string name)
+		{
+			switch (name.ToLowerInvariant())
+			{
+				case "back": Input.SetKeyUp(KeyCode.Escape); break;
+				case "menu": Input.SetKeyUp(KeyCode.Menu); break;
+				default: throw new CommandError("key back or key menu");
+			}
+			EngineHost.Frame();
+			Output("key " + name.ToLowerInvariant());
+		}
+
+		void Tilt(float x, float y, float z)
+		{
+			Input.SetAcceleration(new Vector3(x, y, z));
+			EngineHost.Frame();
+			Output("acceleration " + Format(new Vector3(x, y, z)));
+		}
+
+		void Quit()
+		{
+			if (Quitted) return;
+			Quitted = true;
+			EngineHost.Quit();
+			Output("quit: the game is saved in " + EngineHost.DataPath);
+		}
+
+		// ---- Looking at the scene
+
+		/// <summary>Every object of the scene, inactive ones too (prefabs and the engine's placeholders left out).</summary>
+		public static List<GameObject> AllObjects()
+		{
+			List<GameObject> roots = new List<GameObject>();
+			HashSet<GameObject> seen = new HashSet<GameObject>();
+			foreach (Transform t in UnityEngine.Object.FindObjectsOfType<Transform>())
+			{
+				Transform root = t.root;
+				if (seen.Add(root.gameObject)) roots.Add(root.gameObject);
+			}
+			foreach (GameObject root in InactiveRoots())
+				if (seen.Add(root)) roots.Add(root);
+			List<GameObject> all = new List<GameObject>();
+			foreach (GameObject root in roots)
+				if (root.name != "__placeholders") Collect(root.transform, all);
+			return all;
+		}
+
+		static IEnumerable<GameObject> InactiveRoots()
+		{
+			// The engine keeps every object in one list; inactive roots are only reachable there.
+			FieldInfo f = typeof(EngineHost).GetField("s_objects", BindingFlags.Static | BindingFlags.NonPublic);
+			FieldInfo prefab = typeof(GameObject).GetField("m_prefab", BindingFlags.Instance | BindingFlags.NonPublic);
+			if (f == null) yield break;
+			foreach (GameObject go in ((IEnumerable)f.GetValue(null)).Cast())
+			{
+				if (go == null || go.transform.parent != null) continue;
+				if (prefab != null && (bool)prefab.GetValue(go)) continue;
+				yield return go;
+			}
+		}
+
+		static void Collect(Transform t, List<GameObject> list)
+		{
+			list.Add(t.gameObject);
+			foreach (Transform child in t) Collect(child, list);
+		}
+
+		public static string PathOf(GameObject go)
+		{
+			StringBuilder sb = new StringBuilder();
+			for (Transform t = go.transform; t != null; t = t.parent) sb.Insert(0, "/" + t.name);
+			return sb.ToString();
+		}
+
+		/// <summary>An object by path ("/A/B", "A/B" anywhere, or a name), active ones first, then inactive ones.</summary>
+		public static GameObject Resolve(string path)
+		{
+			GameObject found = GameObject.Find(path);
+			if (found != null) return found;
+			List<GameObject> all = AllObjects();
+			foreach (bool active in new[] { true, false })
+				foreach (GameObject go in all)
+				{
+					if (go.activeInHierarchy != active) continue;
+					string full = PathOf(go);
+					if (path.StartsWith("/") ? full == path : (full.EndsWith("/" + path)))
+						return go;
+				}
+			throw new CommandError("no object " + path);
+		}
+
+		void Find(string name)
+		{
+			int count = 0;
+			foreach (GameObject go in AllObjects())
+			{
+				if (go.name.IndexOf(name, StringComparison.OrdinalIgnoreCase) < 0) continue;
+				Output(PathOf(go) + (go.activeInHierarchy ? string.Empty : "  (inactive)"));
+				count++;
+			}
+			if (count == 0) Output("no object named like " + name);
+		}
+
+		void Show(string path)
+		{
+			GameObject go = Resolve(path);
+			Output(PathOf(go) + (go.activeInHierarchy ? string.Empty : "  (inactive)") + "  tag=" + go.tag + " layer=" + go.layer
+				+ " position=" + Format(go.transform.position) + " children=" + go.transform.childCount);
+			foreach (Component c in go.GetComponents<Component>())
+			{
+				if (c == null || c is Transform) continue;
+				Type type = c.GetType();
+				string state = c is Behaviour b ? (b.enabled ? string.Empty : " (disabled)") : string.Empty;
+				Output("  " + type.Name + state);
+				HashSet<string> done = new HashSet<string>();
+				for (Type t = type; t != null && t.Namespace != "UnityEngine" && t != typeof(object); t = t.BaseType)
+				{
+					foreach (FieldInfo f in t.GetFields(INSTANCE | BindingFlags.DeclaredOnly))
+					{
+						if (f.IsStatic || f.Name.Contains("<") || !done.Add(f.Name)) continue;
+						if (!f.IsPublic && !f.IsDefined(typeof(SerializeField), true) && !IsProperty(f.FieldType)) continue;
+						Output("    " + f.Name + " = " + Value(() => f.GetValue(c)));
+					}
+					foreach (FieldInfo f in t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+					{
+						if (f.IsLiteral || f.Name.Contains("<") || typeof(Delegate).IsAssignableFrom(f.FieldType) || !done.Add(f.Name)) continue;
+						if (!f.IsPublic && !IsProperty(f.FieldType)) continue;
+						Output("    static " + f.Name + " = " + Value(() => f.GetValue(null)));
+					}
+					foreach (PropertyInfo p in t.GetProperties(BindingFlags.Static | BindingFlags.Public | BindingFlags.DeclaredOnly))
+					{
+						if (p.GetIndexParameters().Length > 0 || p.GetGetMethod() == null || IsProperty(p.PropertyType) || !done.Add(p.Name)) continue;
+						Output("    static " + p.Name + " = " + Value(() => p.GetValue(null, null)));
+					}
+				}
+				if (type.Namespace == "UnityEngine" || type.Namespace == null && type.Assembly == typeof(GameObject).Assembly && !(c is MonoBehaviour))
+					foreach (FieldInfo f in type.GetFields(BindingFlags.Instance | BindingFlags.Public))
+						Output("    " + f.Name + " = " + Value(() => f.GetValue(c)));
+			}
+		}
+
+		static bool IsProperty(Type t) { return typeof(EZData.Property).IsAssignableFrom(t); }
+
+		static string Value(Func<object> get)
+		{
+			try { return Format(get()); }
+			catch (Exception e) { return "<" + (e.InnerException ?? e).GetType().Name + ">"; }
+		}
+
+		/// <summary>A short text for a value: objects by name, numbers invariant, lists by their first items.</summary>
+		public static string Format(object v)
+		{
+			if (v is UnityEngine.Object uo)
+			{
+				if (!uo) return (object)uo == null ? "null" : "null (destroyed)";
+				if (uo is Component comp) return PathOf(comp.gameObject) + " (" + uo.GetType().Name + ")";
+				if (uo is GameObject g) return PathOf(g);
+				return uo.name + " (" + uo.GetType().Name + ")";
+			}
+			if (v == null) return "null";
+			if (v is string s) return "\"" + (s.Length > 80 ? s.Substring(0, 77) + "..." : s).Replace("\n", "\\n") + "\"";
+			if (v is EZData.Property prop) return Format(prop.GetValueObject());
+			if (v is float f) return f.ToString("0.###", CultureInfo.InvariantCulture);
+			if (v is double d) return d.ToString("0.###", CultureInfo.InvariantCulture);
+			if (v is Vector3 v3) return "(" + Format(v3.x) + ", " + Format(v3.y) + ", " + Format(v3.z) + ")";
+			if (v is Vector2 v2) return "(" + Format(v2.x) + ", " + Format(v2.y) + ")";
+			if (v is IFormattable fo && (v.GetType().IsPrimitive || v.GetType().IsEnum || v is decimal || v is DateTime)) return fo.ToString(null, CultureInfo.InvariantCulture);
+			if (v is bool || v.GetType().IsEnum) return v.ToString();
+			if (v is IDictionary dict) return "{" + dict.Count + " entries}";
+			if (v is IEnumerable list)
+			{
+				List<string> items = new List<string>();
+				int n = 0;
+				foreach (object item in list)
+				{
+					if (n < 4) items.Add(Format(item));
+					n++;
+				}
+				return "[" + n + "] " + string.Join(", ", items) + (n > 4 ? ", ..." : string.Empty);
+			}
+			Type t = v.GetType();
+			if (t.IsDefined(typeof(SerializableAttribute), false) && !t.IsPrimitive)
+			{
+				List<string> parts = new List<string>();
+				foreach (FieldInfo fi in t.GetFields(INSTANCE))
+				{
+					object fv = fi.GetValue(v);
+					if (fv is float ff && float.IsInfinity(ff) || fv is int fint && fint == int.MaxValue) continue;
+					parts.Add(fi.Name + ":" + Format(fv));
+					if (parts.Count >= 6) break;
+				}
+				return t.Name + " {" + string.Join(", ", parts) + "}";
+			}
+			return v.ToString();
+		}
+
+		void Prefs()
+		{
+			SortedDictionary<string, string> all = new SortedDictionary<string, string>(StringComparer.Ordinal);
+			PropertyInfo store = typeof(PlayerPrefs).GetProperty("store", BindingFlags.Static | BindingFlags.NonPublic);
+			object s = store != null ? store.GetValue(null, null) : null;
+			if (s == null) { Output("prefs: the engine's store is not readable"); return; }
+			foreach (string kind in new[] { "ints", "floats", "strings" })
+			{
+				IDictionary dict = s.GetType().GetProperty(kind).GetValue(s, null) as IDictionary;
+				if (dict == null) continue;
+				foreach (DictionaryEntry e in dict) all[(string)e.Key] = Format(e.Value);
+			}
+			foreach (KeyValuePair<string, string> e in all) Output(e.Key + " = " + e.Value);
+			Output("(" + all.Count + " keys)");
+		}
+	}
+
+	static class EnumerableCast
+	{
+		public static IEnumerable<GameObject> Cast(this IEnumerable e)
+		{
+			List<GameObject> list = new List<GameObject>();
+			foreach (object o in e) if (o is GameObject g) list.Add(g);
+			return list;
+		}
+	}
+}

@@ -1,0 +1,237 @@
+// The start's scene tools: objects, components and the values a scene file would give them (Unity's serializer defaults).
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Reflection;
+using UnityEngine;
+
+namespace Host
+{
+	/// <summary>
+	/// Small helpers the scene builders use. The engine holds Awake back while a scene is built (Application.LoadLevel),
+	/// so every Awake sees the values a scene file would have given its component.
+	/// </summary>
+	public static class SceneKit
+	{
+		const BindingFlags ANY = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
+
+		static readonly List<GameObject> s_roots = new List<GameObject>();
+		static readonly List<GameObject> s_prefabs = new List<GameObject>();
+
+		/// <summary>A scene root.</summary>
+		public static GameObject Root(string name, Vector3 position = default(Vector3))
+		{
+			GameObject go = new GameObject(name);
+			go.transform.position = position;
+			s_roots.Add(go);
+			return go;
+		}
+
+		/// <summary>A child object at a local position.</summary>
+		public static GameObject Child(GameObject parent, string name, Vector3 local_position = default(Vector3), bool active = true)
+		{
+			GameObject go = new GameObject(name);
+			go.transform.parent = parent.transform;
+			go.transform.localPosition = local_position;
+			go.transform.localRotation = Quaternion.identity;
+			go.transform.localScale = Vector3.one;
+			if (!active) go.SetActive(false);
+			return go;
+		}
+
+		/// <summary>A prefab: an asset the game instantiates, never itself part of the scene.</summary>
+		public static GameObject Prefab(string name)
+		{
+			GameObject go = EngineHost.NewPrefab(name);
+			s_prefabs.Add(go);
+			return go;
+		}
+
+		public static T Add<T>(GameObject go) where T : Component
+		{
+			T c = go.GetComponent<T>();
+			return c != null && typeof(T) == c.GetType() && !(c is MonoBehaviour) ? c : go.AddComponent<T>();
+		}
+
+		public static Component Add(GameObject go, Type type)
+		{
+			return go.AddComponent(type);
+		}
+
+		/// <summary>A box collider (a trigger when asked).</summary>
+		public static BoxCollider Box(GameObject go, Vector3 size, bool trigger = false)
+		{
+			BoxCollider box = go.GetComponent<BoxCollider>() ?? go.AddComponent<BoxCollider>();
+			box.size = size;
+			box.isTrigger = trigger;
+			return box;
+		}
+
+		/// <summary>A renderer with its own material, as every visible object in the scene has.</summary>
+		public static Renderer Renderer(GameObject go)
+		{
+			Renderer r = go.GetComponent<Renderer>();
+			if (r == null) r = (Renderer)go.AddComponent(EngineType("MeshRenderer", typeof(Renderer)));
+			return r;
+		}
+
+		/// <summary>The engine's concrete type of that name (Unity 4's concrete kinds), else the given base type.</summary>
+		public static Type EngineType(string name, Type fallback)
+		{
+			return typeof(GameObject).Assembly.GetType("UnityEngine." + name) ?? fallback;
+		}
+
+		/// <summary>A text mesh (with its renderer).</summary>
+		public static TextMesh Text(GameObject go, string text = "")
+		{
+			Renderer(go);
+			TextMesh t = go.GetComponent<TextMesh>() ?? go.AddComponent<TextMesh>();
+			t.text = text;
+			return t;
+		}
+
+		public static TextMesh TextChild(GameObject parent, string name, string text = "", Vector3 local_position = default(Vector3))
+		{
+			return Text(Child(parent, name, local_position), text);
+		}
+
+		/// <summary>Sets a field of any visibility, declared on the type or a base type.</summary>
+		public static void Set(object target, string field, object value)
+		{
+			FieldInfo f = FindField(target.GetType(), field);
+			if (f == null) throw new MissingFieldException(target.GetType().Name, field);
+			if (value is GameObject go && typeof(Component).IsAssignableFrom(f.FieldType))
+			{
+				value = go.GetComponent(f.FieldType);
+				if (value == null) throw new ArgumentException(go.name + " has no " + f.FieldType.Name + " for " + target.GetType().Name + "." + field);
+			}
+			else if (value is Component c && f.FieldType == typeof(GameObject)) value = c.gameObject;
+			if (value != null && f.FieldType.IsArray && value is Array src && src.GetType() != f.FieldType)
+			{
+				Array arr = Array.CreateInstance(f.FieldType.GetElementType(), src.Length);
+				for (int i = 0; i < src.Length; i++) arr.SetValue(src.GetValue(i), i);
+				value = arr;
+			}
+			f.SetValue(target, value);
+		}
+
+		public static object Get(object target, string field)
+		{
+			FieldInfo f = FindField(target.GetType(), field);
+			if (f == null) throw new MissingFieldException(target.GetType().Name, field);
+			return f.GetValue(target);
+		}
+
+		public static FieldInfo FindField(Type type, string field)
+		{
+			for (Type t = type; t != null; t = t.BaseType)
+			{
+				FieldInfo f = t.GetField(field, ANY | BindingFlags.DeclaredOnly);
+				if (f != null) return f;
+			}
+			return null;
+		}
+
+		/// <summary>A [Serializable] value (PlatformFloat, PlatformInt, ...) with the named fields set.</summary>
+		public static object Value(Type type, params object[] name_value)
+		{
+			object v = Activator.CreateInstance(type, true);
+			for (int i = 0; i + 1 < name_value.Length; i += 2) Set(v, (string)name_value[i], name_value[i + 1]);
+			return v;
+		}
+
+		public static T Value<T>(params object[] name_value) { return (T)Value(typeof(T), name_value); }
+
+		/// <summary>An array of T from the given elements.</summary>
+		public static T[] Arr<T>(params T[] items) { return items; }
+
+		/// <summary>A list of T from the given elements.</summary>
+		public static List<T> List<T>(params T[] items) { return new List<T>(items); }
+
+		/// <summary>
+		/// Ends the build: every component gets what Unity's serializer gives a component loaded from a scene file
+		/// (arrays, lists, strings and [Serializable] objects are never null). The engine then fills the remaining
+		/// object references with its placeholders and sends Awake.
+		/// </summary>
+		public static void Finish()
+		{
+			foreach (GameObject root in s_roots) if (root) ApplySerializerDefaults(root);
+			foreach (GameObject prefab in s_prefabs) if (prefab) ApplySerializerDefaults(prefab);
+			s_roots.Clear();
+			s_prefabs.Clear();
+		}
+
+		/// <summary>Forgets a build left unfinished (a test that failed half way).</summary>
+		public static void Clear() { s_roots.Clear(); s_prefabs.Clear(); }
+
+		public static void ApplySerializerDefaults(GameObject go)
+		{
+			foreach (Component c in go.GetComponents<Component>())
+				if (c is MonoBehaviour && c.GetType().Namespace != "UnityEngine")
+					ApplySerializerDefaults(c, 0);
+			foreach (Transform child in go.transform)
+				ApplySerializerDefaults(child.gameObject);
+		}
+
+		static void ApplySerializerDefaults(object target, int depth)
+		{
+			if (target == null || depth > 7) return;
+			for (Type t = target.GetType(); t != null && t != typeof(MonoBehaviour) && t != typeof(object); t = t.BaseType)
+			{
+				foreach (FieldInfo f in t.GetFields(ANY | BindingFlags.DeclaredOnly))
+				{
+					if (!IsSerialized(f)) continue;
+					Type ft = f.FieldType;
+					object v = f.GetValue(target);
+					if (ft == typeof(string))
+					{
+						if (v == null) f.SetValue(target, string.Empty);
+					}
+					else if (ft.IsArray && ft.GetArrayRank() == 1 && IsSerializableType(ft.GetElementType()))
+					{
+						if (v == null) f.SetValue(target, Array.CreateInstance(ft.GetElementType(), 0));
+						else foreach (object e in (Array)v) if (IsPlainSerializable(ft.GetElementType())) ApplySerializerDefaults(e, depth + 1);
+					}
+					else if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>) && IsSerializableType(ft.GetGenericArguments()[0]))
+					{
+						if (v == null) f.SetValue(target, Activator.CreateInstance(ft));
+						else foreach (object e in (IList)v) if (IsPlainSerializable(ft.GetGenericArguments()[0])) ApplySerializerDefaults(e, depth + 1);
+					}
+					else if (IsPlainSerializable(ft))
+					{
+						if (v == null && !ft.IsValueType)
+						{
+							v = ft.GetConstructor(ANY, null, Type.EmptyTypes, null) != null
+								? Activator.CreateInstance(ft, true)
+								: System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(ft);
+							f.SetValue(target, v);
+						}
+						if (!ft.IsValueType) ApplySerializerDefaults(v, depth + 1);
+					}
+				}
+			}
+		}
+
+		static bool IsSerialized(FieldInfo f)
+		{
+			if (f.IsStatic || f.IsInitOnly || f.IsLiteral || f.IsNotSerialized) return false;
+			if (typeof(Delegate).IsAssignableFrom(f.FieldType)) return false;
+			return f.IsPublic || f.IsDefined(typeof(SerializeField), true);
+		}
+
+		static bool IsSerializableType(Type t)
+		{
+			return t.IsPrimitive || t.IsEnum || t == typeof(string) || typeof(UnityEngine.Object).IsAssignableFrom(t) || IsPlainSerializable(t)
+				|| t == typeof(Vector2) || t == typeof(Vector3) || t == typeof(Vector4) || t == typeof(Color) || t == typeof(Quaternion) || t == typeof(Rect);
+		}
+
+		/// <summary>A [Serializable] class or struct of the project (not an engine object).</summary>
+		static bool IsPlainSerializable(Type t)
+		{
+			return !t.IsPrimitive && !t.IsEnum && t != typeof(string) && !t.IsArray && !t.IsAbstract && !t.IsInterface
+				&& !typeof(UnityEngine.Object).IsAssignableFrom(t) && !typeof(Delegate).IsAssignableFrom(t)
+				&& t.IsDefined(typeof(SerializableAttribute), false) && t.Namespace != "UnityEngine" && t.Namespace != "System"
+				&& !(t.IsGenericType);
+		}
+	}
+}

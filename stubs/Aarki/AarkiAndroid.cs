@@ -1,0 +1,38 @@
+// Stand-in for the Aarki Android offer-wall plug-in (AarkiAndroid): the wall is shown; the user's balance (a running total) is the setting GAME_OFFERWALL_POINTS (default 0).
+using System;
+using UnityEngine;
+
+public static class AarkiAndroid
+{
+	// Read once per process.
+	private static int s_balance = read_points_setting();
+
+	private static int read_points_setting()
+	{
+		int points;
+		return int.TryParse(Environment.GetEnvironmentVariable("GAME_OFFERWALL_POINTS"), out points) ? Math.Max(points, 0) : 0;
+	}
+
+	public static void registerApp(string securityKey, string appId)
+	{
+		Debug.Log("AarkiAndroid.registerApp(" + appId + ")");
+	}
+
+	public static void showOfferWall(string placementId)
+	{
+		Debug.Log("AarkiAndroid.showOfferWall(" + placementId + "): offer wall shown, then closed");
+	}
+
+	public static void checkBalance(string placementId)
+	{
+		if (Application.internetReachability == NetworkReachability.NotReachable)
+		{
+			Debug.Log("AarkiAndroid.checkBalance(" + placementId + "): failed, offline");
+			PluginCallbacks.later(() => AarkiAndroidManager.raise_user_balance_failed(placementId, "offline"));
+			return;
+		}
+		int balance = s_balance;
+		Debug.Log("AarkiAndroid.checkBalance(" + placementId + "): " + balance);
+		PluginCallbacks.later(() => AarkiAndroidManager.raise_user_balance_retrieved(placementId, balance));
+	}
+}

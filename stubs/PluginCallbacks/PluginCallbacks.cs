@@ -1,0 +1,43 @@
+// Stand-in for the native side of the phone plug-ins: delivers their answers to the game on a later frame, as UnitySendMessage does.
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+
+public class PluginCallbacks : MonoBehaviour
+{
+	private static PluginCallbacks s_instance = null;
+	private static List<Action> s_waiting = new List<Action>();
+	private static List<Action> s_ready = new List<Action>();
+
+	/// Runs the action on the second Update of this helper after the call, so never in the caller's frame.
+	public static void later(Action action)
+	{
+		if (s_instance == null)
+		{
+			s_waiting.Clear();
+			s_ready.Clear();
+			GameObject holder = new GameObject("PluginCallbacks");
+			DontDestroyOnLoad(holder);
+			s_instance = holder.AddComponent<PluginCallbacks>();
+		}
+		s_waiting.Add(action);
+	}
+
+	private void Update()
+	{
+		List<Action> run = s_ready;
+		s_ready = s_waiting;
+		s_waiting = new List<Action>();
+		foreach (Action action in run)
+		{
+			try
+			{
+				action();
+			}
+			catch (Exception e)
+			{
+				Debug.LogError(e.ToString());
+			}
+		}
+	}
+}

@@ -1,0 +1,116 @@
+// Stand-in for the SDK's Java HTTP call on the phone (not rebuilt): the call made with HttpClient off the main thread, its result put into the native store, then the SDK's object told.
+using System;
+using System.Collections.Generic;
+using System.Net.Http;
+using System.Net.Sockets;
+using System.Runtime.InteropServices;
+using System.Text;
+using System.Text.Json;
+using System.Threading;
+using System.Threading.Tasks;
+using UnityEngine;
+
+namespace RenleRiaJava
+{
+	[JavaClass("com.dalratec.renleria.GCUnityHttpCall")]
+	public class GCUnityHttpCall
+	{
+		[DllImport("renleria")]
+		private static extern void _renleria_set_http_call_result(int call_id, int status, string data, string headers_json);
+
+		[DllImport("renleria")]
+		private static extern void _renleria_set_http_call_error(int call_id, string code, string domain);
+
+		private const int DEFAULT_TIMEOUT_SEC = 10;
+		private const string TIMEOUT_CODE = "-1001";	// the SDK turns this one into status 408
+		private const string CONNECT_CODE = "-1004";
+		private const string OTHER_CODE = "-1";
+		private const string CONTENT_TYPE_HEADER = "content-type";
+
+		internal static readonly HttpClient Client = new HttpClient(new SocketsHttpHandler { UseProxy = false }) { Timeout = Timeout.InfiniteTimeSpan };
+
+		// timeout in seconds; thread names the SDK action making the call; replies go to the object renleria_init named
+		public static void _renleria_start_http_call(string method, string uri, string body, int timeout, int call_id, string headers_json, string thread)
+		{
+			HttpRequestMessage request;
+			try {
+				request = build_request(method, RenleRiaManagerBindings.server_uri(uri), body, headers_json);
+			}
+			catch (Exception e) {
+				_renleria_set_http_call_error(call_id, OTHER_CODE, e.GetType().FullName);
+				RenleRiaManagerBindings.send("connect_create_failed", call_id.ToString());
+				return;
+			}
+			TimeSpan limit = TimeSpan.FromSeconds(timeout > 0 ? timeout : DEFAULT_TIMEOUT_SEC);
+			Task.Run(() => run(request, limit, call_id));
+		}
+
+		private static HttpRequestMessage build_request(string method, string uri, string body, string headers_json)
+		{
+			HttpRequestMessage request = new HttpRequestMessage(new HttpMethod(method), uri);
+			Dictionary<string, string> headers = new Dictionary<string, string>();
+			if (!string.IsNullOrEmpty(headers_json)) {
+				foreach (JsonProperty p in JsonDocument.Parse(headers_json).RootElement.EnumerateObject()) {
+					headers[p.Name.ToLowerInvariant()] = p.Value.ToString();
+				}
+			}
+			if (!string.IsNullOrEmpty(body) || method == "POST" || method == "PUT" || method == "PATCH") {
+				request.Content = new ByteArrayContent(Encoding.UTF8.GetBytes(body ?? string.Empty));
+			}
+			foreach (KeyValuePair<string, string> pair in headers) {
+				if (pair.Key == CONTENT_TYPE_HEADER) {
+					if (request.Content != null) {
+						request.Content.Headers.TryAddWithoutValidation(pair.Key, pair.Value);
+					}
+				}
+				else {
+					request.Headers.TryAddWithoutValidation(pair.Key, pair.Value);
+				}
+			}
+			return request;
+		}
+
+		private static async Task run(HttpRequestMessage request, TimeSpan limit, int call_id)
+		{
+			string reply;
+			using (CancellationTokenSource cts = new CancellationTokenSource(limit)) {
+				try {
+					using (HttpResponseMessage response = await Client.SendAsync(request, cts.Token)) {
+						byte[] data = await response.Content.ReadAsByteArrayAsync(cts.Token);
+						_renleria_set_http_call_result(call_id, (int)response.StatusCode, Encoding.UTF8.GetString(data), headers_of(response));
+					}
+					reply = "http_call_finished";
+				}
+				catch (OperationCanceledException) {
+					_renleria_set_http_call_error(call_id, TIMEOUT_CODE, "java.net.SocketTimeoutException");
+					reply = "connection_failed";
+				}
+				catch (HttpRequestException e) when (e.InnerException is SocketException) {
+					_renleria_set_http_call_error(call_id, CONNECT_CODE, "java.net.ConnectException");
+					reply = "connection_failed";
+				}
+				catch (Exception e) {
+					_renleria_set_http_call_error(call_id, OTHER_CODE, e.GetType().FullName);
+					reply = "connection_failed";
+				}
+				finally {
+					request.Dispose();
+				}
+			}
+			RenleRiaManagerBindings.send(reply, call_id.ToString());
+		}
+
+		// {"name":"value"} with lower-case names, repeated values joined
+		private static string headers_of(HttpResponseMessage response)
+		{
+			Dictionary<string, string> headers = new Dictionary<string, string>();
+			foreach (KeyValuePair<string, IEnumerable<string>> h in response.Headers) {
+				headers[h.Key.ToLowerInvariant()] = string.Join(", ", h.Value);
+			}
+			foreach (KeyValuePair<string, IEnumerable<string>> h in response.Content.Headers) {
+				headers[h.Key.ToLowerInvariant()] = string.Join(", ", h.Value);
+			}
+			return JsonSerializer.Serialize(headers);
+		}
+	}
+}

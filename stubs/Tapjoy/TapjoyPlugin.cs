@@ -1,0 +1,83 @@
+// Stand-in for the Tapjoy offer-wall plug-in (TapjoyPlugin): the wall is shown then closed; the point balance starts at the setting GAME_OFFERWALL_POINTS (default 0).
+using System;
+using UnityEngine;
+
+public enum TapjoyViewType
+{
+	AllOffers
+}
+
+public static class TapjoyPlugin
+{
+	public static event Action connectCallSucceeded;
+	public static event Action connectCallFailed;
+	public static event Action showOffersFailed;
+	public static event Action getTapPointsFailed;
+	public static event Action spendTapPointsFailed;
+	public static event Action<int> getTapPointsSucceeded;
+	public static event Action<int> spendTapPointsSucceeded;
+	public static event Action<TapjoyViewType> viewClosed;
+
+	// Read once per process.
+	private static int s_balance = read_points_setting();
+
+	private static int read_points_setting()
+	{
+		int points;
+		return int.TryParse(Environment.GetEnvironmentVariable("GAME_OFFERWALL_POINTS"), out points) ? Math.Max(points, 0) : 0;
+	}
+
+	private static bool offline()
+	{
+		return Application.internetReachability == NetworkReachability.NotReachable;
+	}
+
+	public static void RequestTapjoyConnect(string appId, string secretKey)
+	{
+		Debug.Log("TapjoyPlugin.RequestTapjoyConnect(" + appId + ")" + (offline() ? ": failed, offline" : string.Empty));
+		if (offline())
+			PluginCallbacks.later(() => { if (connectCallFailed != null) connectCallFailed(); });
+		else
+			PluginCallbacks.later(() => { if (connectCallSucceeded != null) connectCallSucceeded(); });
+	}
+
+	public static void ShowOffers()
+	{
+		Debug.Log("TapjoyPlugin.ShowOffers: " + (offline() ? "failed, offline" : "offer wall shown, then closed"));
+		if (offline())
+			PluginCallbacks.later(() => { if (showOffersFailed != null) showOffersFailed(); });
+		else
+			PluginCallbacks.later(() => { if (viewClosed != null) viewClosed(TapjoyViewType.AllOffers); });
+	}
+
+	public static void GetTapPoints()
+	{
+		Debug.Log("TapjoyPlugin.GetTapPoints: " + (offline() ? "failed, offline" : s_balance.ToString()));
+		if (offline())
+		{
+			PluginCallbacks.later(() => { if (getTapPointsFailed != null) getTapPointsFailed(); });
+			return;
+		}
+		int balance = s_balance;
+		PluginCallbacks.later(() => { if (getTapPointsSucceeded != null) getTapPointsSucceeded(balance); });
+	}
+
+	public static void SpendTapPoints(int points)
+	{
+		if (offline() || points < 0 || points > s_balance)
+		{
+			Debug.Log("TapjoyPlugin.SpendTapPoints(" + points + "): failed, balance " + s_balance);
+			PluginCallbacks.later(() => { if (spendTapPointsFailed != null) spendTapPointsFailed(); });
+			return;
+		}
+		s_balance -= points;
+		int remaining = s_balance;
+		Debug.Log("TapjoyPlugin.SpendTapPoints(" + points + "): remaining " + remaining);
+		PluginCallbacks.later(() => { if (spendTapPointsSucceeded != null) spendTapPointsSucceeded(remaining); });
+	}
+
+	public static void ActionComplete(string actionId)
+	{
+		Debug.Log("TapjoyPlugin.ActionComplete(" + actionId + ")");
+	}
+}

@@ -1,0 +1,179 @@
+using System;
+using System.Collections;
+using System.IO;
+using System.Reflection;
+using System.Threading;
+using RenleRia;
+using RenleRia.ApiActions;
+using RenleRia.ApiActions.Internal;
+using RenleRia.Errors;
+using RenleRia.IAP;
+using RenleRia.Leaderboards;
+using RenleRiaServer;
+using UnityEngine;
+using Xunit;
+
+// The SDK's own actions against the server stand-in, through the Java-side stand-in and the engine's player loop.
+public class ServerTests : IDisposable
+{
+	private const string BOARD_USER_TYPE = "fb";
+	private readonly Server m_server;
+
+	public ServerTests()
+	{
+		m_server = new Server();
+		m_server.Log = line => { };
+		m_server.Start(0);
+		Environment.SetEnvironmentVariable("GAME_SERVER_URL", m_server.Url);
+		start_sdk();
+	}
+
+	public void Dispose()
+	{
+		m_server.Stop();
+	}
+
+	[Fact]
+	public void settings_are_fetched_from_the_server()
+	{
+		object failure;
+		ArrayList settings = fetch_settings(out failure);
+
+		Assert.Null(failure);
+		Hashtable all = new Hashtable();
+		foreach (Hashtable one in settings) {
+			foreach (DictionaryEntry entry in one) {
+				all[entry.Key] = entry.Value;
+			}
+		}
+		Assert.Equal("60", all["Leader.PostScoreInterval"]);
+		Assert.Equal("90", all["Leader.BoardUpdateInterval"]);
+	}
+
+	[Fact]
+	public void a_reply_whose_key_does_not_match_is_rejected_as_forged()
+	{
+		m_server.CorruptKeys = true;
+		object failure;
+		ArrayList settings = fetch_settings(out failure);
+
+		Assert.Null(settings);
+		Assert.Equal((object)GCErrorCodes.PossibleForgedResponse, failure);
+	}
+
+	[Fact]
+	public void a_posted_score_is_kept_by_the_server_and_fetched_back()
+	{
+		string user = "server-test-" + Guid.NewGuid().ToString("N").Substring(0, 8);
+		Leaderboards boards = Leaderboards.Instance;
+		boards.load_server_settings();
+		// a settings change to "post now", as ServerSettings announces one
+		KVOCentral.did_change_key(Manager.Instance.ServerSettings, "Leader.PostScoreInterval", "0");
+		try {
+			boards.set_active_user(user, BOARD_USER_TYPE);
+			Assert.True(boards.post_score(5, 1));
+			Assert.True(boards.post_score(7, 1));
+			run_until(() => m_server.get_lifetime_score(user, BOARD_USER_TYPE, 1) == 12);
+		}
+		finally {
+			KVOCentral.did_change_key(Manager.Instance.ServerSettings, "Leader.PostScoreInterval", "60");
+		}
+
+		// the fetched total is the server's plus what is still pending, so it reaches 12 once the post's reply removed them
+		UserScore fetched = new UserScore();
+		for (int attempt = 0; attempt < 20 && fetched.score != 12; ++attempt) {
+			UserScore[] users = { new UserScore { user_id = user, user_type = BOARD_USER_TYPE } };
+			bool answered = false;
+			GCErrorCodes code = GCErrorCodes.UknownServerError;
+			boards.get_score((scores, error) => { answered = true; code = error; }, 1, users, true);
+			run_until(() => answered);
+			Assert.Equal(GCErrorCodes.NoErr, code);
+			fetched = users[0];
+		}
+		Assert.Equal(12, fetched.score);
+		Assert.Equal(12L, fetched.lifetime_score);
+	}
+
+	[Fact]
+	public void a_file_is_downloaded_and_checked_against_its_last_modified_date()
+	{
+		string url = Manager.ServerBaseUrl + "/files/news.txt";
+		string local = Path.Combine(Path.GetTempPath(), "server-test-" + Guid.NewGuid().ToString("N") + ".txt");
+		try {
+			GCDownloadFile download = new GCDownloadFile { RemoteUrl = url, LocalPath = local };
+			bool? saved = null;
+			download.add_success_listener((action, data) => saved = true);
+			download.add_failure_listener((action, data) => saved = false);
+			download.run_action();
+			run_until(() => saved != null);
+			Assert.True(saved);
+			Assert.Equal(System.IO.File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "files", "news.txt")), System.IO.File.ReadAllText(local));
+
+			Assert.Equal(GCRemoteFileCheck.NOT_MODIFIED, check_file(url, local));
+			System.IO.File.SetLastWriteTimeUtc(local, new DateTime(2000, 1, 1, 0, 0, 0, DateTimeKind.Utc));
+			Assert.Equal(GCRemoteFileCheck.MODIFIED, check_file(url, local));
+		}
+		finally {
+			System.IO.File.Delete(local);
+		}
+	}
+
+	[Fact]
+	public void a_receipt_is_refused_by_the_server()
+	{
+		GCIAPVerifier verifier = new GCIAPVerifier { Receipt = "receipt-of-a-test", ProductId = "coins_tier_1" };
+		object status = null, failure = null;
+		verifier.add_success_listener((action, data) => status = data);
+		verifier.add_failure_listener((action, error) => failure = error ?? "null");
+		verifier.run_action();
+		run_until(() => status != null || failure != null);
+
+		Assert.Null(failure);
+		Assert.Equal("invalid", status);
+	}
+
+	private ArrayList fetch_settings(out object failure)
+	{
+		GCSSettingsAction action = new GCSSettingsAction();
+		ArrayList settings = null;
+		object error_seen = null;
+		action.add_success_listener((a, data) => settings = data as ArrayList ?? new ArrayList());
+		action.add_failure_listener((a, error) => error_seen = error ?? "null");
+		action.run_action();
+		run_until(() => settings != null || error_seen != null);
+		failure = error_seen;
+		return settings;
+	}
+
+	private static string check_file(string url, string local)
+	{
+		GCRemoteFileCheck check = new GCRemoteFileCheck { RemoteUrl = url, LocalPath = local };
+		string answer = null;
+		check.add_success_listener((action, data) => answer = data as string ?? "null");
+		check.add_failure_listener((action, data) => answer = "failed " + data);
+		check.run_action();
+		run_until(() => answer != null);
+		return answer;
+	}
+
+	// the Manager's native init answered and its loop running (a new launch when an engine reset destroyed its object)
+	private static void start_sdk()
+	{
+		if (Manager.Instance.AttachedGameObject == null) {
+			typeof(Manager).GetField("s_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+			typeof(Manager).GetField("s_native_initialized", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
+		}
+		run_until(() => Manager.Instance.IsNativeInitialized);
+	}
+
+	// frames of the player loop while the HTTP calls run on their own threads
+	private static void run_until(Func<bool> done, double seconds = 15)
+	{
+		DateTime deadline = DateTime.UtcNow.AddSeconds(seconds);
+		while (!done()) {
+			Assert.True(DateTime.UtcNow < deadline, "timed out waiting for the SDK");
+			EngineHost.Frame();
+			Thread.Sleep(2);
+		}
+	}
+}
