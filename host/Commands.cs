@@ -19,9 +19,11 @@ namespace Host
 			"run N            run N frames\n" +
 			"wait S           run S seconds of game time\n" +
 			"touch PATH [x y z]  a finger down and up on the object (its collider, at the point; default its position)\n" +
+			"drag PATH DX DY [N]  a finger down on the object, moved DX, DY screen pixels over N frames (default 6), then up\n" +
 			"click PATH       an NGUI press and click on the object\n" +
 			"trigger PATH OTHER  OnTriggerEnter(OTHER's collider) sent to the object\n" +
 			"collide PATH OTHER  OnCollisionEnter(contact with OTHER) sent to the object\n" +
+			"slide PATH V     drag the NGUI slider on the object to V (0..1)\n" +
 			"key back|menu    the device's back or menu key\n" +
 			"tilt X Y Z       the device's acceleration (stays until the next tilt; 0 0 -1 is at rest)\n" +
 			"offline | online the network\n" +
@@ -70,9 +72,11 @@ namespace Host
 					case "run": Run(Int(args, 1, 1)); break;
 					case "wait": Wait(Float(args, 1, 1f)); break;
 					case "touch": Touch(args); break;
+					case "drag": Drag(Arg(args, 1), Float(args, 2, 0f), Float(args, 3, 0f), Int(args, 4, 6)); break;
 					case "click": Click(Arg(args, 1)); break;
 					case "trigger": Contact(Arg(args, 1), Arg(args, 2), false); break;
 					case "collide": Contact(Arg(args, 1), Arg(args, 2), true); break;
+					case "slide": Slide(Arg(args, 1), Float(args, 2, 0f)); break;
 					case "key": Key(Arg(args, 1)); break;
 					case "tilt": Tilt(Float(args, 1, 0f), Float(args, 2, 0f), Float(args, 3, -1f)); break;
 					case "offline": EngineHost.SetOnline(false); Output("network: offline"); break;
@@ -149,6 +153,7 @@ namespace Host
 			GameObject go = Resolve(Arg(args, 1));
 			Collider collider = go.GetComponent<Collider>();
 			if (collider == null) throw new CommandError(PathOf(go) + " has no collider to touch");
+			if (!go.activeInHierarchy || !collider.enabled) throw new CommandError(PathOf(go) + " is not active, a touch can't reach it");
 			Vector3 point = go.transform.position;
 			if (args.Length >= 5) point = new Vector3(Float(args, 2, 0f), Float(args, 3, 0f), Float(args, 4, 0f));
 			Vector2 screen = ScreenPoint(point);
@@ -167,6 +172,38 @@ namespace Host
 				Physics.ClearRaycastHit();
 			}
 			Output("touched " + PathOf(go) + " at " + Format(point));
+		}
+
+		void Drag(string path, float dx, float dy, int frames)
+		{
+			GameObject go = Resolve(path);
+			Collider collider = go.GetComponent<Collider>();
+			if (collider == null) throw new CommandError(PathOf(go) + " has no collider to touch");
+			if (!go.activeInHierarchy || !collider.enabled) throw new CommandError(PathOf(go) + " is not active, a touch can't reach it");
+			if (frames < 1) frames = 1;
+			Vector3 point = go.transform.position;
+			Vector2 start = ScreenPoint(point);
+			Vector2 step = new Vector2(dx / frames, dy / frames);
+			UICamera.hoveredObject = null;
+			Physics.SetRaycastHit(collider, point);
+			try
+			{
+				Input.SetTouches(new UnityEngine.Touch { fingerId = 0, position = start, phase = TouchPhase.Began, tapCount = 1 });
+				EngineHost.Frame();
+				for (int i = 1; i <= frames; i++)
+				{
+					Input.SetTouches(new UnityEngine.Touch { fingerId = 0, position = start + step * i, deltaPosition = step, phase = TouchPhase.Moved, tapCount = 1 });
+					EngineHost.Frame();
+				}
+				Input.SetTouches(new UnityEngine.Touch { fingerId = 0, position = start + step * frames, phase = TouchPhase.Ended, tapCount = 1 });
+				EngineHost.Frame();
+			}
+			finally
+			{
+				Input.SetTouches();
+				Physics.ClearRaycastHit();
+			}
+			Output("dragged " + PathOf(go) + " by " + Format(new Vector2(dx, dy)));
 		}
 
 		static Vector2 ScreenPoint(Vector3 world)
@@ -205,10 +242,29 @@ namespace Host
 			GameObject other = Resolve(other_path);
 			Collider other_collider = other.GetComponent<Collider>();
 			if (other_collider == null) throw new CommandError(PathOf(other) + " has no collider");
+			string names = PathOf(go) + " with " + PathOf(other);
 			if (collision) go.SendMessage("OnCollisionEnter", new Collision(other_collider), SendMessageOptions.DontRequireReceiver);
 			else go.SendMessage("OnTriggerEnter", other_collider, SendMessageOptions.DontRequireReceiver);
 			EngineHost.Frame();
-			Output((collision ? "collided " : "triggered ") + PathOf(go) + " with " + PathOf(other));
+			Output((collision ? "collided " : "triggered ") + names);
+		}
+
+		void Slide(string path, float value)
+		{
+			GameObject go = Resolve(path);
+			UISlider slider = go.GetComponent<UISlider>();
+			if (slider == null) throw new CommandError(PathOf(go) + " has no slider");
+			UICamera.hoveredObject = go;
+			try
+			{
+				slider.sliderValue = value;
+				EngineHost.Frame();
+			}
+			finally
+			{
+				UICamera.hoveredObject = null;
+			}
+			Output("slid " + PathOf(go) + " to " + Format(slider.sliderValue));
 		}
 
 		void Key(string name)
@@ -240,7 +296,7 @@ namespace Host
 
 		// ---- Looking at the scene
 
-		/// <summary>Every object of the scene, inactive ones too (prefabs and the engine's placeholders left out).</summary>
+		/// <summary>Every object of the scene, inactive ones too (prefabs left out).</summary>
 		public static List<GameObject> AllObjects()
 		{
 			List<GameObject> roots = new List<GameObject>();
@@ -254,7 +310,7 @@ namespace Host
 				if (seen.Add(root)) roots.Add(root);
 			List<GameObject> all = new List<GameObject>();
 			foreach (GameObject root in roots)
-				if (root.name != "__placeholders") Collect(root.transform, all);
+				Collect(root.transform, all);
 			return all;
 		}
 
@@ -264,12 +320,25 @@ namespace Host
 			FieldInfo f = typeof(EngineHost).GetField("s_objects", BindingFlags.Static | BindingFlags.NonPublic);
 			FieldInfo prefab = typeof(GameObject).GetField("m_prefab", BindingFlags.Instance | BindingFlags.NonPublic);
 			if (f == null) yield break;
-			foreach (GameObject go in ((IEnumerable)f.GetValue(null)).Cast())
+			List<GameObject> roots = new List<GameObject>();
+			foreach (object o in (IEnumerable)f.GetValue(null))
 			{
+				GameObject go = o as GameObject;
 				if (go == null || go.transform.parent != null) continue;
 				if (prefab != null && (bool)prefab.GetValue(go)) continue;
-				yield return go;
+				roots.Add(go);
 			}
+			foreach (GameObject go in roots) yield return go;
+		}
+
+		static readonly FieldInfo s_prefab_flag = typeof(GameObject).GetField("m_prefab", BindingFlags.Instance | BindingFlags.NonPublic);
+
+		static bool IsPrefab(GameObject go)
+		{
+			if (s_prefab_flag == null) return false;
+			for (Transform t = go.transform; t != null; t = t.parent)
+				if ((bool)s_prefab_flag.GetValue(t.gameObject)) return true;
+			return false;
 		}
 
 		static void Collect(Transform t, List<GameObject> list)
@@ -285,30 +354,65 @@ namespace Host
 			return sb.ToString();
 		}
 
-		/// <summary>An object by path ("/A/B", "A/B" anywhere, or a name), active ones first, then inactive ones.</summary>
+		/// <summary>
+		/// An object by path ("/A/B", "A/B" anywhere, or a name), active ones first, then inactive ones. "PATH#N" is the
+		/// N-th object of that path (as find lists them), for copies that share a name.
+		/// </summary>
 		public static GameObject Resolve(string path)
 		{
-			GameObject found = GameObject.Find(path);
-			if (found != null) return found;
+			int index = 0;
+			int hash = path.LastIndexOf('#');
+			if (hash > 0 && int.TryParse(path.Substring(hash + 1), NumberStyles.Integer, CultureInfo.InvariantCulture, out index)) path = path.Substring(0, hash);
+			else index = 0;
+			if (index == 0)
+			{
+				GameObject found = GameObject.Find(path);
+				if (found != null) return found;
+			}
+			List<GameObject> matches = Matches(path);
+			if (index == 0 && matches.Count > 0) return matches[0];
+			if (index >= 1 && index <= matches.Count) return matches[index - 1];
+			throw new CommandError("no object " + path + (index > 0 ? "#" + index : string.Empty));
+		}
+
+		/// <summary>The objects at that path, in scene order, active ones first.</summary>
+		static List<GameObject> Matches(string path)
+		{
 			List<GameObject> all = AllObjects();
+			List<GameObject> matches = new List<GameObject>();
 			foreach (bool active in new[] { true, false })
 				foreach (GameObject go in all)
 				{
 					if (go.activeInHierarchy != active) continue;
 					string full = PathOf(go);
 					if (path.StartsWith("/") ? full == path : (full.EndsWith("/" + path)))
-						return go;
+						matches.Add(go);
 				}
-			throw new CommandError("no object " + path);
+			return matches;
 		}
 
 		void Find(string name)
 		{
 			int count = 0;
-			foreach (GameObject go in AllObjects())
+			Dictionary<string, int> seen = new Dictionary<string, int>();
+			List<GameObject> all = AllObjects();
+			List<GameObject> ordered = new List<GameObject>();
+			foreach (bool active in new[] { true, false })
+				foreach (GameObject go in all)
+					if (go.activeInHierarchy == active) ordered.Add(go);
+			Dictionary<string, int> totals = new Dictionary<string, int>();
+			foreach (GameObject go in ordered)
+			{
+				string path = PathOf(go);
+				totals[path] = totals.TryGetValue(path, out int n) ? n + 1 : 1;
+			}
+			foreach (GameObject go in ordered)
 			{
 				if (go.name.IndexOf(name, StringComparison.OrdinalIgnoreCase) < 0) continue;
-				Output(PathOf(go) + (go.activeInHierarchy ? string.Empty : "  (inactive)"));
+				string path = PathOf(go);
+				int nth = seen[path] = seen.TryGetValue(path, out int k) ? k + 1 : 1;
+				Output(path + (totals[path] > 1 ? "#" + nth : string.Empty) + "  at " + Format(go.transform.position)
+					+ (go.activeInHierarchy ? string.Empty : "  (inactive)"));
 				count++;
 			}
 			if (count == 0) Output("no object named like " + name);
@@ -330,14 +434,26 @@ namespace Host
 				{
 					foreach (FieldInfo f in t.GetFields(INSTANCE | BindingFlags.DeclaredOnly))
 					{
-						if (f.IsStatic || f.Name.Contains("<") || !done.Add(f.Name)) continue;
-						if (!f.IsPublic && !f.IsDefined(typeof(SerializeField), true) && !IsProperty(f.FieldType)) continue;
+						if (f.IsStatic || f.Name.Contains("<")) continue;
+						if (IsProperty(f.FieldType))
+						{
+							string bound = BoundName(f.Name);
+							if (done.Add(bound)) Output("    " + bound + " = " + Value(() => f.GetValue(c)));
+							continue;
+						}
+						if (!f.IsPublic && !f.IsDefined(typeof(SerializeField), true) || !done.Add(f.Name)) continue;
 						Output("    " + f.Name + " = " + Value(() => f.GetValue(c)));
 					}
 					foreach (FieldInfo f in t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
 					{
-						if (f.IsLiteral || f.Name.Contains("<") || typeof(Delegate).IsAssignableFrom(f.FieldType) || !done.Add(f.Name)) continue;
-						if (!f.IsPublic && !IsProperty(f.FieldType)) continue;
+						if (f.IsLiteral || f.Name.Contains("<") || typeof(Delegate).IsAssignableFrom(f.FieldType)) continue;
+						if (IsProperty(f.FieldType))
+						{
+							string bound = BoundName(f.Name);
+							if (done.Add(bound)) Output("    static " + bound + " = " + Value(() => f.GetValue(null)));
+							continue;
+						}
+						if (!f.IsPublic || !done.Add(f.Name)) continue;
 						Output("    static " + f.Name + " = " + Value(() => f.GetValue(null)));
 					}
 					foreach (PropertyInfo p in t.GetProperties(BindingFlags.Static | BindingFlags.Public | BindingFlags.DeclaredOnly))
@@ -354,6 +470,13 @@ namespace Host
 
 		static bool IsProperty(Type t) { return typeof(EZData.Property).IsAssignableFrom(t); }
 
+		/// <summary>"_privatePlayerCoinsProperty" is shown as PlayerCoins, the name the views bind.</summary>
+		static string BoundName(string field)
+		{
+			string name = field.StartsWith("_private") ? field.Substring("_private".Length) : field.TrimStart('_');
+			return name.EndsWith("Property") ? name.Substring(0, name.Length - "Property".Length) : name;
+		}
+
 		static string Value(Func<object> get)
 		{
 			try { return Format(get()); }
@@ -367,7 +490,7 @@ namespace Host
 			{
 				if (!uo) return (object)uo == null ? "null" : "null (destroyed)";
 				if (uo is Component comp) return PathOf(comp.gameObject) + " (" + uo.GetType().Name + ")";
-				if (uo is GameObject g) return PathOf(g);
+				if (uo is GameObject g) return PathOf(g) + (IsPrefab(g) ? " (prefab)" : string.Empty);
 				return uo.name + " (" + uo.GetType().Name + ")";
 			}
 			if (v == null) return "null";
@@ -421,16 +544,6 @@ namespace Host
 			}
 			foreach (KeyValuePair<string, string> e in all) Output(e.Key + " = " + e.Value);
 			Output("(" + all.Count + " keys)");
-		}
-	}
-
-	static class EnumerableCast
-	{
-		public static IEnumerable<GameObject> Cast(this IEnumerable e)
-		{
-			List<GameObject> list = new List<GameObject>();
-			foreach (object o in e) if (o is GameObject g) list.Add(g);
-			return list;
 		}
 	}
 }

@@ -40,21 +40,20 @@ namespace Host
 
 		const int PRIZE_SELL_VALUE = 10;
 
-		static GameObject s_main_camera;
-
 		public static void Build()
 		{
 			// ---- Camera (the Spawner shakes the transform it sits on: the camera), input
-			s_main_camera = Root("Main Camera", new Vector3(0f, 4.5f, 3.5f));
-			s_main_camera.tag = "MainCamera";
-			s_main_camera.transform.rotation = Quaternion.Euler(55f, 180f, 0f);
-			Add<Camera>(s_main_camera);
+			GameObject main_camera = Root("Main Camera", new Vector3(0f, 4.5f, 3.5f));
+			main_camera.tag = "MainCamera";
+			main_camera.transform.rotation = Quaternion.Euler(55f, 180f, 0f);
+			Add<Camera>(main_camera);
 
 			GameObject input = Root("Input");
 			Add<InputManager>(input);
 			HardwareButtonInputManager hardware_buttons = Add<HardwareButtonInputManager>(input);
 
-			// ---- The SDK and the services that keep themselves
+			// ---- The session (pause, resume and quit events), the SDK and the services that keep themselves
+			Add<SessionManager>(Root("SessionManager"));
 			Add<RenleRiaStarter>(Root("RenleRia"));
 			GameObject network = Root("NetworkStateManager");
 			Add<NetworkStateManager>(network);
@@ -73,6 +72,26 @@ namespace Host
 
 			// ---- The machine
 			Machine machine = BuildMachine(prefabs);
+
+			// ---- The spawner (on the camera: its shakes move the camera)
+			Spawner spawner = Add<Spawner>(main_camera);
+			Set(spawner, "PREFAB_GOLD_COIN", prefabs.gold_coin);
+			Set(spawner, "PREFAB_GOLD_COIN_W_BOX", prefabs.gold_coin_w_box);
+			Set(spawner, "PREFAB_SPARKLING_GOLD_COIN_W_BOX", prefabs.sparkling_gold_coin_w_box);
+			spawner.PREFAB_SPECIAL_COINS = prefabs.special_coins;
+			Set(spawner, "TRANS_GIANT_COIN_SPAWN", machine.giant_coin_spawn.transform);
+			Set(spawner, "TRANS_MACHINE", machine.root.transform);
+			Set(spawner, "TRANS_COIN_SPAWN", machine.coin_spawn.transform);
+			Set(spawner, "TEXTURE_SHAKE_BAR_LVL", Textures("ShakeBar", 4));
+			Set(spawner, "TEXTURE_SHAKE_BOTTOM_LVL", Textures("ShakeBottom", 4));
+			Set(spawner, "COLLIDER_FLOOR", machine.floor.GetComponent<BoxCollider>());
+			Set(spawner, "m_max_non_flat", 3);
+			Set(spawner, "m_flat_multiplier", 1.2f);
+			spawner.SPECIAL_COIN_SCALE_MODIFIER = Value<PlatformFloat>("m_default", 1f);
+			Set(spawner, "m_spawnable_base_special_coin_types", List(Coin.Type.Blue, Coin.Type.Red, Coin.Type.Teal, Coin.Type.Orange));
+			Set(spawner, "m_spawnable_special_coin_types_ipad_only", List(Coin.Type.GameCenter));
+			Set(spawner, "m_spawnable_special_coin_types_non_ipad_only", List<Coin.Type>());
+			Set(spawner, "m_extra_prefabs", List(Value<Extra.Prefab>("type_name", typeof(CoinBox).ToString(), "prefab", prefabs.coin_box)));
 
 			// ---- The game's systems
 			GameObject main = Root("Main");
@@ -209,9 +228,9 @@ namespace Host
 		static Prefabs BuildPrefabs()
 		{
 			Prefabs p = new Prefabs();
-			p.gold_coin = CoinPrefab("Coin_Gold", Coin.Type.Gold, false, false);
-			p.gold_coin_w_box = CoinPrefab("Coin_Gold_Box", Coin.Type.Gold, true, false);
-			p.sparkling_gold_coin_w_box = CoinPrefab("Coin_Gold_Box_Sparkling", Coin.Type.Gold, true, true);
+			p.gold_coin = CoinPrefab("Coin_Gold", Coin.Type.Gold, false);
+			p.gold_coin_w_box = CoinPrefab("Coin_Gold_Box", Coin.Type.Gold, true);
+			p.sparkling_gold_coin_w_box = CoinPrefab("Coin_Gold_Box_Sparkling", Coin.Type.Gold, true);
 			Array types = Enum.GetValues(typeof(Coin.Type));
 			int max_index = 0;
 			foreach (Coin.Type t in types) max_index = Math.Max(max_index, Coin.type_to_index(t));
@@ -220,7 +239,7 @@ namespace Host
 			{
 				int i = Coin.type_to_index(t);
 				if (i < 0 || p.special_coins[i] != null) continue;
-				p.special_coins[i] = t == Coin.Type.Gold ? p.gold_coin : CoinPrefab("Coin_" + t, t, false, true);
+				p.special_coins[i] = t == Coin.Type.Gold ? p.gold_coin : CoinPrefab("Coin_" + t, t, false);
 			}
 			foreach (GameObject giant in new[] { p.special_coins[Coin.type_to_index(Coin.Type.Giant)] })
 				giant.transform.localScale = new Vector3(3f, 3f, 1.5f);
@@ -261,6 +280,7 @@ namespace Host
 					Renderer(prize);
 					Set(Add<GameplayItem>(prize), "m_name", prize_name);
 					Add<DisplayTransformModifiers>(prize);
+					Add<IsNew>(prize);
 					if (line == (int)CollectionsManager.PrizeLineIndex.Yoyos) Renderer(Child(prize, "YoYo"));
 					if (line == (int)CollectionsManager.PrizeLineIndex.Umbrellas) Renderer(Child(prize, "Umbrella"));
 					p.prizes[line][i] = prize;
@@ -337,7 +357,7 @@ namespace Host
 			return p;
 		}
 
-		static GameObject CoinPrefab(string name, Coin.Type type, bool box, bool sparkle)
+		static GameObject CoinPrefab(string name, Coin.Type type, bool box)
 		{
 			GameObject go = Prefab(name);
 			go.transform.localScale = new Vector3(1f, 1f, 1f);
@@ -350,7 +370,9 @@ namespace Host
 			Set(coin, "m_coin_type", type);
 			Set(coin, "m_collider", collider);
 			Set(coin, "m_shake_points", Value<PlatformInt>("m_default", shake_points_of(type)));
-			if (sparkle) Set(coin, "m_emitter_fx", Emitter(Child(go, "Sparkle")));
+			ParticleEmitter emitter = Emitter(Child(go, "Sparkle"));
+			emitter.emit = false;
+			Set(coin, "m_emitter_fx", emitter);
 			return go;
 		}
 
@@ -716,6 +738,7 @@ namespace Host
 				GameObject lock_icon = Child(go, "Lock", new Vector3(1.8f, 0f, 0f));
 				lock_icon.tag = "Lock_Icon";
 				Renderer(lock_icon);
+				Box(lock_icon, new Vector3(0.4f, 0.4f, 0.05f));
 				c.OBJ_LOCK = lock_icon;
 				c.m_dozer_dollars_badge = Child(go, "DozerDollarsBadge", new Vector3(2.2f, 0f, 0f));
 				Renderer(c.m_dozer_dollars_badge);
@@ -749,6 +772,11 @@ namespace Host
 			for (int i = 0; i < shown.Length; i++) shown[i] = Child(rotating, "Prize" + i, new Vector3(-1f + i, 0f, 0f)).transform;
 			Set(rotating_prizes, "m_rotating_prizes", shown);
 			manager.m_rotating_prizes_script = rotating_prizes;
+			// The prize screen's scroll limit per screen shape (the code's own 3.5 for each)
+			List<AspectSpecificValueVector2> scroll_limits = new List<AspectSpecificValueVector2>();
+			foreach (MPTKAspectRatio aspect in Enum.GetValues(typeof(MPTKAspectRatio)))
+				scroll_limits.Add(Value<AspectSpecificValueVector2>("m_aspect_ratio", aspect, "m_value", new Vector2(3.5f, 3.5f)));
+			Set(manager, "m_scrolling_max_y_by_aspect", scroll_limits.ToArray());
 			Set(manager, "m_upgrade_button_transition_start", manager.OBJ_B_UPGRADE.transform);
 			Set(manager, "m_popup_window_prize_tier_upgrade", prefabs.popup_prize_tier_upgrade);
 			return manager;
@@ -776,22 +804,22 @@ namespace Host
 
 			// id, name, kind, pieces, tiers, coins/xp/dd rewards
 			PuzzleBoard ride = Board<PuzzleBoard>(screens, prefabs, PuzzleManager.RIDE_PUZZLE_INDEX, "Ride", 4, PuzzleManager.RIDE_PUZZLE_MAX_TIERS, 200, 100, 5, true);
-			PuzzleBoard coin_dozer = Board<PuzzleBoard>(screens, prefabs, PuzzleManager.COIN_DOZER_PUZZLE_INDEX, "Dozer", 6, 1, 100, 50, 1, false);
-			PuzzleBoard frog_toss = Board<PuzzleBoard>(screens, prefabs, PuzzleManager.FROG_TOSS_PUZZLE_INDEX, "Frog Toss", 6, 1, 150, 75, 2, false);
-			PuzzleBoardLockedByDozerDollars horse = Board<PuzzleBoardLockedByDozerDollars>(screens, prefabs, PuzzleManager.HORSE_FRENZY_PUZZLE_INDEX, "Horse Race", 6, 1, 200, 100, 3, false);
-			PuzzleBoardLockedByDozerDollars claw = Board<PuzzleBoardLockedByDozerDollars>(screens, prefabs, PuzzleManager.PRIZE_CLAW_PUZZLE_INDEX, "Prize Claw", 6, 1, 200, 100, 3, false);
-			PuzzleBoardWithTimer plinko = Board<PuzzleBoardWithTimer>(screens, prefabs, PuzzleManager.PAPLINKO_PUZZLE_INDEX, "Plinko", 6, 1, 250, 125, 4, false);
-			PuzzleBoard north = Board<PuzzleBoard>(screens, prefabs, PuzzleManager.NORTH_A_PUZZLE_INDEX, "North", 6, 1, 300, 150, 5, false);
+			PuzzleBoard first_board = Board<PuzzleBoard>(screens, prefabs, PuzzleManager.COIN_DOZER_PUZZLE_INDEX, "Machine", 6, 1, 100, 50, 1, false);
+			PuzzleBoard second_board = Board<PuzzleBoard>(screens, prefabs, PuzzleManager.FROG_TOSS_PUZZLE_INDEX, "Pond", 6, 1, 150, 75, 2, false);
+			PuzzleBoardLockedByDozerDollars stable_board = Board<PuzzleBoardLockedByDozerDollars>(screens, prefabs, PuzzleManager.HORSE_FRENZY_PUZZLE_INDEX, "Stable", 6, 1, 200, 100, 3, false);
+			PuzzleBoardLockedByDozerDollars arcade_board = Board<PuzzleBoardLockedByDozerDollars>(screens, prefabs, PuzzleManager.PRIZE_CLAW_PUZZLE_INDEX, "Arcade", 6, 1, 200, 100, 3, false);
+			PuzzleBoardWithTimer timer_board = Board<PuzzleBoardWithTimer>(screens, prefabs, PuzzleManager.PAPLINKO_PUZZLE_INDEX, "Pegs", 6, 1, 250, 125, 4, false);
+			PuzzleBoard last_board = Board<PuzzleBoard>(screens, prefabs, PuzzleManager.NORTH_A_PUZZLE_INDEX, "North", 6, 1, 300, 150, 5, false);
 
 			// Locks: the ride and the second board wait for the first; the boards bought with dozer dollars; the timer board
-			Prereq<PrerequisiteLevel>(coin_dozer, "m_level_requirement", 5);
-			Prereq<PrerequisiteLevel>(frog_toss, "m_level_requirement", 5);
-			Set(Add<PrerequisitePuzzle>(frog_toss.gameObject), "m_puzzle_board", Arr<PuzzleBoard>(coin_dozer));
+			Prereq<PrerequisiteLevel>(first_board, "m_level_requirement", 5);
+			Prereq<PrerequisiteLevel>(second_board, "m_level_requirement", 5);
+			Set(Add<PrerequisitePuzzle>(second_board.gameObject), "m_puzzle_board", Arr<PuzzleBoard>(first_board));
 			Prereq<PrerequisiteLevel>(ride, "m_level_requirement", 8);
-			Set(Add<PrerequisitePuzzle>(ride.gameObject), "m_puzzle_board", Arr<PuzzleBoard>(coin_dozer));
-			Prereq<PrerequisiteLevel>(north, "m_level_requirement", 12);
-			Set(Add<PrerequisitePuzzle>(north.gameObject), "m_puzzle_board", Arr<PuzzleBoard>(ride));
-			foreach (PuzzleBoardLockedByDozerDollars board in new[] { horse, claw, plinko })
+			Set(Add<PrerequisitePuzzle>(ride.gameObject), "m_puzzle_board", Arr<PuzzleBoard>(first_board));
+			Prereq<PrerequisiteLevel>(last_board, "m_level_requirement", 12);
+			Set(Add<PrerequisitePuzzle>(last_board.gameObject), "m_puzzle_board", Arr<PuzzleBoard>(ride));
+			foreach (PuzzleBoardLockedByDozerDollars board in new[] { stable_board, arcade_board, timer_board })
 			{
 				Set(board, "m_puzzle_to_wake_upon_unlock", board);
 				Set(board, "m_dozer_dollar_unlock_cost", 10);
@@ -802,19 +830,19 @@ namespace Host
 				Set(unlock, "m_playerpref", "PuzzleBoard[" + board.m_puzzle_board_id + "]::unlocked");
 				Prereq<PrerequisiteLevel>(board, "m_level_requirement", 5);
 			}
-			Set(plinko, "m_popup_window_puzzle_locked", prefabs.popup_timer_locked);
-			Set(plinko, "m_popup_window_puzzle_unlocked", prefabs.popup_timer_unlocked);
-			plinko.m_timer_skip_DD_cost = 2;
-			PuzzleTimer timer = Add<PuzzleTimer>(plinko.gameObject);
+			Set(timer_board, "m_popup_window_puzzle_locked", prefabs.popup_timer_locked);
+			Set(timer_board, "m_popup_window_puzzle_unlocked", prefabs.popup_timer_unlocked);
+			timer_board.m_timer_skip_DD_cost = 2;
+			PuzzleTimer timer = Add<PuzzleTimer>(timer_board.gameObject);
 			Set(timer, "m_default_time", 1800f);
-			Set(timer, "m_player_pref_key", "PuzzleTimer[" + plinko.m_puzzle_board_id + "]");
+			Set(timer, "m_player_pref_key", "PuzzleTimer[" + timer_board.m_puzzle_board_id + "]");
 			Set(timer, "m_player_pref_saving_interval", 60);
-			PuzzleUnlockCallbackUpdateTimer timer_callback = Add<PuzzleUnlockCallbackUpdateTimer>(Child(plinko.gameObject, "UnlockCallback"));
-			Set(timer_callback, "m_puzzle_board_with_timer", plinko);
-			Set(plinko, "m_unlock_callbacks", Arr<PuzzleUnlockCallback>(timer_callback));
+			PuzzleUnlockCallbackUpdateTimer timer_callback = Add<PuzzleUnlockCallbackUpdateTimer>(Child(timer_board.gameObject, "UnlockCallback"));
+			Set(timer_callback, "m_puzzle_board_with_timer", timer_board);
+			Set(timer_board, "m_unlock_callbacks", Arr<PuzzleUnlockCallback>(timer_callback));
 			Set(ride, "m_popup_window_piece_collected", prefabs.popup_ride_piece_collected);
 
-			Set(manager, "m_puzzle_boards", Arr<PuzzleBoard>(ride, coin_dozer, frog_toss, horse, claw, plinko, north));
+			Set(manager, "m_puzzle_boards", Arr<PuzzleBoard>(ride, first_board, second_board, stable_board, arcade_board, timer_board, last_board));
 			return manager;
 		}
 
@@ -906,6 +934,7 @@ namespace Host
 			Box(go, new Vector3(0.4f, 0.4f, 0.1f));
 			Renderer(go);
 			Add<DisplayTransformModifiers>(go);
+			Add<IsNew>(go);
 			return go;
 		}
 
@@ -1113,6 +1142,13 @@ namespace Host
 			Set(ui.bonus_items, "m_bonus_item", ui.coin_box);
 			Set(screens.menus, "m_social_screen", ui.social);
 			Set(screens.menus, "m_bonus_items_popup", ui.bonus_items);
+
+			// The currency bar, the blocker of taps under NGUI's widgets
+			Add<ResourceBar>(Child(root, "ResourceBar"));
+			GameObject input_blocker = Child(root, "NGUIInputBlocker");
+			Add<UIPanel>(input_blocker);
+			Box(input_blocker, new Vector3(10f, 10f, 0.01f)).enabled = false;
+			Add<NGUIInputBlocker>(input_blocker);
 
 			// The status message line
 			GameObject status = Child(root, "StatusMessage");

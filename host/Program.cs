@@ -54,7 +54,8 @@ namespace Host
 
 			Commands commands = new Commands();
 			Commands.StartGame();
-			commands.Output("started: scene " + Application.loadedLevelName + ", frame " + Time.frameCount + ", data in " + EngineHost.DataPath);
+			commands.Output("started: scene " + Application.loadedLevelName + ", frame " + Time.frameCount + ", target frame rate "
+				+ Application.targetFrameRate + ", data in " + EngineHost.DataPath);
 
 			string line;
 			while ((line = Console.ReadLine()) != null)

@@ -9,6 +9,7 @@ using RenleRia.ApiActions.Internal;
 using RenleRia.Errors;
 using RenleRia.IAP;
 using RenleRia.Leaderboards;
+using RenleRia.Utility;
 using RenleRiaServer;
 using UnityEngine;
 using Xunit;
@@ -130,6 +131,16 @@ public class ServerTests : IDisposable
 
 		Assert.Null(failure);
 		Assert.Equal("invalid", status);
+	}
+
+	[Fact]
+	public void the_network_speed_is_measured_by_a_download_from_the_server()
+	{
+		double speed = 0;
+		SystemInfoUtils.get_network_speed("speedtest", 5, kbps => speed = kbps);
+		run_until(() => speed != 0);
+
+		Assert.True(speed > 0, "speed " + speed);
 	}
 
 	private ArrayList fetch_settings(out object failure)
