@@ -42,6 +42,6 @@ public class UIMultiPopupList : MonoBehaviour
 
 	private void send_selection_change()
 	{
-		gameObject.SendMessage("OnSelectionChange", m_selection);
+		gameObject.SendMessage("OnSelectionChange", m_selection, SendMessageOptions.DontRequireReceiver);
 	}
 }

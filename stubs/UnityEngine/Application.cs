@@ -135,14 +135,14 @@ namespace UnityEngine
 		public static void LogException(Exception exception, Object context)
 		{
 			StringBuilder sb = new StringBuilder("[exception] ");
-			sb.Append(exception.GetType().FullName).Append(": ").Append(exception.Message);
+			sb.Append(exception.GetType().FullName).Append(": ").Append(exception.Message.Replace("\r", "").Replace('\n', ' '));
 			StackTrace st = new StackTrace(exception, false);
 			int shown = 0;
 			foreach (StackFrame f in st.GetFrames())
 			{
 				System.Reflection.MethodBase m = f.GetMethod();
 				Type t = m?.DeclaringType;
-				if (t == null || t.Namespace == "UnityEngine") continue;
+				if (t == null || t.Namespace == "UnityEngine" || (t.Namespace ?? "").StartsWith("System")) continue;
 				string method = m.Name;
 				if (t.Name.StartsWith("<") && t.DeclaringType != null) { method = t.Name.Substring(1, Math.Max(t.Name.IndexOf('>') - 1, 0)); t = t.DeclaringType; }
 				sb.Append(shown == 0 ? " at " : " < ").Append(t.Name).Append('.').Append(method);

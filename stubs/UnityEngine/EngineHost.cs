@@ -162,6 +162,7 @@ namespace UnityEngine
 			lock (s_messages) s_messages.Clear();
 			s_defer = 0; s_pending_level = null; s_level_name = ""; s_level_index = -1;
 			s_placeholder_root = null;
+			s_keep_null.Clear();
 			QuitRequested = false;
 			Time.reset();
 			Input.reset();
@@ -398,16 +399,10 @@ namespace UnityEngine
 		{
 			MethodInfo[] ms = methods(target.GetType(), name);
 			MethodInfo pick = null;
-			foreach (MethodInfo m in ms)
-			{
-				ParameterInfo[] ps = m.GetParameters();
-				if (ps.Length == 1 && (value == null ? !ps[0].ParameterType.IsValueType : ps[0].ParameterType.IsInstanceOfType(value))) { pick = m; break; }
-			}
-			if (pick == null)
-				foreach (MethodInfo m in ms)
-					if (m.GetParameters().Length == 0) { pick = m; break; }
-			if (pick == null && value == null)
-				foreach (MethodInfo m in ms) { pick = m; break; }
+			if (value == null)
+				pick = Array.Find(ms, m => m.GetParameters().Length == 0) ?? Array.Find(ms, m => !m.GetParameters()[0].ParameterType.IsValueType) ?? (ms.Length > 0 ? ms[0] : null);
+			else
+				pick = Array.Find(ms, m => m.GetParameters().Length == 1 && m.GetParameters()[0].ParameterType.IsInstanceOfType(value)) ?? Array.Find(ms, m => m.GetParameters().Length == 0);
 			found = pick != null;
 			if (pick == null) return null;
 			ParameterInfo[] pars = pick.GetParameters();
@@ -474,15 +469,44 @@ namespace UnityEngine
 			flush_pending();
 		}
 
+		static readonly HashSet<(Component, string)> s_keep_null = new HashSet<(Component, string)>();
+
+		// Fields the scene leaves empty on purpose (a reference set to None in the inspector): no placeholder.
+		public static void KeepNull(Component component, params string[] fields)
+		{
+			foreach (string f in fields) s_keep_null.Add((component, f));
+		}
+
 		static void fill(Component c, List<Component> created)
 		{
 			foreach (FieldInfo f in Cloner.serialized_fields(c.GetType(), typeof(MonoBehaviour)))
 			{
 				Type t = f.FieldType;
-				if (!typeof(Object).IsAssignableFrom(t) || f.GetValue(c) != null) continue;
-				Object v = placeholder(t, f.Name, created);
-				if (v != null) f.SetValue(c, v);
+				if (f.GetValue(c) != null || s_keep_null.Contains((c, f.Name))) continue;
+				if (typeof(Object).IsAssignableFrom(t))
+				{
+					Object v = placeholder(t, f.Name, created);
+					if (v != null) f.SetValue(c, v);
+				}
+				else f.SetValue(c, serialized_default(t, 0));
 			}
+		}
+
+		// What Unity's serializer gives a field the scene file doesn't fill: never a null string, array, list or
+		// [Serializable] object (their own null fields get the same, references stay null).
+		static object serialized_default(Type t, int depth)
+		{
+			if (t == typeof(string)) return "";
+			if (t.IsArray) return Array.CreateInstance(t.GetElementType(), 0);
+			if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) return Activator.CreateInstance(t);
+			if (depth > 6 || !t.IsClass || t.IsAbstract || typeof(Delegate).IsAssignableFrom(t) || !t.IsDefined(typeof(SerializableAttribute), false)) return null;
+			object o;
+			try { o = Activator.CreateInstance(t, true); }
+			catch (MissingMethodException) { o = System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(t); }
+			foreach (FieldInfo f in Cloner.serialized_fields(t, typeof(object)))
+				if (f.GetValue(o) == null && !typeof(Object).IsAssignableFrom(f.FieldType))
+					f.SetValue(o, serialized_default(f.FieldType, depth + 1));
+			return o;
 		}
 
 		static bool is_own_script(Type t)

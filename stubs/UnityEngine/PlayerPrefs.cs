@@ -15,6 +15,7 @@ namespace UnityEngine
 		}
 
 		static readonly object s_lock = new object();
+		static readonly JsonSerializerOptions s_json = new JsonSerializerOptions { WriteIndented = true, NumberHandling = System.Text.Json.Serialization.JsonNumberHandling.AllowNamedFloatingPointLiterals };
 		static Store s_store;
 
 		static string file { get { return Path.Combine(EngineHost.DataPath, "playerprefs.json"); } }
@@ -27,7 +28,7 @@ namespace UnityEngine
 				s_store = new Store();
 				try
 				{
-					if (File.Exists(file)) s_store = JsonSerializer.Deserialize<Store>(File.ReadAllText(file)) ?? new Store();
+					if (File.Exists(file)) s_store = JsonSerializer.Deserialize<Store>(File.ReadAllText(file), s_json) ?? new Store();
 				}
 				catch (System.Exception e) { Debug.LogWarning("PlayerPrefs: " + file + " unreadable (" + e.Message + ")"); }
 				s_store.ints ??= new Dictionary<string, int>();
@@ -54,7 +55,7 @@ namespace UnityEngine
 		{
 			lock (s_lock)
 			{
-				string json = JsonSerializer.Serialize(store, new JsonSerializerOptions { WriteIndented = true });
+				string json = JsonSerializer.Serialize(store, s_json);
 				string tmp = file + ".tmp";
 				File.WriteAllText(tmp, json);
 				File.Move(tmp, file, true);
