@@ -104,10 +104,10 @@ namespace UnityEngine
 				while (Time.s_fixed_time + Time.fixedDeltaTime <= Time.s_time + 1e-7)
 				{
 					Time.s_fixed_time += Time.fixedDeltaTime;
+					run_starts();
 					s_in_fixed = true;
 					try
 					{
-						run_starts();
 						broadcast("FixedUpdate");
 						resume(1);
 					}
@@ -250,7 +250,8 @@ namespace UnityEngine
 				if (inv.owner.m_destroyed) { s_invokes.Remove(inv); continue; }
 				if (Time.s_time < inv.at || !inv.owner.m_game_object.activeInHierarchy) continue;
 				if (inv.repeat > 0f) inv.at += inv.repeat; else s_invokes.Remove(inv);
-				invoke(inv.owner, inv.method, null, out bool found);
+				try { invoke(inv.owner, inv.method, null, out bool found); }
+				catch (Exception e) { Debug.LogException(e, inv.owner); }
 			}
 		}
 

@@ -48,7 +48,16 @@ namespace UnityEngine
 				return true;
 			}
 		}
-		[Obsolete] public bool active { get { return activeInHierarchy; } set { SetActive(value); } }
+		// Active as far as the object's own tree says (a prefab's tree counts as active for lookups).
+		internal bool active_chain
+		{
+			get
+			{
+				for (Transform t = m_transform; t != null; t = t.m_parent)
+					if (!t.m_game_object.m_active_self) return false;
+				return true;
+			}
+		}
 
 		public void SetActive(bool value)
 		{
@@ -131,7 +140,7 @@ namespace UnityEngine
 		static void collect_into(GameObject go, Type type, bool children, bool include_inactive, List<Component> list)
 		{
 			if (go.m_destroyed) return;
-			if (children && !include_inactive && !go.activeInHierarchy) return;
+			if (children && !include_inactive && !go.active_chain) return;
 			foreach (Component c in go.m_components)
 				if (!c.m_destroyed && type.IsInstanceOfType(c)) list.Add(c);
 			if (children)

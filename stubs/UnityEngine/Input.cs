@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine (not rebuilt): Input (touches, keys, mouse, acceleration) as the host sets them.
+// Stand-in for the Unity engine (not rebuilt): Input (touches, keys, acceleration) as the host sets them.
 using System.Collections.Generic;
 
 namespace UnityEngine
