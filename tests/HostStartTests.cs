@@ -14,8 +14,7 @@ public class HostStartTests
 		string data = Path.Combine(Path.GetTempPath(), "host-start-" + Guid.NewGuid().ToString("N"));
 		try
 		{
-			EngineHost.Reset();
-			EngineHost.DataPath = data;
+			GameProcess.Fresh(data);
 			Commands.StartGame();
 			Commands commands = new Commands { Output = _ => { } };
 
@@ -47,8 +46,7 @@ public class HostStartTests
 			Assert.True(File.Exists(Path.Combine(data, "playerprefs.json")));
 
 			// A second start on the same data folder restores it.
-			EngineHost.Reset();
-			EngineHost.DataPath = data;
+			GameProcess.Fresh(data);
 			Assert.Equal(starting_coins - 1, PlayerPrefs.GetInt("total_coins", -1));
 			Commands.StartGame();
 			Assert.Equal(Scenes.MAIN, Application.loadedLevelName);
