@@ -209,7 +209,7 @@ namespace Host
 			public GameObject popup_out_of_coins, popup_out_of_coins_no_free, popup_iap_sale, popup_buy_dozer_dollars;
 			public GameObject popup_prize_tier_upgrade, popup_puzzle_screen_locked, popup_insufficient_dd;
 			public GameObject popup_piece_collected, popup_piece_uncollected, popup_ride_piece_collected;
-			public GameObject popup_puzzle_locked, popup_pay_to_unlock, popup_pay_to_unlock_locked;
+			public GameObject popup_puzzle_locked, popup_pay_to_unlock;
 			public GameObject popup_timer_locked, popup_timer_unlocked, popup_pay_to_spawn;
 		}
 
@@ -255,7 +255,7 @@ namespace Host
 			Set(coin_box, "m_open_particle_system", Particles(Child(p.coin_box, "OpenParticles")));
 
 			p.prize_sparkle = Prefab("FX_NewPrizeSparkle");
-			Particles(p.prize_sparkle);
+			Emitter(p.prize_sparkle);
 			p.puzzle_piece_fx = Prefab("FX_PuzzlePiece");
 			Particles(p.puzzle_piece_fx);
 			p.giant_coin_fx = Prefab("FX_GiantCoinBonusCoins");
@@ -299,8 +299,8 @@ namespace Host
 			{
 				PopupWindowPrizeTierUpgrade c = p.popup_prize_tier_upgrade.GetComponent<PopupWindowPrizeTierUpgrade>();
 				Set(c, "m_display_area_texture", p.popup_prize_tier_upgrade.transform.Find("Display").gameObject);
-				Set(c, "m_before_upgrade", Child(p.popup_prize_tier_upgrade, "BeforeUpgrade"));
-				Set(c, "m_after_upgrade", Child(p.popup_prize_tier_upgrade, "AfterUpgrade", Vector3.zero, false));
+				Set(c, "m_before_upgrade", Renderer(Child(p.popup_prize_tier_upgrade, "BeforeUpgrade")));
+				Set(c, "m_after_upgrade", Renderer(Child(p.popup_prize_tier_upgrade, "AfterUpgrade", Vector3.zero, false)));
 				Set(c, "m_popup_window_insufficient_dd", p.popup_insufficient_dd);
 			}
 			p.popup_puzzle_screen_locked = Popup<PopupWindowWithDismissButton>("Popup_PuzzleScreenLocked", "Ok");
@@ -324,7 +324,6 @@ namespace Host
 				Set(c, "m_popup_window_insufficient_dd", p.popup_insufficient_dd);
 				Set(c, "m_cost_textmesh", TextChild(p.popup_pay_to_unlock, "Cost"));
 			}
-			p.popup_pay_to_unlock_locked = Popup<PopupWindowWithDismissButton>("Popup_PuzzleLockedByDozerDollars", "Ok");
 			p.popup_pay_to_spawn = Popup<PopupWindowPayToSpawnPuzzlePiece>("Popup_PayToSpawnPuzzlePiece", "Yes", "No");
 			{
 				PopupWindowPayToSpawnPuzzlePiece c = p.popup_pay_to_spawn.GetComponent<PopupWindowPayToSpawnPuzzlePiece>();
@@ -806,12 +805,18 @@ namespace Host
 			PuzzleBoard ride = Board<PuzzleBoard>(screens, prefabs, PuzzleManager.RIDE_PUZZLE_INDEX, "Ride", 4, PuzzleManager.RIDE_PUZZLE_MAX_TIERS, 200, 100, 5, true);
 			PuzzleBoard first_board = Board<PuzzleBoard>(screens, prefabs, PuzzleManager.COIN_DOZER_PUZZLE_INDEX, "Machine", 6, 1, 100, 50, 1, false);
 			PuzzleBoard second_board = Board<PuzzleBoard>(screens, prefabs, PuzzleManager.FROG_TOSS_PUZZLE_INDEX, "Pond", 6, 1, 150, 75, 2, false);
-			PuzzleBoardLockedByDozerDollars stable_board = Board<PuzzleBoardLockedByDozerDollars>(screens, prefabs, PuzzleManager.HORSE_FRENZY_PUZZLE_INDEX, "Stable", 6, 1, 200, 100, 3, false);
-			PuzzleBoardLockedByDozerDollars arcade_board = Board<PuzzleBoardLockedByDozerDollars>(screens, prefabs, PuzzleManager.PRIZE_CLAW_PUZZLE_INDEX, "Arcade", 6, 1, 200, 100, 3, false);
+			// The stable's price drops once the first two boards are solved (its open button prices it, then opens it)
+			Action<GameObject> stable_price = b => Add<ButtonAdjustCostOnPuzzlesSolved>(b);
+			PuzzleBoardWithTimer stable_board = Board<PuzzleBoardWithTimer>(screens, prefabs, PuzzleManager.HORSE_FRENZY_PUZZLE_INDEX, "Stable", 6, 1, 200, 100, 3, false, stable_price);
+			PuzzleBoardWithTimer arcade_board = Board<PuzzleBoardWithTimer>(screens, prefabs, PuzzleManager.PRIZE_CLAW_PUZZLE_INDEX, "Arcade", 6, 1, 200, 100, 3, false);
 			PuzzleBoardWithTimer timer_board = Board<PuzzleBoardWithTimer>(screens, prefabs, PuzzleManager.PAPLINKO_PUZZLE_INDEX, "Pegs", 6, 1, 250, 125, 4, false);
 			PuzzleBoard last_board = Board<PuzzleBoard>(screens, prefabs, PuzzleManager.NORTH_A_PUZZLE_INDEX, "North", 6, 1, 300, 150, 5, false);
+			ButtonAdjustCostOnPuzzlesSolved pricing = stable_board.transform.Find("B_OpenPuzzleCallback").GetComponent<ButtonAdjustCostOnPuzzlesSolved>();
+			Set(pricing, "m_puzzle_board_to_price", stable_board);
+			Set(pricing, "m_puzzle_boards", Arr<PuzzleBoard>(first_board, second_board));
 
-			// Locks: the ride and the second board wait for the first; the boards bought with dozer dollars; the timer board
+			// Locks: the ride and the second board wait for the first; the boards bought with dozer dollars (each with its
+			// timer that drops a piece when it runs out) stay locked until paid
 			Prereq<PrerequisiteLevel>(first_board, "m_level_requirement", 5);
 			Prereq<PrerequisiteLevel>(second_board, "m_level_requirement", 5);
 			Set(Add<PrerequisitePuzzle>(second_board.gameObject), "m_puzzle_board", Arr<PuzzleBoard>(first_board));
@@ -819,30 +824,37 @@ namespace Host
 			Set(Add<PrerequisitePuzzle>(ride.gameObject), "m_puzzle_board", Arr<PuzzleBoard>(first_board));
 			Prereq<PrerequisiteLevel>(last_board, "m_level_requirement", 12);
 			Set(Add<PrerequisitePuzzle>(last_board.gameObject), "m_puzzle_board", Arr<PuzzleBoard>(ride));
-			foreach (PuzzleBoardLockedByDozerDollars board in new[] { stable_board, arcade_board, timer_board })
+			foreach (PuzzleBoardWithTimer board in new[] { stable_board, arcade_board, timer_board })
 			{
 				Set(board, "m_puzzle_to_wake_upon_unlock", board);
 				Set(board, "m_dozer_dollar_unlock_cost", 10);
-				Set(board, "m_popup_window_puzzle_locked", prefabs.popup_pay_to_unlock_locked);
-				Set(board, "m_popup_window_puzzle_unlocked", prefabs.popup_pay_to_unlock);
+				Set(board, "m_popup_window_puzzle_locked", prefabs.popup_timer_locked);
+				Set(board, "m_popup_window_puzzle_unlocked", prefabs.popup_timer_unlocked);
 				UnlockConditionDozerDollars unlock = Add<UnlockConditionDozerDollars>(board.gameObject);
 				Set(unlock, "m_dozer_dollars", 10);
 				Set(unlock, "m_playerpref", "PuzzleBoard[" + board.m_puzzle_board_id + "]::unlocked");
-				Prereq<PrerequisiteLevel>(board, "m_level_requirement", 5);
+				Add<PrerequisiteNever>(board.gameObject);
+				board.m_timer_skip_DD_cost = 2;
+				PuzzleTimer timer = Add<PuzzleTimer>(board.gameObject);
+				Set(timer, "m_default_time", 1800f);
+				Set(timer, "m_player_pref_key", "PuzzleTimer[" + board.m_puzzle_board_id + "]");
+				Set(timer, "m_player_pref_saving_interval", 60);
+				PuzzleUnlockCallbackUpdateTimer timer_callback = Add<PuzzleUnlockCallbackUpdateTimer>(Child(board.gameObject, "UnlockCallback"));
+				Set(timer_callback, "m_puzzle_board_with_timer", board);
+				Set(board, "m_unlock_callbacks", Arr<PuzzleUnlockCallback>(timer_callback));
 			}
-			Set(timer_board, "m_popup_window_puzzle_locked", prefabs.popup_timer_locked);
-			Set(timer_board, "m_popup_window_puzzle_unlocked", prefabs.popup_timer_unlocked);
-			timer_board.m_timer_skip_DD_cost = 2;
-			PuzzleTimer timer = Add<PuzzleTimer>(timer_board.gameObject);
-			Set(timer, "m_default_time", 1800f);
-			Set(timer, "m_player_pref_key", "PuzzleTimer[" + timer_board.m_puzzle_board_id + "]");
-			Set(timer, "m_player_pref_saving_interval", 60);
-			PuzzleUnlockCallbackUpdateTimer timer_callback = Add<PuzzleUnlockCallbackUpdateTimer>(Child(timer_board.gameObject, "UnlockCallback"));
-			Set(timer_callback, "m_puzzle_board_with_timer", timer_board);
-			Set(timer_board, "m_unlock_callbacks", Arr<PuzzleUnlockCallback>(timer_callback));
 			Set(ride, "m_popup_window_piece_collected", prefabs.popup_ride_piece_collected);
 
 			Set(manager, "m_puzzle_boards", Arr<PuzzleBoard>(ride, first_board, second_board, stable_board, arcade_board, timer_board, last_board));
+
+			// The puzzle screen scrolls further down once the second board and the last board are unlocked
+			Set(screens.puzzle_screen, "m_scrolling_min_adjust", new[] { -1.2f, -1.2f });
+			Set(screens.puzzle_screen, "m_scrolling_min_overscroll_adjust", new[] { 0f, 0f });
+			Set(screens.puzzle_screen, "m_scrolling_borders_enabled", new[] { false, false });
+			Set(screens.puzzle_screen, "m_overscroll_callbacks", new GenericCallback[0]);
+			Set(second_board, "m_scrolling_border_to_enable", 0);
+			Set(last_board, "m_scrolling_border_to_enable", 1);
+			ScenePuzzles.BuildPopups();
 			return manager;
 		}
 
@@ -852,8 +864,8 @@ namespace Host
 		}
 
 		/// <summary>A puzzle board on the puzzle screen: its open button, sub puzzle with close button and pieces.</summary>
-		static T Board<T>(Screens screens, Prefabs prefabs, int id, string display_name, int pieces, int tiers, int coins, int xp, int dd, bool ride)
-			where T : PuzzleBoard
+		static T Board<T>(Screens screens, Prefabs prefabs, int id, string display_name, int pieces, int tiers, int coins, int xp, int dd, bool ride,
+			Action<GameObject> first_callback = null) where T : PuzzleBoard
 		{
 			string name = "PuzzleBoard_" + display_name.Replace(" ", string.Empty);
 			GameObject go = Child(screens.puzzle_boards, name, new Vector3(0f, -1.2f * id, 0f));
@@ -894,8 +906,8 @@ namespace Host
 			List<PuzzlePiece> list = new List<PuzzlePiece>();
 			for (int i = 0; i < pieces; i++)
 			{
-				string piece_name = display_name + (ride ? " Ride Piece " : " Piece ") + (i + 1);
-				GameObject piece_go = Child(sub, "Piece" + i, new Vector3(-1f + 0.5f * (i % 4), 0.5f - 0.5f * (i / 4), 0f));
+				string piece_name = display_name + (ride ? " Car " : " Piece ") + (i + 1);
+				GameObject piece_go = Child(sub, display_name.Replace(" ", string.Empty) + "Piece" + i, new Vector3(-1f + 0.5f * (i % 4), 0.5f - 0.5f * (i / 4), 0f));
 				Renderer(piece_go);
 				Add<GlowPulse>(piece_go);
 				Add<LockedShine>(piece_go);
@@ -917,7 +929,9 @@ namespace Host
 			}
 			board.m_puzzle_pieces = list;
 
-			ButtonOpenPuzzle open_callback = Add<ButtonOpenPuzzle>(Child(go, "B_OpenPuzzleCallback"));
+			GameObject open_callback_go = Child(go, "B_OpenPuzzleCallback");
+			if (first_callback != null) first_callback(open_callback_go);
+			ButtonOpenPuzzle open_callback = Add<ButtonOpenPuzzle>(open_callback_go);
 			Set(open_callback, "m_puzzle_board", board);
 			TouchChild(open_callback.gameObject, "B_Area");
 			Set(board, "m_button_callbacks", Arr<ButtonCallback>(open_callback));
@@ -935,6 +949,7 @@ namespace Host
 			Renderer(go);
 			Add<DisplayTransformModifiers>(go);
 			Add<IsNew>(go);
+			if (heavy) Add<RidePieceBehavior>(go);
 			return go;
 		}
 
@@ -1139,9 +1154,11 @@ namespace Host
 			Set(ui.bonus_items, "m_bonus_item_confirmation_dialog", ui.bonus_confirmation);
 			Set(ui.bonus_items, "m_bonus_item_not_enough_dd_dialog", ui.bonus_not_enough);
 			Set(ui.bonus_items, "m_prize_box_bonus_item", ui.prize_box);
-			Set(ui.bonus_items, "m_bonus_item", ui.coin_box);
+			Set(ui.bonus_items, "m_bonus_item", ui.prize_box);
 			Set(screens.menus, "m_social_screen", ui.social);
 			Set(screens.menus, "m_bonus_items_popup", ui.bonus_items);
+
+			SceneCoins.BuildPopups(root);
 
 			// The currency bar, the blocker of taps under NGUI's widgets
 			Add<ResourceBar>(Child(root, "ResourceBar"));
@@ -1219,8 +1236,10 @@ namespace Host
 			GameObject inbox_tab = Button(go, "B_InboxTab", go, "inbox_tab_on_click");
 			Set(social, "m_first_tab_to_activate", inbox_tab);
 			Button(go, "B_GiftingTab", go, "gifting_tab_on_click");
+			Button(go, "B_InviteTab", go, "invite_tab_on_click");
 			Button(go, "B_LeaderboardTab", go, "leaderboard_tab_on_click");
 			Button(go, "B_Exit", go, "exit_button_on_click");
+			Button(go, "B_Login", go, "login");
 			Button(go, "B_OpenAllGifts", go, "open_all_gifts");
 			Button(go, "B_SelectAllGifting", go, "select_all_toggle_gifting");
 			Button(go, "B_SelectAllInviting", go, "select_all_toggle_inviting");
@@ -1231,6 +1250,7 @@ namespace Host
 			Button(go, "B_LeaderboardBrag", go, "leaderboard_brag_button_on_click");
 			Button(go, "B_LeaderboardJumpToMe", go, "leaderboard_jump_to_current_user_on_click");
 			Button(go, "B_LeaderboardJumpToTop", go, "leaderboard_jump_to_top_button_on_click");
+			SceneSocial.BuildLists(social);
 			return social;
 		}
 	}

@@ -1068,6 +1068,7 @@ public class CollectionsManager : MonoBehaviour {
 			case CollectionsManager.PrizeLineIndex.Puppy:
 				Vector3 position = collectable_transform.position;
 				position[1] += 0.05f;
+				collectable_transform.position = position;
 				collectable_transform.localEulerAngles = collectable_transform.localEulerAngles + new Vector3(280.0f, 0.0f, 160.0f);
 				collectable_transform.localScale = collectable_transform.localScale * 0.9f;
 				break;
@@ -1282,22 +1283,20 @@ public class CollectionsManager : MonoBehaviour {
 			current_indices.x = PlayerPrefs.GetInt("s_trink_set" + i, 0);
 			current_indices.y = PlayerPrefs.GetInt("s_trink_member" + i, 0);
 			
-			a_indices_trinkets_in_play_area.Add(current_indices);
-			
 			// Loading stops at the first saved set or member index outside the collection arrays.
 			// Entries after it are not restored.
 			if((int)current_indices.x + 1 > A_COLLECTION_SCRIPTS.Length) {
-				return;
+				break;
 			}
 			else if((int)current_indices.x < 0) {
-				return;
+				break;
 			}
 			
 			if((int)current_indices.y + 1 > A_COLLECTION_SCRIPTS[(int)current_indices.x].A_TRINKET_PREFABS.Length) {
-				return;
+				break;
 			}
 			else if((int)current_indices.y < 0) {
-				return;
+				break;
 			}
 	
 			GameObject prefab = A_COLLECTION_SCRIPTS[(int)current_indices.x].A_TRINKET_PREFABS[(int)current_indices.y];
@@ -1305,6 +1304,7 @@ public class CollectionsManager : MonoBehaviour {
 			GameObject obj_trinket = (GameObject)Instantiate(prefab, TRANS_TRINKET_SPAWN.position, TRANS_TRINKET_SPAWN.rotation);
 			
 			a_obj_trinkets_in_play_area.Add(obj_trinket);
+			a_indices_trinkets_in_play_area.Add(current_indices);
 			
 			Transform trans_trinket = obj_trinket.transform;
 			// A missing key reads as 1 for both position and angle.

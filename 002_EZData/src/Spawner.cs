@@ -1696,7 +1696,7 @@ public class Spawner : MonoBehaviour
             }
             if (Mathf.Abs(coin_to_convert.transform.position.x) > 0.75f)
             {
-                coin_to_convert = find_coin_not_on_edge(index, false);
+                coin_to_convert = find_coin_not_on_edge(index, true);
             }
         }
         else if (m_gold_coins_using_box_in_game.Count > 0)
@@ -2080,7 +2080,7 @@ public class Spawner : MonoBehaviour
             return;
         }
 
-        // The count excludes null entries, while the keys use the list index i.
+        // The count excludes null entries, and the keys use the running count, so they stay contiguous.
         int special_coin_count = 0;
 
         for (int i = 0; i < m_special_coins_in_game.Count; ++i)
@@ -2096,11 +2096,11 @@ public class Spawner : MonoBehaviour
             Coin special_coin_script = special_coin.GetComponent<Coin>();
 
             Transform special_coin_transform = special_coin.transform;
-            PlayerPrefs.SetInt("s_sp_coin_type" + i.ToString(), Coin.type_to_index(special_coin_script.CoinType));
+            PlayerPrefs.SetInt("s_sp_coin_type" + (special_coin_count - 1).ToString(), Coin.type_to_index(special_coin_script.CoinType));
             // This reduced save stores only type, x and z. The matching loader puts every coin at
             // y = 0.17 with the spawn rotation.
-            PlayerPrefs.SetFloat("s_sp_coin_x" + i.ToString(), special_coin_transform.position.x);
-            PlayerPrefs.SetFloat("s_sp_coin_z" + i.ToString(), special_coin_transform.position.z);
+            PlayerPrefs.SetFloat("s_sp_coin_x" + (special_coin_count - 1).ToString(), special_coin_transform.position.x);
+            PlayerPrefs.SetFloat("s_sp_coin_z" + (special_coin_count - 1).ToString(), special_coin_transform.position.z);
         }
 
         PlayerPrefs.SetInt("sp_coins_saved", special_coin_count);
@@ -2256,12 +2256,12 @@ public class Spawner : MonoBehaviour
             gold_coin_count += 1;
             
             Transform trans_gold_coin = gold_coin.transform;
-            PlayerPrefs.SetFloat("s_nbCoinx" + i.ToString(), trans_gold_coin.position.x);
-            PlayerPrefs.SetFloat("s_nbCoiny" + i.ToString(), trans_gold_coin.position.y);
-            PlayerPrefs.SetFloat("s_nbCoinz" + i.ToString(), trans_gold_coin.position.z);
-            PlayerPrefs.SetFloat("s_nbCoinax" + i.ToString(), trans_gold_coin.eulerAngles.x);
-            PlayerPrefs.SetFloat("s_nbCoinay" + i.ToString(), trans_gold_coin.eulerAngles.y);
-            PlayerPrefs.SetFloat("s_nbCoinaz" + i.ToString(), trans_gold_coin.eulerAngles.z);
+            PlayerPrefs.SetFloat("s_nbCoinx" + (gold_coin_count - 1).ToString(), trans_gold_coin.position.x);
+            PlayerPrefs.SetFloat("s_nbCoiny" + (gold_coin_count - 1).ToString(), trans_gold_coin.position.y);
+            PlayerPrefs.SetFloat("s_nbCoinz" + (gold_coin_count - 1).ToString(), trans_gold_coin.position.z);
+            PlayerPrefs.SetFloat("s_nbCoinax" + (gold_coin_count - 1).ToString(), trans_gold_coin.eulerAngles.x);
+            PlayerPrefs.SetFloat("s_nbCoinay" + (gold_coin_count - 1).ToString(), trans_gold_coin.eulerAngles.y);
+            PlayerPrefs.SetFloat("s_nbCoinaz" + (gold_coin_count - 1).ToString(), trans_gold_coin.eulerAngles.z);
         }
 
         PlayerPrefs.SetInt("s_nb_coins_saved", gold_coin_count);
@@ -2279,12 +2279,12 @@ public class Spawner : MonoBehaviour
             gold_coin_count += 1;
 
             Transform trans_gold_coin = gold_coin.transform;
-            PlayerPrefs.SetFloat("s_bCoinx" + i.ToString(), trans_gold_coin.position.x);
-            PlayerPrefs.SetFloat("s_bCoiny" + i.ToString(), trans_gold_coin.position.y);
-            PlayerPrefs.SetFloat("s_bCoinz" + i.ToString(), trans_gold_coin.position.z);
-            PlayerPrefs.SetFloat("s_bCoinax" + i.ToString(), trans_gold_coin.eulerAngles.x);
-            PlayerPrefs.SetFloat("s_bCoinay" + i.ToString(), trans_gold_coin.eulerAngles.y);
-            PlayerPrefs.SetFloat("s_bCoinaz" + i.ToString(), trans_gold_coin.eulerAngles.z);
+            PlayerPrefs.SetFloat("s_bCoinx" + (gold_coin_count - 1).ToString(), trans_gold_coin.position.x);
+            PlayerPrefs.SetFloat("s_bCoiny" + (gold_coin_count - 1).ToString(), trans_gold_coin.position.y);
+            PlayerPrefs.SetFloat("s_bCoinz" + (gold_coin_count - 1).ToString(), trans_gold_coin.position.z);
+            PlayerPrefs.SetFloat("s_bCoinax" + (gold_coin_count - 1).ToString(), trans_gold_coin.eulerAngles.x);
+            PlayerPrefs.SetFloat("s_bCoinay" + (gold_coin_count - 1).ToString(), trans_gold_coin.eulerAngles.y);
+            PlayerPrefs.SetFloat("s_bCoinaz" + (gold_coin_count - 1).ToString(), trans_gold_coin.eulerAngles.z);
         }
 
         PlayerPrefs.SetInt("s_b_coins_saved", gold_coin_count);
@@ -2304,13 +2304,13 @@ public class Spawner : MonoBehaviour
 
             Transform special_coin_transform = special_coin.transform;
             Coin special_coin_script = special_coin.GetComponent<Coin>();
-            PlayerPrefs.SetInt("s_sp_coin_type" + i.ToString(), Coin.type_to_index(special_coin_script.CoinType));
-            PlayerPrefs.SetFloat("s_sp_coin_x" + i.ToString(), special_coin_transform.position.x);
-            PlayerPrefs.SetFloat("s_sp_coin_y" + i.ToString(), special_coin_transform.position.y);
-            PlayerPrefs.SetFloat("s_sp_coin_z" + i.ToString(), special_coin_transform.position.z);
-            PlayerPrefs.SetFloat("s_sp_coin_ax" + i.ToString(), special_coin_transform.eulerAngles.x);
-            PlayerPrefs.SetFloat("s_sp_coin_ay" + i.ToString(), special_coin_transform.eulerAngles.y);
-            PlayerPrefs.SetFloat("s_sp_coin_az" + i.ToString(), special_coin_transform.eulerAngles.z);
+            PlayerPrefs.SetInt("s_sp_coin_type" + (special_coin_count - 1).ToString(), Coin.type_to_index(special_coin_script.CoinType));
+            PlayerPrefs.SetFloat("s_sp_coin_x" + (special_coin_count - 1).ToString(), special_coin_transform.position.x);
+            PlayerPrefs.SetFloat("s_sp_coin_y" + (special_coin_count - 1).ToString(), special_coin_transform.position.y);
+            PlayerPrefs.SetFloat("s_sp_coin_z" + (special_coin_count - 1).ToString(), special_coin_transform.position.z);
+            PlayerPrefs.SetFloat("s_sp_coin_ax" + (special_coin_count - 1).ToString(), special_coin_transform.eulerAngles.x);
+            PlayerPrefs.SetFloat("s_sp_coin_ay" + (special_coin_count - 1).ToString(), special_coin_transform.eulerAngles.y);
+            PlayerPrefs.SetFloat("s_sp_coin_az" + (special_coin_count - 1).ToString(), special_coin_transform.eulerAngles.z);
         }
 
         PlayerPrefs.SetInt("sp_coins_saved", special_coin_count);
