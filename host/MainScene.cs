@@ -1192,6 +1192,7 @@ namespace Host
 			NguiVisibilityBinding ads_removed_binding = Add<NguiVisibilityBinding>(ads_removed);
 			ads_removed_binding.Path = "BannerIndex";
 			Set(ad_system, "m_banner", banners);
+			Add<NguiRootContext>(banners).SetContext(new BannersContext(ad_system));
 			GameObject banner_collider = Child(banners, "BannerCollider");
 			Box(banner_collider, new Vector3(1f, 0.2f, 0.01f));
 			Set(ad_system, "m_banner_collider", banner_collider);

@@ -312,6 +312,7 @@ public class PuzzleManager : MonoBehaviour
 		if (puzzle_trinket == null)
 		{
 			Debug.LogError("PuzzleManager: "+puzzle_piece_collected.name+" doesn't have a PuzzleTrinket component", this);
+			m_spawned_puzzle.Remove(puzzle_piece_collected);
 			Destroy(puzzle_piece_collected);
 			return;
 		}
@@ -692,11 +693,11 @@ public class PuzzleManager : MonoBehaviour
 		
 		const string str = "s_puzzle";
 		
-		// After RemoveAt the loop still advances i, so the entry that moved into slot i is
-		// skipped. Keys are written by list index, and the count is written after the loop.
+		// After RemoveAt the loop steps back, so the entry that moved into slot i is checked too.
+		// Keys are written by list index, and the count is written after the loop.
 		for(int i=0; i<m_spawned_puzzle.Count; i++){
 			if( m_spawned_puzzle[i] == null ){
-				m_spawned_puzzle.RemoveAt(i);	// remove null entries
+				m_spawned_puzzle.RemoveAt(i--);	// remove null entries
 				continue;
 			}
 			

@@ -283,7 +283,7 @@ public class PuzzleScreen: MonoBehaviour
         {
             if (pos_y > get_scrolling_max_y())
             {
-                TransformUtil.set_y_pos(m_puzzle_screen_trans, Mathf.Min(get_scrolling_max_y(), pos_y - m_return_speed * Time.deltaTime));
+                TransformUtil.set_y_pos(m_puzzle_screen_trans, Mathf.Max(get_scrolling_max_y(), pos_y - m_return_speed * Time.deltaTime));
             }
             else if (pos_y < get_scrolling_min_y())
             {
@@ -337,9 +337,8 @@ public class PuzzleScreen: MonoBehaviour
         float return_val = m_scrolling_min_overscroll;
         if (m_scrolling_min_overscroll_adjust.Length == m_scrolling_borders_enabled.Length)
         {
-            // The loop runs over m_scrolling_min_adjust's length, so that array must not be longer
-            // than the two arrays that were compared.
-            for (int i = 0; i < m_scrolling_min_adjust.Length; i++)
+            // The loop runs over the two arrays that were compared.
+            for (int i = 0; i < m_scrolling_min_overscroll_adjust.Length; i++)
             {
                 if (m_scrolling_borders_enabled[i])
                 {
