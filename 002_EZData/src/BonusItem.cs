@@ -83,7 +83,7 @@ public class BonusItem : MonoBehaviour
     if (this.DozerDollarCost <= State.get_dozer_dollars())
     {
       // Every bonus item records its spend under the same spend type, whatever it spawns.
-      State.spend_dozer_dollars(this.DozerDollarCost, State.DozerDollarSpendType.SpawnPuzzlePiece, gameObject.name);
+      State.spend_dozer_dollars(this.DozerDollarCost, State.DozerDollarSpendType.ActivateBonusItem, gameObject.name);
       return true;
     }
     else

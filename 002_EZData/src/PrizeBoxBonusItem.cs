@@ -55,17 +55,16 @@ public class PrizeBoxBonusItem : BonusItemSpawner
 
   #region BonusItem
   /// <summary>
-  /// Pays before checking m_in_progress, so activating while a box is open spends dollars and then
-  /// returns false; callers should check can_activate first.
+  /// Refuses while a box is open before paying, so a refused activation spends nothing.
   /// </summary>
   public override bool activate()
   {
-    if (!purchase())
+    if(m_in_progress)
     {
       return false;
     }
 
-    if(m_in_progress)
+    if (!purchase())
     {
       return false;
     }
