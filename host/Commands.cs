@@ -18,6 +18,7 @@ namespace Host
 		public const string HELP =
 			"run N            run N frames\n" +
 			"wait S           run S seconds of game time\n" +
+			"sleep S          run frames at the frame rate for S seconds of real time (the clock the SDK's timers read; replies from the server arrive)\n" +
 			"touch PATH [x y z]  a finger down and up on the object (its collider, at the point; default its position)\n" +
 			"drag PATH DX DY [N]  a finger down on the object, moved DX, DY screen pixels over N frames (default 6), then up\n" +
 			"click PATH       an NGUI press and click on the object\n" +
@@ -31,7 +32,11 @@ namespace Host
 			"quit             the app quits (saves), the start ends\n" +
 			"show PATH        the object's components and their fields\n" +
 			"find NAME        the paths of the objects whose name contains NAME\n" +
-			"prefs            the PlayerPrefs, sorted\n" +
+			"prefs [PREFIX]   the PlayerPrefs (those whose key starts with PREFIX), sorted\n" +
+			"ads nofill valnero|chartboost|none  the ad network that has no ad to fill requests (none: both fill)\n" +
+			"ads reward coins|dozer_dollars N  the reward the ad SDK gives with its next content shown\n" +
+			"ads review later|never|rate  the player's answer to the next review prompt (default later)\n" +
+			"sdklog LEVEL     the SDK's log level: Off, General_Critical, Error_Warning, Debug, Trace (its lines go to standard error)\n" +
 			"PATH: /Root/Child/... or a name; inactive objects are found too.";
 
 		const BindingFlags INSTANCE = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
@@ -71,6 +76,7 @@ namespace Host
 				{
 					case "run": Run(Int(args, 1, 1)); break;
 					case "wait": Wait(Float(args, 1, 1f)); break;
+					case "sleep": Sleep(Float(args, 1, 1f)); break;
 					case "touch": Touch(args); break;
 					case "drag": Drag(Arg(args, 1), Float(args, 2, 0f), Float(args, 3, 0f), Int(args, 4, 6)); break;
 					case "click": Click(Arg(args, 1)); break;
@@ -86,7 +92,9 @@ namespace Host
 					case "quit": Quit(); return false;
 					case "show": Show(Arg(args, 1)); break;
 					case "find": Find(Arg(args, 1)); break;
-					case "prefs": Prefs(); break;
+					case "prefs": Prefs(args.Length > 1 ? args[1] : ""); break;
+					case "ads": Ads(args); break;
+					case "sdklog": SdkLog(Arg(args, 1)); break;
 					case "help": foreach (string h in HELP.Split('\n')) Output(h); break;
 					default: Output("unknown command: " + command + " (help lists them)"); break;
 				}
@@ -144,6 +152,29 @@ namespace Host
 		{
 			EngineHost.RunSeconds(seconds);
 			Output("waited " + seconds.ToString(CultureInfo.InvariantCulture) + " s, game time " + Time.time.ToString("0.00", CultureInfo.InvariantCulture) + " s");
+		}
+
+		void Sleep(float seconds)
+		{
+			System.Diagnostics.Stopwatch watch = System.Diagnostics.Stopwatch.StartNew();
+			int rate = Application.targetFrameRate > 0 ? Application.targetFrameRate : 30;
+			long frames = 0;
+			while (watch.Elapsed.TotalSeconds < seconds && !EngineHost.QuitRequested)
+			{
+				EngineHost.Frame();
+				frames++;
+				double ahead = frames / (double)rate - watch.Elapsed.TotalSeconds;
+				if (ahead > 0) System.Threading.Thread.Sleep(TimeSpan.FromSeconds(ahead));
+			}
+			Output("slept " + seconds.ToString(CultureInfo.InvariantCulture) + " s of real time, game time " + Time.time.ToString("0.00", CultureInfo.InvariantCulture) + " s");
+		}
+
+		void SdkLog(string level)
+		{
+			RenleRia.Utility.GCLogging.Levels value;
+			if (!Enum.TryParse(level, true, out value)) throw new CommandError("not an SDK log level: " + level);
+			RenleRia.Utility.GCLogging.LogLevel = value;
+			Output("SDK log level " + value);
 		}
 
 		// ---- The player's input
@@ -221,6 +252,7 @@ namespace Host
 		{
 			GameObject go = Resolve(path);
 			if (!go.activeInHierarchy) throw new CommandError(PathOf(go) + " is not active, it can't be clicked");
+			string clicked = PathOf(go);
 			UICamera.hoveredObject = go;
 			try
 			{
@@ -233,7 +265,7 @@ namespace Host
 			{
 				UICamera.hoveredObject = null;
 			}
-			Output("clicked " + PathOf(go));
+			Output("clicked " + clicked);
 		}
 
 		void Contact(string path, string other_path, bool collision)
@@ -284,6 +316,25 @@ namespace Host
 			Input.SetAcceleration(new Vector3(x, y, z));
 			EngineHost.Frame();
 			Output("acceleration " + Format(new Vector3(x, y, z)));
+		}
+
+		// The ad networks' side of the device: their fill, the reward they give, the player's answer to a native prompt.
+		void Ads(string[] args)
+		{
+			string what = Arg(args, 1).ToLowerInvariant();
+			string value = Arg(args, 2).ToLowerInvariant();
+			if (what == "nofill" && (value == "valnero" || value == "chartboost" || value == "none"))
+			{
+				ValneRo.ValneRoManager.set_no_fill(value == "valnero");
+				ChartBoostAndroid.set_no_fill(value == "chartboost");
+			}
+			else if (what == "reward" && (value == "coins" || value == "dozer_dollars"))
+				ValneRo.ValneRoManager.give_reward_with_next_content(value, Int(args, 3, 1));
+			else if (what == "review" && (value == "later" || value == "never" || value == "rate"))
+				EtceteraAndroid.answer_next_review(value);
+			else
+				throw new CommandError("ads nofill valnero|chartboost|none, ads reward coins|dozer_dollars N, ads review later|never|rate");
+			Output("ads: " + string.Join(" ", args, 1, args.Length - 1));
 		}
 
 		void Quit()
@@ -530,7 +581,7 @@ namespace Host
 			return v.ToString();
 		}
 
-		void Prefs()
+		void Prefs(string prefix)
 		{
 			SortedDictionary<string, string> all = new SortedDictionary<string, string>(StringComparer.Ordinal);
 			PropertyInfo store = typeof(PlayerPrefs).GetProperty("store", BindingFlags.Static | BindingFlags.NonPublic);
@@ -540,7 +591,7 @@ namespace Host
 			{
 				IDictionary dict = s.GetType().GetProperty(kind).GetValue(s, null) as IDictionary;
 				if (dict == null) continue;
-				foreach (DictionaryEntry e in dict) all[(string)e.Key] = Format(e.Value);
+				foreach (DictionaryEntry e in dict) if (((string)e.Key).StartsWith(prefix, StringComparison.Ordinal)) all[(string)e.Key] = Format(e.Value);
 			}
 			foreach (KeyValuePair<string, string> e in all) Output(e.Key + " = " + e.Value);
 			Output("(" + all.Count + " keys)");

@@ -102,13 +102,13 @@ public class NotificationsManager : MonoBehaviour
 		if(string.IsNullOrEmpty(m_minimum_notification_time_weekend))
 		{
 			m_minimum_notification_time_weekend = "00:00:00";
-			Debug.LogWarning("m_minimum_notification_time_weekday not set, defaulting to " + m_minimum_notification_time_weekend, this);
+			Debug.LogWarning("m_minimum_notification_time_weekend not set, defaulting to " + m_minimum_notification_time_weekend, this);
 		}
 
 		if(string.IsNullOrEmpty(m_maximum_notification_time_weekend))
 		{
 			m_maximum_notification_time_weekend = "23:59:59";
-			Debug.LogWarning("m_maximum_notification_time_weekday not set, defaulting to " + m_maximum_notification_time_weekend, this);
+			Debug.LogWarning("m_maximum_notification_time_weekend not set, defaulting to " + m_maximum_notification_time_weekend, this);
 		}
 
 		// Each part falls back to the current clock, so a first run with no saved prefs reads as
@@ -119,9 +119,8 @@ public class NotificationsManager : MonoBehaviour
 		int hour = PlayerPrefs.GetInt(PREF_STARTUP_HOUR, System.DateTime.Now.Hour);
 		int minute = PlayerPrefs.GetInt(PREF_STARTUP_MINUTE, System.DateTime.Now.Minute);
 
-		// Year is not compared, so the same day and month a year later counts as the same day and
-		// reuses the saved hour and minute.
-		if(day != System.DateTime.Now.Day || month != System.DateTime.Now.Month) // Check if it's a new day
+		// The same day and month of another year counts as a new day.
+		if(day != System.DateTime.Now.Day || month != System.DateTime.Now.Month || year != System.DateTime.Now.Year) // Check if it's a new day
 		{
 			m_startup_time = System.DateTime.Now;
 			PlayerPrefs.SetInt(PREF_STARTUP_YEAR, m_startup_time.Year);
@@ -303,22 +302,20 @@ public class NotificationsManager : MonoBehaviour
 		{
 			if(m_notifications[i].type == NotificationType.MaxRegen)
 			{
-				// ManagedNotification is a class, so this edits the serialized entry in place
-				// rather than a copy.
+				// ManagedNotification is a class, so this edits the serialized entry in place; its
+				// configured offset and texts are put back once the notification is scheduled.
 				ManagedNotification temp = m_notifications[i];
+				string time_offset = temp.timeOffset;
+				string[] alert_bodies = System.Array.ConvertAll(temp.parameters, x => x.alertBody);
 				
 				for (int p = 0; p < temp.parameters.Length; p++) 
 				{
-					// After the first call the "{0}" is already gone, so later calls keep the
-					// first regen_limit.
 					temp.parameters[p].alertBody = temp.parameters[p].alertBody.Replace("{0}", regen_limit.ToString());
 				}
 				
 				try
 				{
-					// The result is written back into timeOffset, so repeated calls add
-					// minutes_left_until_max each time; for example "01:00:00" with 30 minutes
-					// becomes "01:30:00", then "02:00:00" after a second 30.
+					// For example "01:00:00" with 30 minutes left gives "01:30:00".
 					temp.timeOffset = (System.TimeSpan.FromMinutes(minutes_left_until_max).Add(System.TimeSpan.Parse(temp.timeOffset))).ToString();
 				}
 				catch(System.Exception e)
@@ -329,6 +326,8 @@ public class NotificationsManager : MonoBehaviour
 				// Offset from now, not from startup, because the remaining regen time is measured
 				// from the current moment.
 				schedule_notification(temp, false);
+				temp.timeOffset = time_offset;
+				for (int p = 0; p < temp.parameters.Length; p++) temp.parameters[p].alertBody = alert_bodies[p];
 			}
 		}
 	}
@@ -358,7 +357,7 @@ public class NotificationsManager : MonoBehaviour
 		{
 			process_local_notifications();
 			
-			if(m_startup_time.Day != System.DateTime.Now.Day || m_startup_time.Month != System.DateTime.Now.Month) // Check if it's a new day
+			if(m_startup_time.Day != System.DateTime.Now.Day || m_startup_time.Month != System.DateTime.Now.Month || m_startup_time.Year != System.DateTime.Now.Year) // Check if it's a new day
 			{
 				m_startup_time = System.DateTime.Now;
 				PlayerPrefs.SetInt(PREF_STARTUP_YEAR, m_startup_time.Year);

@@ -41,7 +41,7 @@ public class TimerWithCoroutineLoop : TimerBase
 				// Fires once less than one second is left, and the countdown stops there.
 				if (get_time() < 1f)
 				{
-					base.timer_ran_out();
+					timer_ran_out();
 				}
 				// Checks the value before it is decremented, so a save happens one step after the
 				// counter reaches zero.
