@@ -1064,9 +1064,9 @@ public class AdSystem : MonoBehaviour {
 	
 	private int get_internal_ad_index_from_type(InternalAdType type)
 	{
-		// Keys were added as 0..n in order, so a plain index loop visits every entry; returns -1
+		// Visits every key, also when a skipped banner left a gap in the keys; returns -1
 		// if the type is absent, including before setup has run.
-		for (int i = 0; i < m_internal_ads.Count; i++)
+		foreach (int i in m_internal_ads.Keys)
 		{
 			if (m_internal_ads[i] == type)
 				return i;

@@ -95,7 +95,6 @@ public class OfferWallManagerCoinDozer : OfferWallManager
 #region Session controls
   public void on_application_resume_coin_dozer(bool start_new_session)
   {
-    start_point_query();
     // Input is unblocked once the app returns from the offer wall.
     NGUIInputBlocker.set_ngui_blocker_status(false);
   }

@@ -33,8 +33,6 @@ public class OfferWallTapjoy : IOfferWall
       // Connect handlers remove themselves on either result, so they fire once per connect.
       TapjoyPlugin.connectCallFailed += tapjoy_connect_failed;
       TapjoyPlugin.connectCallSucceeded += tapjoy_connect_succeeded;
-      ((IOfferWall) this).restore_point_data();
-      ((IOfferWall) this).on_enable();
       TapjoyPlugin.RequestTapjoyConnect(tapjoy_config.application_id, tapjoy_config.application_secret_key);
       DebugManager.Log("Offerwall Tapjoy: Initialized");
     }

@@ -1,8 +1,16 @@
-// Stand-in for the Chartboost Android interstitial plug-in (ChartBoostAndroid): an interstitial is shown then dismissed when online, fails to load offline.
+// Stand-in for the Chartboost Android interstitial plug-in (ChartBoostAndroid): an interstitial is shown then dismissed when online, fails to load offline or with no fill.
 using UnityEngine;
 
 public static class ChartBoostAndroid
 {
+	// The network's side, set by the start's `ads` command or a test: no interstitial to fill requests.
+	private static bool s_no_fill = false;
+
+	public static void set_no_fill(bool no_fill)
+	{
+		s_no_fill = no_fill;
+	}
+
 	public static void init(string appId, string appSignature)
 	{
 		Debug.Log("ChartBoostAndroid.init(" + appId + ")");
@@ -31,8 +39,8 @@ public static class ChartBoostAndroid
 	public static void showInterstitial(string location)
 	{
 		string shown_location = location ?? "Default";
-		bool online = Application.internetReachability != NetworkReachability.NotReachable;
-		Debug.Log("ChartBoostAndroid.showInterstitial(" + shown_location + "): " + (online ? "shown, then dismissed" : "failed to load, offline"));
+		bool online = Application.internetReachability != NetworkReachability.NotReachable && !s_no_fill;
+		Debug.Log("ChartBoostAndroid.showInterstitial(" + shown_location + "): " + (online ? "shown, then dismissed" : s_no_fill ? "failed to load, no fill" : "failed to load, offline"));
 		if (online)
 			PluginCallbacks.later(() => ChartBoostAndroidManager.raise_did_finish_interstitial(shown_location));
 		else

@@ -12,4 +12,16 @@ public static class EtceteraAndroidManager
 		if (askForReviewRemindMeLaterEvent != null)
 			askForReviewRemindMeLaterEvent();
 	}
+
+	internal static void raise_ask_for_review_dont_ask_again()
+	{
+		if (askForReviewDontAskAgainEvent != null)
+			askForReviewDontAskAgainEvent();
+	}
+
+	internal static void raise_ask_for_review_will_open_market()
+	{
+		if (askForReviewWillOpenMarketEvent != null)
+			askForReviewWillOpenMarketEvent();
+	}
 }

@@ -1,4 +1,4 @@
-// Stand-in for the Tapjoy offer-wall plug-in (TapjoyPlugin): the wall is shown then closed; the point balance starts at the setting GAME_OFFERWALL_POINTS (default 0).
+// Stand-in for the Tapjoy offer-wall plug-in (TapjoyPlugin): the wall is shown then closed, and each visit earns the player the setting GAME_OFFERWALL_POINTS (default 0) in points.
 using System;
 using UnityEngine;
 
@@ -18,8 +18,8 @@ public static class TapjoyPlugin
 	public static event Action<int> spendTapPointsSucceeded;
 	public static event Action<TapjoyViewType> viewClosed;
 
-	// Read once per process.
-	private static int s_balance = read_points_setting();
+	// The player's point balance on the Tapjoy server; each visit of the wall adds the setting's points.
+	private static int s_balance = 0;
 
 	private static int read_points_setting()
 	{
@@ -43,7 +43,9 @@ public static class TapjoyPlugin
 
 	public static void ShowOffers()
 	{
-		Debug.Log("TapjoyPlugin.ShowOffers: " + (offline() ? "failed, offline" : "offer wall shown, then closed"));
+		if (!offline())
+			s_balance += read_points_setting();
+		Debug.Log("TapjoyPlugin.ShowOffers: " + (offline() ? "failed, offline" : "offer wall shown, then closed; balance " + s_balance));
 		if (offline())
 			PluginCallbacks.later(() => { if (showOffersFailed != null) showOffersFailed(); });
 		else

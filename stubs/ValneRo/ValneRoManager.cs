@@ -1,4 +1,4 @@
-// Stand-in for the ValneRo ad SDK's manager (ValneRoManager): content is shown then dismissed when online, an error is raised offline.
+// Stand-in for the ValneRo ad SDK's manager (ValneRoManager): content is shown then dismissed when online (with a reward if one is set), an error is raised offline or with no fill.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -11,6 +11,9 @@ namespace ValneRo
 		private int m_last_request_id = 0;
 		// Requests asked for but not yet displayed; CancelAllPendingRequests drops them.
 		private HashSet<int> m_pending = new HashSet<int>();
+		// The network's side, set by the start's `ads` command or a test: no ad to fill requests, and the reward of the next content shown.
+		private static bool s_no_fill = false;
+		private static Reward s_next_reward = null;
 
 		public event WillDisplayContentHandler OnWillDisplayContent;
 		public event Action<int, DismissType> OnDismissContent;
@@ -32,14 +35,27 @@ namespace ValneRo
 			}
 		}
 
+		public static void set_no_fill(bool no_fill)
+		{
+			s_no_fill = no_fill;
+		}
+
+		public static void give_reward_with_next_content(string name, int quantity)
+		{
+			s_next_reward = new Reward();
+			s_next_reward.name = name;
+			s_next_reward.quantity = quantity;
+		}
+
 		public int ContentRequest(string placement)
 		{
 			int request_id = ++m_last_request_id;
-			if (Application.internetReachability == NetworkReachability.NotReachable)
+			bool offline = Application.internetReachability == NetworkReachability.NotReachable;
+			if (offline || s_no_fill)
 			{
-				Debug.Log("ValneRo.ContentRequest(" + placement + ") #" + request_id + ": error, offline");
+				Debug.Log("ValneRo.ContentRequest(" + placement + ") #" + request_id + ": error, " + (offline ? "offline" : "no fill"));
 				Error error = new Error();
-				error.description = "No internet connection";
+				error.description = offline ? "No internet connection" : "No content available";
 				PluginCallbacks.later(() => { if (OnErrorContentRequest != null) OnErrorContentRequest(request_id, error); });
 				return request_id;
 			}
@@ -55,6 +71,14 @@ namespace ValneRo
 				return;
 			if (OnWillDisplayContent != null)
 				OnWillDisplayContent(request_id);
+			Reward reward = s_next_reward;
+			s_next_reward = null;
+			if (reward != null)
+			{
+				Debug.Log("ValneRo content #" + request_id + ": reward " + reward.quantity + " " + reward.name);
+				if (OnRewardGiven != null)
+					OnRewardGiven(request_id, reward);
+			}
 			PluginCallbacks.later(() => { if (OnDismissContent != null) OnDismissContent(request_id, DismissType.CloseButton); });
 		}
 
