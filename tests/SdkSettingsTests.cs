@@ -10,6 +10,7 @@ public class SdkSettingsTests
 	public void settings_file_is_encrypted_with_the_manager_key_and_read_back_with_it()
 	{
 		string dir = Path.Combine(Path.GetTempPath(), "sdk-settings-" + Guid.NewGuid().ToString("N"));
+		GameProcess.Fresh(dir);
 		Directory.CreateDirectory(dir);
 		try
 		{
@@ -37,6 +38,7 @@ public class SdkSettingsTests
 		}
 		finally
 		{
+			UnityEngine.EngineHost.Reset();
 			Directory.Delete(dir, true);
 		}
 	}

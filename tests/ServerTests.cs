@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using System.IO;
-using System.Reflection;
 using System.Threading;
 using RenleRia;
 using RenleRia.ApiActions;
@@ -18,20 +17,25 @@ using Xunit;
 public class ServerTests : IDisposable
 {
 	private const string BOARD_USER_TYPE = "fb";
+	private readonly string m_data = Path.Combine(Path.GetTempPath(), "server-test-" + Guid.NewGuid().ToString("N"));
 	private readonly Server m_server;
 
 	public ServerTests()
 	{
+		GameProcess.Fresh(m_data);
 		m_server = new Server();
 		m_server.Log = line => { };
 		m_server.Start(0);
 		Environment.SetEnvironmentVariable("GAME_SERVER_URL", m_server.Url);
-		start_sdk();
+		// the Manager started and its native init answered, its loop running
+		run_until(() => Manager.Instance.IsNativeInitialized);
 	}
 
 	public void Dispose()
 	{
 		m_server.Stop();
+		EngineHost.Reset();
+		try { Directory.Delete(m_data, true); } catch (IOException) { }
 	}
 
 	[Fact]
@@ -165,16 +169,6 @@ public class ServerTests : IDisposable
 		check.run_action();
 		run_until(() => answer != null);
 		return answer;
-	}
-
-	// the Manager's native init answered and its loop running (a new launch when an engine reset destroyed its object)
-	private static void start_sdk()
-	{
-		if (Manager.Instance.AttachedGameObject == null) {
-			typeof(Manager).GetField("s_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
-			typeof(Manager).GetField("s_native_initialized", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
-		}
-		run_until(() => Manager.Instance.IsNativeInitialized);
 	}
 
 	// frames of the player loop while the HTTP calls run on their own threads

@@ -1,4 +1,4 @@
-// Stand-in for the SDK's Java HTTP call on the phone (not rebuilt): the call made with HttpClient off the main thread, its result put into the native store, then the SDK's object told.
+// Stand-in for the SDK's Java HTTP call on the phone (not rebuilt): the call made with HttpClient off the main thread, its result put into the native store, then the SDK's object told; a log line a call.
 using System;
 using System.Collections.Generic;
 using System.Net.Http;
@@ -26,6 +26,7 @@ namespace RenleRiaJava
 		private const string CONNECT_CODE = "-1004";
 		private const string OTHER_CODE = "-1";
 		private const string CONTENT_TYPE_HEADER = "content-type";
+		private const int LOG_TEXT_MAX = 400;
 
 		internal static readonly HttpClient Client = new HttpClient(new SocketsHttpHandler { UseProxy = false }) { Timeout = Timeout.InfiniteTimeSpan };
 
@@ -42,7 +43,14 @@ namespace RenleRiaJava
 				return;
 			}
 			TimeSpan limit = TimeSpan.FromSeconds(timeout > 0 ? timeout : DEFAULT_TIMEOUT_SEC);
-			Task.Run(() => run(request, limit, call_id));
+			string line = "[renleria java] http call " + call_id + ": " + method + " " + request.RequestUri.AbsolutePath + " " + clip(body);
+			Task.Run(() => run(request, limit, call_id, line));
+		}
+
+		private static string clip(string text)
+		{
+			text = text ?? string.Empty;
+			return text.Length <= LOG_TEXT_MAX ? text : text.Substring(0, LOG_TEXT_MAX) + "...";
 		}
 
 		private static HttpRequestMessage build_request(string method, string uri, string body, string headers_json)
@@ -70,14 +78,16 @@ namespace RenleRiaJava
 			return request;
 		}
 
-		private static async Task run(HttpRequestMessage request, TimeSpan limit, int call_id)
+		private static async Task run(HttpRequestMessage request, TimeSpan limit, int call_id, string line)
 		{
 			string reply;
 			using (CancellationTokenSource cts = new CancellationTokenSource(limit)) {
 				try {
 					using (HttpResponseMessage response = await Client.SendAsync(request, cts.Token)) {
 						byte[] data = await response.Content.ReadAsByteArrayAsync(cts.Token);
-						_renleria_set_http_call_result(call_id, (int)response.StatusCode, Encoding.UTF8.GetString(data), headers_of(response));
+						string text = Encoding.UTF8.GetString(data);
+						_renleria_set_http_call_result(call_id, (int)response.StatusCode, text, headers_of(response));
+						line += " -> " + (int)response.StatusCode + " " + clip(text);
 					}
 					reply = "http_call_finished";
 				}
@@ -97,6 +107,8 @@ namespace RenleRiaJava
 					request.Dispose();
 				}
 			}
+			// the phone's log (standard error, as the native library's), written from this worker thread
+			Console.Error.WriteLine(reply == "http_call_finished" ? line : line + " -> " + reply);
 			RenleRiaManagerBindings.send(reply, call_id.ToString());
 		}
 

@@ -30,6 +30,7 @@ namespace RenleRiaJava
 			s_object_name = unity_obj;
 			Uri api;
 			s_api_host = Uri.TryCreate(url, UriKind.Absolute, out api) ? api.Host : null;
+			Console.Error.WriteLine("[renleria java] renleria_init: replies to \"" + unity_obj + "\", server " + url + " -> " + server_uri(url));
 			send("init_finished", "true");
 		}
 

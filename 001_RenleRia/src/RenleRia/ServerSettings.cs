@@ -184,6 +184,8 @@ namespace RenleRia
 							if( val.ToString() == entry.Value.ToString() )
 								continue;
 						}
+						m_settings[entry.Key.ToString()] = entry.Value;
+						KVOCentral.did_change_key( this, entry.Key.ToString(), entry.Value );
 					}
 				}
 				

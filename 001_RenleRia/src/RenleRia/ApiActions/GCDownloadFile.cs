@@ -66,7 +66,7 @@ namespace RenleRia.ApiActions
 			
 			GCLogging.log_debug("Enter sub_handle_callback for GCDownloadFile with repsonse:" + (response != null ? response.ToString() : "null") + " Status:" + status_error.ToString());
 			
-			if ((response != null) && (status_error == 0)) {
+			if ((response != null) && (status_error == 0) && (response.ResponseStatus < 400)) {
 				byte[] data = response.ResponseData;
 				if (data != null) {
 					// save out file

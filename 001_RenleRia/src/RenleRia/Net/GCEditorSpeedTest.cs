@@ -61,6 +61,9 @@ namespace RenleRia.Net
 			if (the_call.ResponseData == null)
 			{
 				GCLogging.log_debug("ResponseData is null");
+				m_results = SPEED_FAILED;
+				Manager.Instance.add_callback(do_enqueue_operation);
+				return;
 			}
 			m_results = the_call.ResponseData.Length;
 			GCLogging.log_debug("Results:" + m_results.ToString());

@@ -56,8 +56,9 @@ namespace RenleRia.ApiActions.Internal
 
 		protected override GCHttpCall sub_run_action()
 		{
-	    // we need to prep our action
-	    prep_action();
+	    // we need to prep our action (once: a retry sends the prepared body to the same route again, keyed anew)
+	    if (m_body.Count == 0) prep_action();
+	    m_query.Remove(KEY_KEY);
 	    
 	    // set our query params
 	    m_query[APPID_KEY] = Manager.AppId.ToString();
