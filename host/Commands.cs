@@ -25,6 +25,7 @@ namespace Host
 			"trigger PATH OTHER  OnTriggerEnter(OTHER's collider) sent to the object\n" +
 			"collide PATH OTHER  OnCollisionEnter(contact with OTHER) sent to the object\n" +
 			"slide PATH V     drag the NGUI slider on the object to V (0..1)\n" +
+			"select PATH ITEM pick ITEM (the rest of the line) in the popup list on the object\n" +
 			"key back|menu    the device's back or menu key\n" +
 			"tilt X Y Z       the device's acceleration (stays until the next tilt; 0 0 -1 is at rest)\n" +
 			"offline | online the network\n" +
@@ -83,6 +84,7 @@ namespace Host
 					case "trigger": Contact(Arg(args, 1), Arg(args, 2), false); break;
 					case "collide": Contact(Arg(args, 1), Arg(args, 2), true); break;
 					case "slide": Slide(Arg(args, 1), Float(args, 2, 0f)); break;
+					case "select": Select(Arg(args, 1), string.Join(" ", args, 2, Math.Max(0, args.Length - 2))); break;
 					case "key": Key(Arg(args, 1)); break;
 					case "tilt": Tilt(Float(args, 1, 0f), Float(args, 2, 0f), Float(args, 3, -1f)); break;
 					case "offline": EngineHost.SetOnline(false); Output("network: offline"); break;
@@ -297,6 +299,18 @@ namespace Host
 				UICamera.hoveredObject = null;
 			}
 			Output("slid " + PathOf(go) + " to " + Format(slider.sliderValue));
+		}
+
+		void Select(string path, string item)
+		{
+			GameObject go = Resolve(path);
+			UIMultiPopupList list = go.GetComponent<UIMultiPopupList>();
+			if (list == null) throw new CommandError(PathOf(go) + " has no popup list");
+			if (!go.activeInHierarchy) throw new CommandError(PathOf(go) + " is not active, its list can't be opened");
+			if (!list.items.Contains(item)) throw new CommandError("no item \"" + item + "\" in " + PathOf(go) + ": " + string.Join(" | ", list.items));
+			list.selection = item;
+			EngineHost.Frame();
+			Output("selected " + item + " in " + PathOf(go));
 		}
 
 		void Key(string name)

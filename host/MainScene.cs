@@ -1162,6 +1162,7 @@ namespace Host
 
 			// The currency bar, the blocker of taps under NGUI's widgets
 			Add<ResourceBar>(Child(root, "ResourceBar"));
+			SceneScreens.BuildInterfaceContext(root, machine.pan, old_hud.root, new_hud.root);
 			GameObject input_blocker = Child(root, "NGUIInputBlocker");
 			Add<UIPanel>(input_blocker);
 			Box(input_blocker, new Vector3(10f, 10f, 0.01f)).enabled = false;

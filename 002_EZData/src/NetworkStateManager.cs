@@ -73,6 +73,7 @@ public class NetworkStateManager : MonoBehaviour
 			}
 			s_is_connected = false;
 			
+			s_ping_event += ping_event;
 			if (s_ping_event != null)
 			{
 				s_ping_event(false);

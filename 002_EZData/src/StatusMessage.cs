@@ -77,8 +77,7 @@ public class StatusMessage : MonoBehaviour
 	
 	
 	public static void show_connecting_message() {
-		// ellipsis_animation is not forwarded; animate_ellipsis is false, so the dots never
-		// animate here.
+		// Either flag animates the dots.
 		show_message(CONNECTING_TEXT, message_duration:IAP_CONNECTING_MESSAGE_DURATION, ellipsis_animation:true, animate_ellipsis:false);
 	}
 
@@ -87,7 +86,7 @@ public class StatusMessage : MonoBehaviour
 			return;						
 		}
 		
-		s_instance.show_message_instance(message, message_duration, animate_ellipsis);
+		s_instance.show_message_instance(message, message_duration, ellipsis_animation || animate_ellipsis);
 	}
 	
 	private void show_message_instance(string message, float message_duration, bool animate_ellipsis) {

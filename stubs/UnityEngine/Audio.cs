@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine (not rebuilt): sound (AudioSource, AudioClip, AudioListener) that holds its state and plays silently.
+// Stand-in for the Unity engine (not rebuilt): sound (AudioSource, AudioClip, AudioListener) that holds its state and plays silently; each one-shot prints a line with its clip and volume.
 namespace UnityEngine
 {
 	public class AudioClip : Object
@@ -19,7 +19,10 @@ namespace UnityEngine
 		public bool isPlaying { get { return m_play_end >= 0.0 && (loop || Time.s_time < m_play_end); } }
 		public void Play() { m_play_end = clip == null ? -1.0 : Time.s_time + clip.length / (pitch <= 0f ? 1f : pitch); }
 		public void Stop() { m_play_end = -1.0; }
-		public void PlayOneShot(AudioClip clip, float volumeScale = 1f) { }
+		public void PlayOneShot(AudioClip clip, float volumeScale = 1f)
+		{
+			EngineHost.Log("sound: " + (clip == null ? "null" : clip.name) + " at volume " + Mathf.f2(mute ? 0f : volume * volumeScale));
+		}
 	}
 
 	public class AudioListener : Behaviour
