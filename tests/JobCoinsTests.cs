@@ -26,6 +26,7 @@ public class JobCoinsTests : IDisposable
 	void boot(Dictionary<string, object> prefs = null, bool existing_player = false, params Coin.Type[] specials)
 	{
 		GameProcess.Fresh(m_data);
+		PlayerPrefs.SetInt("got_coin-attack_once", 1);
 		if (existing_player) PlayerPrefs.SetString("logoff_time", LOGOFF_LATER);
 		if (prefs != null)
 			foreach (KeyValuePair<string, object> p in prefs)

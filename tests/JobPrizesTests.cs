@@ -29,6 +29,7 @@ public class JobPrizesTests : IDisposable
 	void Start(Action save = null, int seed = 7)
 	{
 		GameProcess.Fresh(m_data);
+		PlayerPrefs.SetInt("got_coin-attack_once", 1);
 		UnityEngine.Random.seed = seed;
 		if (save != null)
 		{

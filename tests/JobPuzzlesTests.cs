@@ -19,6 +19,7 @@ public class JobPuzzlesTests : IDisposable
 	void Boot(params string[] save)
 	{
 		GameProcess.Fresh(m_data);
+		PlayerPrefs.SetInt("got_coin-attack_once", 1);
 		UnityEngine.Random.seed = 1;
 		foreach (string kv in save)
 			if (kv.Contains(".")) PlayerPrefs.SetFloat(kv.Split('=')[0], float.Parse(kv.Split('=')[1], System.Globalization.CultureInfo.InvariantCulture));
