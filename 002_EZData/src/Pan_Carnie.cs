@@ -112,7 +112,7 @@ public class Pan_Carnie : MonoBehaviour
 		int shake_points = coin_script.ShakePoints;
 		
 		bool can_gutter = false;
-		// Bronze coins never get a recovery roll or a popup.
+		// Plain gold coins never get a recovery roll or a popup.
 		if(coin_type != Coin.Type.Gold)
 		{
 			// Random.Range(0, 100) with ints returns 0 to 99 and the test is inclusive, so a

@@ -1409,7 +1409,7 @@ public class SocialScreen : MonoBehaviour
 		if (screen_after_change == ScreenType.Social)
 		{
 			show_panel();
-			// Any screen other than the main menu returns to MSM when the player exits.
+			// Any screen other than the main menu returns to the Main screen when the player exits.
 			m_return_screen = screen_before_change == ScreenType.Menu ? ScreenType.Menu : ScreenType.Main;
 		}
 		else if (screen_before_change == ScreenType.Social)
