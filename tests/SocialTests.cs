@@ -6,6 +6,11 @@ using Xunit;
 
 public class SocialTests
 {
+	public SocialTests()
+	{
+		GameProcess.Fresh(Path.Combine(Path.GetTempPath(), "social-test-" + Guid.NewGuid().ToString("N")));
+	}
+
 	// A signed-in account with two friends and one gift waiting, as the Facebook stand-in reads it.
 	private static string write_account(string request_id)
 	{
@@ -19,7 +24,6 @@ public class SocialTests
 
 	private static void sign_in(string account_file)
 	{
-		EngineHost.Reset();
 		EngineHost.SetOnline(true);
 		Environment.SetEnvironmentVariable("GAME_FACEBOOK_FILE", account_file);
 		FacebookAndroid.logout();

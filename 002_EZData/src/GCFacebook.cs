@@ -156,24 +156,30 @@ public static class GCFacebook
 		}
 		s_friends = friends;
 
+		// The friends-updated event waits for the received requests, so its listeners see the gifts they brought.
+		if (!fetch_received_requests())
+			raise_friends_updated();
+	}
+
+	private static void raise_friends_updated()
+	{
 		if (s_friends_updated_event != null)
 			s_friends_updated_event();
-
-		fetch_received_requests();
 	}
 
 	/// <summary>
 	/// Requests are read, and deleted, only while someone listens for them, so none is lost.
 	/// </summary>
-	private static void fetch_received_requests()
+	private static bool fetch_received_requests()
 	{
 		if (s_request_received_event == null || s_processing_requests)
 		{
-			return;
+			return false;
 		}
 
 		s_processing_requests = true;
 		FacebookAndroid.graphRequest("me/apprequests", "GET", on_requests_loaded);
+		return true;
 	}
 
 	private static void on_requests_loaded(string error, object result)
@@ -182,6 +188,7 @@ public static class GCFacebook
 		if (!string.IsNullOrEmpty(error))
 		{
 			Debug.LogWarning("GCFacebook: could not load the requests: " + error);
+			raise_friends_updated();
 			return;
 		}
 
@@ -197,6 +204,7 @@ public static class GCFacebook
 
 		if (s_finished_processing_requests_event != null)
 			s_finished_processing_requests_event();
+		raise_friends_updated();
 	}
 
 	private static void on_request_deleted(string error, object result)

@@ -141,6 +141,8 @@ public static class FacebookAndroid
 	public static void fetchProfileImage(string userId, Action<Texture2D> completionHandler)
 	{
 		Texture2D picture = offline() ? null : new Texture2D(50, 50);
+		if (picture != null)
+			picture.name = "picture of " + userId;
 		PluginCallbacks.later(() => completionHandler(picture));
 	}
 
