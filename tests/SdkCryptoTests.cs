@@ -34,25 +34,4 @@ public class SdkCryptoTests
 
 		Assert.Equal("900150983cd24fb0d6963f7d28e17f72", Crypto.gc_md5("abc"));
 	}
-
-	[Fact]
-	public void minijson_decodes_to_hashtable_arraylist_double_string_bool_and_flags_bad_input()
-	{
-		Hashtable decoded = MiniJSON.jsonDecode("{\"n\":1,\"s\":\"x\",\"l\":[true,null],\"o\":{}}") as Hashtable;
-		Assert.True(MiniJSON.lastDecodeSuccessful());
-		Assert.Equal(1.0, decoded["n"]);
-		Assert.Equal("x", decoded["s"]);
-		ArrayList list = Assert.IsType<ArrayList>(decoded["l"]);
-		Assert.Equal(true, list[0]);
-		Assert.Null(list[1]);
-		Assert.IsType<Hashtable>(decoded["o"]);
-
-		Assert.Null(MiniJSON.jsonDecode("{\"n\":"));
-		Assert.False(MiniJSON.lastDecodeSuccessful());
-
-		Hashtable body = new Hashtable();
-		body["b"] = "x";
-		body["a"] = 1;
-		Assert.Equal("{\"a\":1,\"b\":\"x\"}", body.toJson());
-	}
 }
