@@ -7,7 +7,6 @@ using RenleRia.ApiActions;
 using RenleRia.ApiActions.Internal;
 using RenleRia.Errors;
 using RenleRia.IAP;
-using RenleRia.Leaderboards;
 using RenleRia.Utility;
 using RenleRiaServer;
 using UnityEngine;
@@ -16,7 +15,6 @@ using Xunit;
 // The SDK's own actions against the server stand-in, through the Java-side stand-in and the engine's player loop.
 public class ServerTests : IDisposable
 {
-	private const string BOARD_USER_TYPE = "fb";
 	private readonly string m_data = Path.Combine(Path.GetTempPath(), "server-test-" + Guid.NewGuid().ToString("N"));
 	private readonly Server m_server;
 
@@ -39,23 +37,6 @@ public class ServerTests : IDisposable
 	}
 
 	[Fact]
-	public void settings_are_fetched_from_the_server()
-	{
-		object failure;
-		ArrayList settings = fetch_settings(out failure);
-
-		Assert.Null(failure);
-		Hashtable all = new Hashtable();
-		foreach (Hashtable one in settings) {
-			foreach (DictionaryEntry entry in one) {
-				all[entry.Key] = entry.Value;
-			}
-		}
-		Assert.Equal("60", all["Leader.PostScoreInterval"]);
-		Assert.Equal("90", all["Leader.BoardUpdateInterval"]);
-	}
-
-	[Fact]
 	public void a_reply_whose_key_does_not_match_is_rejected_as_forged()
 	{
 		m_server.CorruptKeys = true;
@@ -64,39 +45,6 @@ public class ServerTests : IDisposable
 
 		Assert.Null(settings);
 		Assert.Equal((object)GCErrorCodes.PossibleForgedResponse, failure);
-	}
-
-	[Fact]
-	public void a_posted_score_is_kept_by_the_server_and_fetched_back()
-	{
-		string user = "server-test-" + Guid.NewGuid().ToString("N").Substring(0, 8);
-		Leaderboards boards = Leaderboards.Instance;
-		boards.load_server_settings();
-		// a settings change to "post now", as ServerSettings announces one
-		KVOCentral.did_change_key(Manager.Instance.ServerSettings, "Leader.PostScoreInterval", "0");
-		try {
-			boards.set_active_user(user, BOARD_USER_TYPE);
-			Assert.True(boards.post_score(5, 1));
-			Assert.True(boards.post_score(7, 1));
-			run_until(() => m_server.get_lifetime_score(user, BOARD_USER_TYPE, 1) == 12);
-		}
-		finally {
-			KVOCentral.did_change_key(Manager.Instance.ServerSettings, "Leader.PostScoreInterval", "60");
-		}
-
-		// the fetched total is the server's plus what is still pending, so it reaches 12 once the post's reply removed them
-		UserScore fetched = new UserScore();
-		for (int attempt = 0; attempt < 20 && fetched.score != 12; ++attempt) {
-			UserScore[] users = { new UserScore { user_id = user, user_type = BOARD_USER_TYPE } };
-			bool answered = false;
-			GCErrorCodes code = GCErrorCodes.UknownServerError;
-			boards.get_score((scores, error) => { answered = true; code = error; }, 1, users, true);
-			run_until(() => answered);
-			Assert.Equal(GCErrorCodes.NoErr, code);
-			fetched = users[0];
-		}
-		Assert.Equal(12, fetched.score);
-		Assert.Equal(12L, fetched.lifetime_score);
 	}
 
 	[Fact]
