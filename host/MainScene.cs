@@ -191,8 +191,6 @@ namespace Host
 			Set(main_script, "m_menus", screens.menus);
 			Set(main_script, "m_metrics", metrics_script);
 			Set(main_script, "m_ad_manager", ad_manager);
-
-			Finish();
 		}
 
 		// =====================================================================================================

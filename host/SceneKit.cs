@@ -15,15 +15,11 @@ namespace Host
 	{
 		const BindingFlags ANY = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
 
-		static readonly List<GameObject> s_roots = new List<GameObject>();
-		static readonly List<GameObject> s_prefabs = new List<GameObject>();
-
 		/// <summary>A scene root.</summary>
 		public static GameObject Root(string name, Vector3 position = default(Vector3))
 		{
 			GameObject go = new GameObject(name);
 			go.transform.position = position;
-			s_roots.Add(go);
 			return go;
 		}
 
@@ -42,9 +38,7 @@ namespace Host
 		/// <summary>A prefab: an asset the game instantiates, never itself part of the scene.</summary>
 		public static GameObject Prefab(string name)
 		{
-			GameObject go = EngineHost.NewPrefab(name);
-			s_prefabs.Add(go);
-			return go;
+			return EngineHost.NewPrefab(name);
 		}
 
 		public static T Add<T>(GameObject go) where T : Component
@@ -147,91 +141,5 @@ namespace Host
 
 		/// <summary>A list of T from the given elements.</summary>
 		public static List<T> List<T>(params T[] items) { return new List<T>(items); }
-
-		/// <summary>
-		/// Ends the build: every component gets what Unity's serializer gives a component loaded from a scene file
-		/// (arrays, lists, strings and [Serializable] objects are never null). The engine then fills the remaining
-		/// object references with its placeholders and sends Awake.
-		/// </summary>
-		public static void Finish()
-		{
-			foreach (GameObject root in s_roots) if (root) ApplySerializerDefaults(root);
-			foreach (GameObject prefab in s_prefabs) if (prefab) ApplySerializerDefaults(prefab);
-			s_roots.Clear();
-			s_prefabs.Clear();
-		}
-
-		/// <summary>Forgets a build left unfinished (a test that failed half way).</summary>
-		public static void Clear() { s_roots.Clear(); s_prefabs.Clear(); }
-
-		public static void ApplySerializerDefaults(GameObject go)
-		{
-			foreach (Component c in go.GetComponents<Component>())
-				if (c is MonoBehaviour && c.GetType().Namespace != "UnityEngine")
-					ApplySerializerDefaults(c, 0);
-			foreach (Transform child in go.transform)
-				ApplySerializerDefaults(child.gameObject);
-		}
-
-		static void ApplySerializerDefaults(object target, int depth)
-		{
-			if (target == null || depth > 7) return;
-			for (Type t = target.GetType(); t != null && t != typeof(MonoBehaviour) && t != typeof(object); t = t.BaseType)
-			{
-				foreach (FieldInfo f in t.GetFields(ANY | BindingFlags.DeclaredOnly))
-				{
-					if (!IsSerialized(f)) continue;
-					Type ft = f.FieldType;
-					object v = f.GetValue(target);
-					if (ft == typeof(string))
-					{
-						if (v == null) f.SetValue(target, string.Empty);
-					}
-					else if (ft.IsArray && ft.GetArrayRank() == 1 && IsSerializableType(ft.GetElementType()))
-					{
-						if (v == null) f.SetValue(target, Array.CreateInstance(ft.GetElementType(), 0));
-						else foreach (object e in (Array)v) if (IsPlainSerializable(ft.GetElementType())) ApplySerializerDefaults(e, depth + 1);
-					}
-					else if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>) && IsSerializableType(ft.GetGenericArguments()[0]))
-					{
-						if (v == null) f.SetValue(target, Activator.CreateInstance(ft));
-						else foreach (object e in (IList)v) if (IsPlainSerializable(ft.GetGenericArguments()[0])) ApplySerializerDefaults(e, depth + 1);
-					}
-					else if (IsPlainSerializable(ft))
-					{
-						if (v == null && !ft.IsValueType)
-						{
-							v = ft.GetConstructor(ANY, null, Type.EmptyTypes, null) != null
-								? Activator.CreateInstance(ft, true)
-								: System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(ft);
-							f.SetValue(target, v);
-						}
-						if (!ft.IsValueType) ApplySerializerDefaults(v, depth + 1);
-					}
-				}
-			}
-		}
-
-		static bool IsSerialized(FieldInfo f)
-		{
-			if (f.IsStatic || f.IsInitOnly || f.IsLiteral || f.IsNotSerialized) return false;
-			if (typeof(Delegate).IsAssignableFrom(f.FieldType)) return false;
-			return f.IsPublic || f.IsDefined(typeof(SerializeField), true);
-		}
-
-		static bool IsSerializableType(Type t)
-		{
-			return t.IsPrimitive || t.IsEnum || t == typeof(string) || typeof(UnityEngine.Object).IsAssignableFrom(t) || IsPlainSerializable(t)
-				|| t == typeof(Vector2) || t == typeof(Vector3) || t == typeof(Vector4) || t == typeof(Color) || t == typeof(Quaternion) || t == typeof(Rect);
-		}
-
-		/// <summary>A [Serializable] class or struct of the project (not an engine object).</summary>
-		static bool IsPlainSerializable(Type t)
-		{
-			return !t.IsPrimitive && !t.IsEnum && t != typeof(string) && !t.IsArray && !t.IsAbstract && !t.IsInterface
-				&& !typeof(UnityEngine.Object).IsAssignableFrom(t) && !typeof(Delegate).IsAssignableFrom(t)
-				&& t.IsDefined(typeof(SerializableAttribute), false) && t.Namespace != "UnityEngine" && t.Namespace != "System"
-				&& !(t.IsGenericType);
-		}
 	}
 }

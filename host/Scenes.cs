@@ -27,7 +27,6 @@ namespace Host
 			Loading component = SceneKit.Add<Loading>(loading);
 			SceneKit.Set(component, "m_loading_text", text);
 			SceneKit.Set(component, "m_scene_to_load", MAIN);
-			SceneKit.Finish();
 		}
 	}
 }
