@@ -308,6 +308,8 @@ namespace Host
 			if (list == null) throw new CommandError(PathOf(go) + " has no popup list");
 			if (!go.activeInHierarchy) throw new CommandError(PathOf(go) + " is not active, its list can't be opened");
 			if (!list.items.Contains(item)) throw new CommandError("no item \"" + item + "\" in " + PathOf(go) + ": " + string.Join(" | ", list.items));
+			// A purchase is made in the store only: the start takes no part in the debug menu's purchase cheat.
+			if (item.StartsWith("Purchase")) throw new CommandError("\"" + item + "\" grants a purchase without the store: the start does not select it");
 			list.selection = item;
 			EngineHost.Frame();
 			Output("selected " + item + " in " + PathOf(go));
