@@ -44,7 +44,8 @@ namespace RenleRiaJava
 			}
 			TimeSpan limit = TimeSpan.FromSeconds(timeout > 0 ? timeout : DEFAULT_TIMEOUT_SEC);
 			string line = "[renleria java] http call " + call_id + ": " + method + " " + request.RequestUri.AbsolutePath + " " + clip(body);
-			Task.Run(() => run(request, limit, call_id, line));
+			int generation = EngineHost.Generation;
+			Task.Run(() => run(request, limit, call_id, line, generation));
 		}
 
 		private static string clip(string text)
@@ -78,35 +79,42 @@ namespace RenleRiaJava
 			return request;
 		}
 
-		private static async Task run(HttpRequestMessage request, TimeSpan limit, int call_id, string line)
+		// a call still running when the game restarts (EngineHost.Reset: a new process) ends with the old process
+		private static async Task run(HttpRequestMessage request, TimeSpan limit, int call_id, string line, int generation)
 		{
 			string reply;
+			Action store;
 			using (CancellationTokenSource cts = new CancellationTokenSource(limit)) {
 				try {
 					using (HttpResponseMessage response = await Client.SendAsync(request, cts.Token)) {
 						byte[] data = await response.Content.ReadAsByteArrayAsync(cts.Token);
 						string text = Encoding.UTF8.GetString(data);
-						_renleria_set_http_call_result(call_id, (int)response.StatusCode, text, headers_of(response));
+						int status = (int)response.StatusCode;
+						string headers = headers_of(response);
+						store = () => _renleria_set_http_call_result(call_id, status, text, headers);
 						line += " -> " + (int)response.StatusCode + " " + clip(text);
 					}
 					reply = "http_call_finished";
 				}
 				catch (OperationCanceledException) {
-					_renleria_set_http_call_error(call_id, TIMEOUT_CODE, "java.net.SocketTimeoutException");
+					store = () => _renleria_set_http_call_error(call_id, TIMEOUT_CODE, "java.net.SocketTimeoutException");
 					reply = "connection_failed";
 				}
 				catch (HttpRequestException e) when (e.InnerException is SocketException) {
-					_renleria_set_http_call_error(call_id, CONNECT_CODE, "java.net.ConnectException");
+					store = () => _renleria_set_http_call_error(call_id, CONNECT_CODE, "java.net.ConnectException");
 					reply = "connection_failed";
 				}
 				catch (Exception e) {
-					_renleria_set_http_call_error(call_id, OTHER_CODE, e.GetType().FullName);
+					string name = e.GetType().FullName;
+					store = () => _renleria_set_http_call_error(call_id, OTHER_CODE, name);
 					reply = "connection_failed";
 				}
 				finally {
 					request.Dispose();
 				}
 			}
+			if (generation != EngineHost.Generation) return;
+			store();
 			// the phone's log (standard error, as the native library's), written from this worker thread
 			Console.Error.WriteLine(reply == "http_call_finished" ? line : line + " -> " + reply);
 			RenleRiaManagerBindings.send(reply, call_id.ToString());

@@ -64,6 +64,7 @@ namespace RenleRiaJava
 		public static void renleria_check_network_speed(string speed_file, int max_time)
 		{
 			string url = Uri.IsWellFormedUriString(speed_file, UriKind.Absolute) ? server_uri(speed_file) : server_url() + "/" + (speed_file ?? string.Empty).TrimStart('/');
+			int generation = EngineHost.Generation;
 			Task.Run(async () => {
 				double result = SPEED_FAILED;
 				try {
@@ -77,7 +78,8 @@ namespace RenleRiaJava
 				catch (Exception e) {
 					EngineHost.Log("[renleria java] speed test of " + url + " failed: " + e.Message);
 				}
-				send("forward_broadcast", "{\"speedTestDone\":" + result.ToString("R", CultureInfo.InvariantCulture) + "}");
+				if (generation == EngineHost.Generation)
+					send("forward_broadcast", "{\"speedTestDone\":" + result.ToString("R", CultureInfo.InvariantCulture) + "}");
 			});
 		}
 

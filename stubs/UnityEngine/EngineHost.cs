@@ -153,8 +153,12 @@ namespace UnityEngine
 			PlayerPrefs.Save();
 		}
 
+		/// <summary>Counts the Resets: work a worker thread started before the last one belongs to an ended process.</summary>
+		public static int Generation { get; private set; }
+
 		public static void Reset()
 		{
+			Generation++;
 			foreach (GameObject go in s_objects.ToArray())
 				if (!go.m_destroyed && go.transform.m_parent == null) destroy_now(go);
 			s_objects.Clear(); s_behaviours.Clear(); s_coroutines.Clear(); s_invokes.Clear();
