@@ -30,12 +30,7 @@ public class NguiBinding : MonoBehaviour, EZData.IBinding
 	// The nearest NguiDataContext on this object or its parents.
 	public NguiDataContext GetContext(string path)
 	{
-		for (Transform t = transform; t != null; t = t.parent)
-		{
-			NguiDataContext context = t.GetComponent<NguiDataContext>();
-			if (context != null) { return context; }
-		}
-		return null;
+		return NguiDataContext.Nearest(transform);
 	}
 
 	protected virtual void OnDestroy()

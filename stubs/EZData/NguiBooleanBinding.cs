@@ -3,11 +3,6 @@ public class NguiBooleanBinding : NguiBinding
 {
 	private EZData.Property<bool> m_property;
 
-	public override void Awake()
-	{
-		base.Awake();
-	}
-
 	public override void UpdateBinding()
 	{
 		unbind();

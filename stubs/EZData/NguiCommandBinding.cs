@@ -5,11 +5,6 @@ public class NguiCommandBinding : NguiBinding
 {
 	protected Delegate _command;
 
-	public override void Awake()
-	{
-		base.Awake();
-	}
-
 	public override void UpdateBinding()
 	{
 		_command = null;

@@ -24,7 +24,7 @@ public class NguiDataContext : MonoBehaviour
 		EZData.Property property = _context != null ? _context.FindProperty(path) : null;
 		if (property == null)
 		{
-			NguiDataContext parent = get_parent_context();
+			NguiDataContext parent = Nearest(transform.parent);
 			if (parent != null) { property = parent.FindProperty(path, binding); }
 		}
 		return property;
@@ -36,7 +36,7 @@ public class NguiDataContext : MonoBehaviour
 		Delegate command = _context != null ? _context.FindCommand(path) : null;
 		if (command == null)
 		{
-			NguiDataContext parent = get_parent_context();
+			NguiDataContext parent = Nearest(transform.parent);
 			if (parent != null) { command = parent.FindCommand(path, binding); }
 		}
 		return command;
@@ -59,9 +59,10 @@ public class NguiDataContext : MonoBehaviour
 		if (binding != null && !m_bindings.Contains(binding)) { m_bindings.Add(binding); }
 	}
 
-	private NguiDataContext get_parent_context()
+	// The nearest NguiDataContext on `from` or its parents.
+	public static NguiDataContext Nearest(Transform from)
 	{
-		for (Transform t = transform.parent; t != null; t = t.parent)
+		for (Transform t = from; t != null; t = t.parent)
 		{
 			NguiDataContext context = t.GetComponent<NguiDataContext>();
 			if (context != null) { return context; }

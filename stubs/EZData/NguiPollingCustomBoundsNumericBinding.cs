@@ -1,23 +1,12 @@
 // Stand-in for the EZData data-binding plug-in (not in the repo): keeps a numeric view value and the number property at `Path` in step.
 using System;
 
-// The model range [Min, Max] maps linearly onto the view's [0, 1]. The model's changes reach the view through OnChange;
-// the view is polled every frame and its changes are written to the model. Direction and InitialValue are the
-// project's own enums.
+// The model's changes reach the view through OnChange; the view is polled every frame and its changes are written to
+// the model. No caller sets the plug-in's bounds, so model and view share the range [0, 1].
 public class NguiPollingCustomBoundsNumericBinding : NguiBinding
 {
-	public NguiBindingDirection Direction = NguiBindingDirection.TwoWay;
-	public NguiBindingInitialValue InitialValue = NguiBindingInitialValue.TakeFromModel;
-	public double Min = 0;
-	public double Max = 1;
-
 	private EZData.Property m_property;
 	private double m_last_view_value;
-
-	public override void Awake()
-	{
-		base.Awake();
-	}
 
 	public override void UpdateBinding()
 	{
@@ -26,16 +15,8 @@ public class NguiPollingCustomBoundsNumericBinding : NguiBinding
 		if (context == null) { return; }
 		m_property = context.FindProperty(Path, this);
 		if (m_property == null || !is_number(m_property.ValueType)) { m_property = null; return; }
-		m_property.OnChange += on_model_change;
-		if (InitialValue == NguiBindingInitialValue.TakeFromView && Direction != NguiBindingDirection.ModelToViewOnly)
-		{
-			m_last_view_value = GetValue();
-			write_model(m_last_view_value);
-		}
-		else
-		{
-			apply_model();
-		}
+		m_property.OnChange += apply_model;
+		apply_model();
 	}
 
 	protected virtual double GetValue()
@@ -49,7 +30,7 @@ public class NguiPollingCustomBoundsNumericBinding : NguiBinding
 
 	protected virtual void Update()
 	{
-		if (m_property == null || Direction == NguiBindingDirection.ModelToViewOnly) { return; }
+		if (m_property == null) { return; }
 		double view = GetValue();
 		if (view == m_last_view_value) { return; }
 		m_last_view_value = view;
@@ -62,35 +43,32 @@ public class NguiPollingCustomBoundsNumericBinding : NguiBinding
 		base.OnDestroy();
 	}
 
-	private void on_model_change()
-	{
-		if (Direction != NguiBindingDirection.ViewToModelOnly) { apply_model(); }
-	}
-
 	private void apply_model()
 	{
-		double model = Convert.ToDouble(m_property.GetValueObject());
-		double range = Max - Min;
-		SetValue(range == 0 ? 0 : (model - Min) / range);
+		SetValue(Convert.ToDouble(m_property.GetValueObject()));
 		m_last_view_value = GetValue();
 	}
 
-	private void write_model(double view)
+	private void write_model(double model)
 	{
-		double model = Min + view * (Max - Min);
 		Type type = m_property.ValueType;
-		if (type == typeof(int) || type == typeof(long) || type == typeof(short) || type == typeof(byte)) { model = Math.Round(model); }
+		if (is_integer(type)) { model = Math.Round(model); }
 		m_property.SetValueObject(Convert.ChangeType(model, type));
 	}
 
 	private void unbind()
 	{
-		if (m_property != null) { m_property.OnChange -= on_model_change; }
+		if (m_property != null) { m_property.OnChange -= apply_model; }
 		m_property = null;
+	}
+
+	private static bool is_integer(Type type)
+	{
+		return type == typeof(int) || type == typeof(long) || type == typeof(short) || type == typeof(byte);
 	}
 
 	private static bool is_number(Type type)
 	{
-		return type == typeof(int) || type == typeof(long) || type == typeof(short) || type == typeof(byte) || type == typeof(float) || type == typeof(double);
+		return is_integer(type) || type == typeof(float) || type == typeof(double);
 	}
 }

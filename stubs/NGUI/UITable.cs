@@ -6,7 +6,6 @@ public class UITable : MonoBehaviour
 {
 	public int columns = 0;
 	public Vector2 padding = Vector2.zero;
-	public bool repositionNow = false;
 
 	// The active children, in hierarchy order.
 	public List<Transform> children
@@ -62,14 +61,5 @@ public class UITable : MonoBehaviour
 	private void Start()
 	{
 		Reposition();
-	}
-
-	private void LateUpdate()
-	{
-		if (repositionNow)
-		{
-			repositionNow = false;
-			Reposition();
-		}
 	}
 }

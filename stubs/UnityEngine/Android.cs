@@ -108,10 +108,8 @@ namespace UnityEngine
 		public T Call<T>(string methodName, params object[] args) { return result<T>(call(methodName, false, args)); }
 		public void CallStatic(string methodName, params object[] args) { call(methodName, true, args); }
 		public T CallStatic<T>(string methodName, params object[] args) { return result<T>(call(methodName, true, args)); }
-		public T Get<T>(string fieldName) { return result<T>(get(fieldName, false)); }
 		public void Set<T>(string fieldName, T val) { set(fieldName, false, val); }
 		public T GetStatic<T>(string fieldName) { return result<T>(get(fieldName, true)); }
-		public void SetStatic<T>(string fieldName, T val) { set(fieldName, true, val); }
 		public void Dispose() { }
 	}
 
@@ -123,6 +121,5 @@ namespace UnityEngine
 	public static class AndroidJNI
 	{
 		public static int AttachCurrentThread() { return 0; }
-		public static int DetachCurrentThread() { return 0; }
 	}
 }

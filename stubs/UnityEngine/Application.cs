@@ -19,65 +19,46 @@ namespace UnityEngine
 		{
 			s_reachability = NetworkReachability.ReachableViaLocalAreaNetwork;
 			targetFrameRate = -1;
-			runInBackground = false;
 		}
 
 		public static void LoadLevel(string name) { EngineHost.request_level(name); }
-		public static void LoadLevel(int index) { EngineHost.request_level(EngineHost.scene_name(index)); }
 		public static int loadedLevel { get { return EngineHost.s_level_index; } }
 		public static string loadedLevelName { get { return EngineHost.s_level_name; } }
 		public static void Quit() { EngineHost.QuitRequested = true; }
 		public static void OpenURL(string url) { EngineHost.Log("OpenURL: " + url); }
 		public static bool isEditor { get { return false; } }
-		public static bool isPlaying { get { return true; } }
 		public static RuntimePlatform platform { get { return RuntimePlatform.Android; } }
 		public static NetworkReachability internetReachability { get { return s_reachability; } }
 		public static int targetFrameRate { get; set; } = -1;
-		public static bool runInBackground { get; set; }
 		public static string persistentDataPath { get { return EngineHost.DataPath; } }
-		public static string temporaryCachePath { get { return EngineHost.DataPath; } }
-		public static string dataPath { get { return AppContext.BaseDirectory.TrimEnd('/', '\\'); } }
-		public static string streamingAssetsPath { get { return Path.Combine(dataPath, "StreamingAssets"); } }
 		public static SystemLanguage systemLanguage { get { return SystemLanguage.English; } }
-		public static string unityVersion { get { return "4.6.9f1"; } }
 	}
 
 	public static class Time
 	{
-		internal static double s_time, s_real, s_fixed_time, s_level_load_time;
+		internal static double s_time, s_real, s_fixed_time;
 		internal static float s_delta;
 		internal static int s_frame;
 		static float s_fixed_delta = 0.02f;
 		internal static void reset()
 		{
-			s_time = s_real = s_fixed_time = s_level_load_time = 0.0;
+			s_time = s_real = s_fixed_time = 0.0;
 			s_delta = 0f; s_frame = 0; s_fixed_delta = 0.02f; timeScale = 1f;
 		}
 		public static float time { get { return (float)(EngineHost.s_in_fixed ? s_fixed_time : s_time); } }
 		public static float deltaTime { get { return EngineHost.s_in_fixed ? s_fixed_delta : s_delta; } }
-		public static float unscaledDeltaTime { get { return timeScale > 0f ? s_delta / timeScale : 0f; } }
 		public static float fixedDeltaTime { get { return s_fixed_delta; } set { s_fixed_delta = Math.Max(value, 0.0001f); } }
-		public static float fixedTime { get { return (float)s_fixed_time; } }
 		public static float timeScale { get; set; } = 1f;
 		public static float realtimeSinceStartup { get { return (float)s_real; } }
-		public static float timeSinceLevelLoad { get { return (float)(s_time - s_level_load_time); } }
 		public static int frameCount { get { return s_frame; } }
 	}
 
 	public static class Screen
 	{
-		internal static void reset() { width = 960; height = 540; dpi = 240f; orientation = ScreenOrientation.LandscapeLeft; sleepTimeout = -2; }
+		internal static void reset() { width = 960; height = 540; orientation = ScreenOrientation.LandscapeLeft; }
 		public static int width { get; set; } = 960;
 		public static int height { get; set; } = 540;
-		public static float dpi { get; set; } = 240f;
 		public static ScreenOrientation orientation { get; set; } = ScreenOrientation.LandscapeLeft;
-		public static int sleepTimeout { get; set; } = -2;
-	}
-
-	public static class SleepTimeout
-	{
-		public const int NeverSleep = -1;
-		public const int SystemSetting = -2;
 	}
 
 	public static class SystemInfo
@@ -103,19 +84,13 @@ namespace UnityEngine
 		}
 		static string s_device_file;
 		public static string deviceModel { get { return "Generic Android Phone"; } }
-		public static string deviceName { get { return "android"; } }
 		public static string operatingSystem { get { return "Android OS 4.1.1 / API-16 (stand-in)"; } }
 		public static int systemMemorySize { get { return 1024; } }
-		public static int graphicsMemorySize { get { return 256; } }
 	}
 
 	public static class QualitySettings
 	{
-		static readonly string[] s_names = { "Fastest", "Fast", "Simple", "Good", "Beautiful", "Fantastic" };
-		static int s_level = 3;
-		public static string[] names { get { return (string[])s_names.Clone(); } }
-		public static int GetQualityLevel() { return s_level; }
-		public static void SetQualityLevel(int index, bool applyExpensiveChanges = true) { s_level = Mathf.Clamp(index, 0, s_names.Length - 1); }
+		public static void SetQualityLevel(int index, bool applyExpensiveChanges = true) { }
 	}
 
 	public static class Debug
@@ -150,8 +125,5 @@ namespace UnityEngine
 			}
 			EngineHost.Log(sb.ToString());
 		}
-		public static void DrawLine(Vector3 start, Vector3 end, Color color = default(Color), float duration = 0f) { }
-		public static void DrawRay(Vector3 start, Vector3 dir, Color color = default(Color), float duration = 0f) { }
-		public static void Break() { }
 	}
 }

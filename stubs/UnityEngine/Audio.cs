@@ -10,15 +10,12 @@ namespace UnityEngine
 	{
 		public AudioClip clip;
 		public float volume = 1f;
-		public float pitch = 1f;
 		public bool mute;
 		public bool loop;
 		public bool playOnAwake = true;
 		[System.NonSerialized] double m_play_end = -1.0;
 
-		public bool isPlaying { get { return m_play_end >= 0.0 && (loop || Time.s_time < m_play_end); } }
-		public void Play() { m_play_end = clip == null ? -1.0 : Time.s_time + clip.length / (pitch <= 0f ? 1f : pitch); }
-		public void Stop() { m_play_end = -1.0; }
+		public void Play() { m_play_end = clip == null ? -1.0 : Time.s_time + clip.length; }
 		public void PlayOneShot(AudioClip clip, float volumeScale = 1f)
 		{
 			EngineHost.Log("sound: " + (clip == null ? "null" : clip.name) + " at volume " + Mathf.f2(mute ? 0f : volume * volumeScale));
@@ -27,6 +24,5 @@ namespace UnityEngine
 
 	public class AudioListener : Behaviour
 	{
-		public static float volume { get; set; } = 1f;
 	}
 }

@@ -25,22 +25,14 @@ namespace UnityEngine
 		public T GetComponentInChildren<T>() where T : Component { return m_game_object.GetComponentInChildren<T>(); }
 		public Component[] GetComponentsInChildren(Type type, bool includeInactive = false) { return m_game_object.GetComponentsInChildren(type, includeInactive); }
 		public T[] GetComponentsInChildren<T>(bool includeInactive = false) where T : Component { return m_game_object.GetComponentsInChildren<T>(includeInactive); }
-		public Component GetComponentInParent(Type type) { return m_game_object.GetComponentInParent(type); }
-		public T GetComponentInParent<T>() where T : Component { return m_game_object.GetComponentInParent<T>(); }
 
 		public Renderer renderer { get { return m_game_object.renderer; } }
 		public Rigidbody rigidbody { get { return m_game_object.rigidbody; } }
 		public Collider collider { get { return m_game_object.collider; } }
 		public ParticleEmitter particleEmitter { get { return m_game_object.particleEmitter; } }
-		public ParticleSystem particleSystem { get { return m_game_object.particleSystem; } }
-		public Animation animation { get { return m_game_object.animation; } }
-		public AudioSource audio { get { return m_game_object.audio; } }
-		public Camera camera { get { return m_game_object.camera; } }
 
 		public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) { m_game_object.SendMessage(methodName, value, options); }
 		public void SendMessage(string methodName, SendMessageOptions options) { m_game_object.SendMessage(methodName, null, options); }
-		public void BroadcastMessage(string methodName, object parameter = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) { m_game_object.BroadcastMessage(methodName, parameter, options); }
-		public void SendMessageUpwards(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) { m_game_object.SendMessageUpwards(methodName, value, options); }
 	}
 
 	public class Behaviour : Component
@@ -58,6 +50,5 @@ namespace UnityEngine
 				else EngineHost.sleep(this);
 			}
 		}
-		public bool isActiveAndEnabled { get { return m_enabled && m_game_object != null && m_game_object.activeInHierarchy; } }
 	}
 }

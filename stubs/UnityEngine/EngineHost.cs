@@ -16,8 +16,6 @@ namespace UnityEngine
 		internal static readonly List<GameObject> s_objects = new List<GameObject>();
 		internal static readonly List<MonoBehaviour> s_behaviours = new List<MonoBehaviour>();
 		internal static readonly List<Coroutine> s_coroutines = new List<Coroutine>();
-		internal static readonly List<Invoked> s_invokes = new List<Invoked>();
-		internal class Invoked { public MonoBehaviour owner; public string method; public double at; public float repeat; }
 
 		static readonly List<Object> s_destroy_queue = new List<Object>();
 		static readonly List<KeyValuePair<double, Object>> s_destroy_later = new List<KeyValuePair<double, Object>>();
@@ -79,7 +77,6 @@ namespace UnityEngine
 				foreach (Component c in go.m_components) c.m_filled = true;
 			s_level_name = name;
 			s_level_index = s_scene_order.IndexOf(name);
-			Time.s_level_load_time = Time.s_time;
 			s_defer++;
 			try { build(); }
 			catch (Exception e) { Debug.LogException(e); }
@@ -115,7 +112,6 @@ namespace UnityEngine
 				}
 				run_starts();
 				broadcast("Update");
-				run_invokes();
 				resume(0);
 				broadcast("LateUpdate");
 				resume(2);
@@ -161,12 +157,11 @@ namespace UnityEngine
 			Generation++;
 			foreach (GameObject go in s_objects.ToArray())
 				if (!go.m_destroyed && go.transform.m_parent == null) destroy_now(go);
-			s_objects.Clear(); s_behaviours.Clear(); s_coroutines.Clear(); s_invokes.Clear();
+			s_objects.Clear(); s_behaviours.Clear(); s_coroutines.Clear();
 			s_destroy_queue.Clear(); s_destroy_later.Clear(); s_scenes.Clear(); s_scene_order.Clear(); s_pending.Clear();
 			lock (s_messages) s_messages.Clear();
 			s_defer = 0; s_pending_level = null; s_level_name = ""; s_level_index = -1;
 			s_placeholder_root = null;
-			s_keep_null.Clear();
 			QuitRequested = false;
 			Time.reset();
 			Input.reset();
@@ -198,7 +193,6 @@ namespace UnityEngine
 		public static void SetDebugBuild(bool debug) { Debug.s_debug_build = debug; }
 
 		// ---- Player loop internals
-		internal static string scene_name(int index) { return index >= 0 && index < s_scene_order.Count ? s_scene_order[index] : "#" + index; }
 		internal static void request_level(string name)
 		{
 			if (s_in_frame) s_pending_level = name;
@@ -244,19 +238,6 @@ namespace UnityEngine
 		{
 			foreach (Coroutine co in s_coroutines)
 				if (co.m_owner == owner) co.m_done = true;
-		}
-
-		static void run_invokes()
-		{
-			if (s_invokes.Count == 0) return;
-			foreach (Invoked inv in s_invokes.ToArray())
-			{
-				if (inv.owner.m_destroyed) { s_invokes.Remove(inv); continue; }
-				if (Time.s_time < inv.at || !inv.owner.m_game_object.activeInHierarchy) continue;
-				if (inv.repeat > 0f) inv.at += inv.repeat; else s_invokes.Remove(inv);
-				try { invoke(inv.owner, inv.method, null, out bool found); }
-				catch (Exception e) { Debug.LogException(e, inv.owner); }
-			}
 		}
 
 		// ---- Life cycle
@@ -422,7 +403,7 @@ namespace UnityEngine
 			try
 			{
 				object r = invoke(target, name, with_value ? value : null, out bool found);
-				if (r is IEnumerator e && target is MonoBehaviour mb) mb.start(e, null);
+				if (r is IEnumerator e && target is MonoBehaviour mb) mb.start(e);
 				return found;
 			}
 			catch (Exception e)
@@ -474,20 +455,12 @@ namespace UnityEngine
 			flush_pending();
 		}
 
-		static readonly HashSet<(Component, string)> s_keep_null = new HashSet<(Component, string)>();
-
-		// Fields the scene leaves empty on purpose (a reference set to None in the inspector): no placeholder.
-		public static void KeepNull(Component component, params string[] fields)
-		{
-			foreach (string f in fields) s_keep_null.Add((component, f));
-		}
-
 		static void fill(Component c, List<Component> created)
 		{
 			foreach (FieldInfo f in Cloner.serialized_fields(c.GetType(), typeof(MonoBehaviour)))
 			{
 				Type t = f.FieldType;
-				if (f.GetValue(c) != null || s_keep_null.Contains((c, f.Name))) continue;
+				if (f.GetValue(c) != null) continue;
 				if (typeof(Object).IsAssignableFrom(t))
 				{
 					Object v = placeholder(t, f.Name, created);

@@ -18,7 +18,6 @@ namespace UnityEngine
 		public int fingerId { get; set; }
 		public Vector2 position { get; set; }
 		public Vector2 deltaPosition { get; set; }
-		public float deltaTime { get; set; }
 		public int tapCount { get; set; }
 		public TouchPhase phase { get; set; }
 	}
@@ -50,9 +49,7 @@ namespace UnityEngine
 
 		// ---- Game side
 		public static int touchCount { get { return s_touches.Length; } }
-		public static Touch[] touches { get { return (Touch[])s_touches.Clone(); } }
 		public static Touch GetTouch(int index) { return s_touches[index]; }
-		public static bool multiTouchEnabled { get; set; } = true;
 		public static bool GetKeyUp(KeyCode key) { return s_up.Contains(key); }
 		public static Vector3 acceleration { get { return s_acceleration; } }
 	}

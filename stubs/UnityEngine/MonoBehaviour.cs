@@ -9,15 +9,15 @@ namespace UnityEngine
 	{
 		internal bool m_started;
 
-		public Coroutine StartCoroutine(IEnumerator routine) { return start(routine, null); }
+		public Coroutine StartCoroutine(IEnumerator routine) { return start(routine); }
 		public Coroutine StartCoroutine(string methodName, object value = null)
 		{
 			object r = EngineHost.invoke(this, methodName, value, out bool found);
 			if (!found) { Debug.LogError("Coroutine '" + methodName + "' couldn't be started!"); return null; }
-			return r is IEnumerator e ? start(e, methodName) : null;
+			return r is IEnumerator e ? start(e) : null;
 		}
 
-		internal Coroutine start(IEnumerator routine, string method)
+		internal Coroutine start(IEnumerator routine)
 		{
 			if (routine == null) return null;
 			if (m_destroyed || !m_game_object.activeInHierarchy && !m_game_object.m_constructing)
@@ -25,30 +25,12 @@ namespace UnityEngine
 				Debug.LogError("Coroutine couldn't be started because the the game object '" + name + "' is inactive!");
 				return null;
 			}
-			Coroutine co = new Coroutine(this, routine, method);
+			Coroutine co = new Coroutine(this, routine);
 			EngineHost.s_coroutines.Add(co);
 			co.step();
 			return co;
 		}
 
-		public void StopCoroutine(string methodName)
-		{
-			foreach (Coroutine co in EngineHost.s_coroutines)
-				if (co.m_owner == this && co.m_method == methodName) co.m_done = true;
-		}
-		public void StopCoroutine(IEnumerator routine)
-		{
-			foreach (Coroutine co in EngineHost.s_coroutines)
-				if (co.m_owner == this && co.m_stack.Count > 0 && co.m_stack.ToArray()[co.m_stack.Count - 1] == routine) co.m_done = true;
-		}
-		public void StopCoroutine(Coroutine routine) { if (routine != null && routine.m_owner == this) routine.m_done = true; }
-		public void StopAllCoroutines() { EngineHost.stop_coroutines(this); }
-
-		public void Invoke(string methodName, float time) { EngineHost.s_invokes.Add(new EngineHost.Invoked { owner = this, method = methodName, at = Time.s_time + time, repeat = -1 }); }
-		public void InvokeRepeating(string methodName, float time, float repeatRate) { EngineHost.s_invokes.Add(new EngineHost.Invoked { owner = this, method = methodName, at = Time.s_time + time, repeat = repeatRate }); }
-		public void CancelInvoke() { EngineHost.s_invokes.RemoveAll(i => i.owner == this); }
-		public void CancelInvoke(string methodName) { EngineHost.s_invokes.RemoveAll(i => i.owner == this && i.method == methodName); }
-		public bool IsInvoking(string methodName) { return EngineHost.s_invokes.Exists(i => i.owner == this && i.method == methodName); }
 	}
 
 	public class YieldInstruction { }
@@ -64,7 +46,6 @@ namespace UnityEngine
 	public sealed class Coroutine : YieldInstruction
 	{
 		internal readonly MonoBehaviour m_owner;
-		internal readonly string m_method;
 		internal readonly Stack<IEnumerator> m_stack = new Stack<IEnumerator>();
 		internal bool m_done;
 		// What the coroutine waits for: null (next frame), seconds, fixed update, end of frame, another coroutine, WWW.
@@ -72,10 +53,9 @@ namespace UnityEngine
 		internal int m_wait_frame;
 		internal double m_wait_until;
 
-		internal Coroutine(MonoBehaviour owner, IEnumerator routine, string method)
+		internal Coroutine(MonoBehaviour owner, IEnumerator routine)
 		{
 			m_owner = owner;
-			m_method = method;
 			m_stack.Push(routine);
 		}
 

@@ -23,7 +23,6 @@ namespace UnityEngine
 		public string ip { get; }
 		public bool isDone { get { return !m_online || Time.s_real >= m_done_at; } }
 		public int time { get { return !m_online ? -1 : isDone ? (int)(LATENCY * 1000) : -1; } }
-		public void DestroyPing() { }
 	}
 
 	public sealed class WWW : IDisposable
@@ -64,7 +63,6 @@ namespace UnityEngine
 
 		public string url { get; }
 		public bool isDone { get { return m_done; } }
-		public float progress { get { return m_done ? 1f : 0f; } }
 		public string error { get; private set; }
 		public byte[] bytes { get; private set; } = new byte[0];
 		public string text { get { return m_done && bytes != null ? System.Text.Encoding.UTF8.GetString(bytes) : ""; } }

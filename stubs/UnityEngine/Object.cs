@@ -40,7 +40,6 @@ namespace UnityEngine
 			if (is_null(obj)) return;
 			EngineHost.schedule_destroy(obj, t);
 		}
-		public static void DestroyImmediate(Object obj) { if (!is_null(obj)) EngineHost.destroy_now(obj); }
 		public static void DontDestroyOnLoad(Object target)
 		{
 			if (is_null(target)) return;

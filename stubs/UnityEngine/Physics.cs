@@ -4,8 +4,6 @@ using System.Collections.Generic;
 namespace UnityEngine
 {
 	public enum ForceMode { Force = 0, Impulse = 1, VelocityChange = 2, Acceleration = 5 }
-	public enum RigidbodyConstraints { None = 0, FreezePositionX = 2, FreezePositionY = 4, FreezePositionZ = 8, FreezePosition = 14, FreezeRotationX = 16, FreezeRotationY = 32, FreezeRotationZ = 64, FreezeRotation = 112, FreezeAll = 126 }
-	public enum PhysicMaterialCombine { Average = 0, Minimum = 2, Multiply = 1, Maximum = 3 }
 
 	public class Rigidbody : Component
 	{
@@ -15,19 +13,13 @@ namespace UnityEngine
 		public Vector3 velocity;
 		public Vector3 angularVelocity;
 		public bool isKinematic;
-		public bool useGravity = true;
 		public bool freezeRotation;
 		public bool useConeFriction;
-		public bool detectCollisions = true;
-		public RigidbodyConstraints constraints;
-		internal bool m_sleeping;
 
 		public Vector3 position { get { return transform.position; } set { transform.position = value; } }
-		public Quaternion rotation { get { return transform.rotation; } set { transform.rotation = value; } }
 
 		public void AddForce(Vector3 force, ForceMode mode = ForceMode.Force)
 		{
-			m_sleeping = false;
 			switch (mode)
 			{
 				case ForceMode.Force: velocity += force * (Time.fixedDeltaTime / mass); break;
@@ -37,39 +29,19 @@ namespace UnityEngine
 			}
 		}
 		public void AddForce(float x, float y, float z, ForceMode mode = ForceMode.Force) { AddForce(new Vector3(x, y, z), mode); }
-		public void AddRelativeForce(Vector3 force, ForceMode mode = ForceMode.Force) { AddForce(transform.TransformDirection(force), mode); }
 		public void AddTorque(Vector3 torque, ForceMode mode = ForceMode.Force)
 		{
-			m_sleeping = false;
 			if (freezeRotation) return;
 			float k = mode == ForceMode.Force ? Time.fixedDeltaTime / mass : mode == ForceMode.Impulse ? 1f / mass : mode == ForceMode.Acceleration ? Time.fixedDeltaTime : 1f;
 			angularVelocity += torque * k;
 		}
 		public void AddTorque(float x, float y, float z, ForceMode mode = ForceMode.Force) { AddTorque(new Vector3(x, y, z), mode); }
-		public void AddExplosionForce(float explosionForce, Vector3 explosionPosition, float explosionRadius, float upwardsModifier = 0f, ForceMode mode = ForceMode.Force)
-		{
-			Vector3 d = transform.position - explosionPosition;
-			float dist = d.magnitude;
-			if (explosionRadius > 0f && dist > explosionRadius) return;
-			float falloff = explosionRadius > 0f ? 1f - dist / explosionRadius : 1f;
-			Vector3 dir = (d + Vector3.up * upwardsModifier).normalized;
-			if (dir.sqrMagnitude == 0f) dir = Vector3.up;
-			AddForce(dir * (explosionForce * falloff), mode);
-		}
 		public void MovePosition(Vector3 position) { transform.position = position; }
-		public void MoveRotation(Quaternion rotation) { transform.rotation = rotation; }
-		public void Sleep() { m_sleeping = true; velocity = Vector3.zero; angularVelocity = Vector3.zero; }
-		public void WakeUp() { m_sleeping = false; }
-		public bool IsSleeping() { return m_sleeping; }
 	}
 
 	public class PhysicMaterial : Object
 	{
 		public float dynamicFriction = 0.6f;
-		public float staticFriction = 0.6f;
-		public float bounciness;
-		public PhysicMaterialCombine frictionCombine;
-		public PhysicMaterialCombine bounceCombine;
 		public PhysicMaterial() { }
 		public PhysicMaterial(string name) { this.name = name; }
 	}
@@ -91,7 +63,6 @@ namespace UnityEngine
 			}
 			set { m_material = value; m_material_owner = this; }
 		}
-		public PhysicMaterial sharedMaterial { get { return m_material; } set { m_material = value; m_material_owner = null; } }
 		public Rigidbody attachedRigidbody
 		{
 			get
@@ -131,22 +102,12 @@ namespace UnityEngine
 		public Rigidbody rigidbody { get { return collider != null ? collider.attachedRigidbody : null; } }
 	}
 
-	public struct ContactPoint
-	{
-		public Vector3 point { get; set; }
-		public Vector3 normal { get; set; }
-		public Collider thisCollider { get; set; }
-		public Collider otherCollider { get; set; }
-	}
-
 	// A contact, made by the host when it delivers OnCollisionEnter.
 	public class Collision
 	{
 		public Collision() { }
 		public Collision(Collider other) { collider = other; }
 		public Collider collider { get; set; }
-		public Vector3 relativeVelocity { get; set; }
-		public ContactPoint[] contacts { get; set; } = new ContactPoint[0];
 		public GameObject gameObject { get { return collider != null ? collider.gameObject : null; } }
 		public Transform transform { get { return collider != null ? collider.transform : null; } }
 		public Rigidbody rigidbody { get { return collider != null ? collider.attachedRigidbody : null; } }
@@ -157,7 +118,6 @@ namespace UnityEngine
 		public static Vector3 gravity { get; set; } = new Vector3(0f, -9.81f, 0f);
 		public static int solverIterationCount { get; set; } = 6;
 		public const int DefaultRaycastLayers = -5;
-		public const int IgnoreRaycastLayer = 4;
 
 		static Collider s_hit_collider;
 		static Vector3 s_hit_point;
@@ -183,7 +143,6 @@ namespace UnityEngine
 			hitInfo.normal = -direction.normalized;
 			return true;
 		}
-		public static bool Raycast(Ray ray, float distance = Mathf.Infinity, int layerMask = DefaultRaycastLayers) { return Raycast(ray, out RaycastHit hit, distance, layerMask); }
 
 		public static Collider[] OverlapSphere(Vector3 position, float radius, int layerMask = -1)
 		{

@@ -50,7 +50,6 @@ namespace UnityEngine
 		public static string GetString(string key, string defaultValue = "") { lock (s_lock) return store.strings.TryGetValue(key, out string v) ? v : defaultValue; }
 		public static bool HasKey(string key) { lock (s_lock) { Store s = store; return s.ints.ContainsKey(key) || s.floats.ContainsKey(key) || s.strings.ContainsKey(key); } }
 		public static void DeleteKey(string key) { lock (s_lock) remove(store, key); }
-		public static void DeleteAll() { lock (s_lock) { Store s = store; s.ints.Clear(); s.floats.Clear(); s.strings.Clear(); } }
 		public static void Save()
 		{
 			lock (s_lock)

@@ -13,8 +13,6 @@ namespace UnityEngine
 		static readonly Dictionary<string, Object> s_loaded = new Dictionary<string, Object>();
 
 		internal static void reset() { s_loaded.Clear(); }
-		public static Object Load(string path) { return Load(path, typeof(Object)); }
-		public static T Load<T>(string path) where T : Object { return Load(path, typeof(T)) as T; }
 		public static Object Load(string path, Type systemTypeInstance)
 		{
 			string file = Path.Combine(AppContext.BaseDirectory, "Resources", path + ".json");
