@@ -10,7 +10,6 @@ public class UIMultiPopupList : MonoBehaviour
 	public List<string> items = new List<string>();
 
 	private string m_selection = null;
-	private bool m_is_open = false;
 
 	public string selection
 	{
@@ -30,14 +29,13 @@ public class UIMultiPopupList : MonoBehaviour
 		send_selection_change();
 	}
 
+	// Nothing draws the list here, so opening and closing change nothing.
 	public void Open()
 	{
-		m_is_open = true;
 	}
 
 	public void Close()
 	{
-		m_is_open = false;
 	}
 
 	private void send_selection_change()

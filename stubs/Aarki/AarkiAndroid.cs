@@ -1,17 +1,10 @@
 // Stand-in for the Aarki Android offer-wall plug-in (AarkiAndroid): the wall is shown; the user's balance (a running total) is the setting GAME_OFFERWALL_POINTS (default 0).
-using System;
 using UnityEngine;
 
 public static class AarkiAndroid
 {
 	// Read once per process.
-	private static int s_balance = read_points_setting();
-
-	private static int read_points_setting()
-	{
-		int points;
-		return int.TryParse(Environment.GetEnvironmentVariable("GAME_OFFERWALL_POINTS"), out points) ? Math.Max(points, 0) : 0;
-	}
+	private static int s_balance = PluginCallbacks.offerwall_points();
 
 	public static void registerApp(string securityKey, string appId)
 	{

@@ -3,7 +3,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.IO;
-using System.Linq;
 using UnityEngine;
 
 // File format: {"user":{"id","name"}, "friends":[{"id","name","installed"}],
@@ -73,6 +72,14 @@ public static class FacebookAndroid
 		return Application.internetReachability == NetworkReachability.NotReachable;
 	}
 
+	// Why the signed-in calls fail now, or null.
+	private static string session_error()
+	{
+		if (!isSessionValid())
+			return "not signed in";
+		return offline() ? "offline" : null;
+	}
+
 	public static bool isSessionValid()
 	{
 		string error;
@@ -113,26 +120,27 @@ public static class FacebookAndroid
 	{
 		string error;
 		Hashtable account = data(out error);
+		if (error == null)
+			error = session_error();
 		object result = null;
-		if (error == null && !isSessionValid())
-			error = "not signed in";
-		else if (error == null && offline())
-			error = "offline";
-		else if (error == null && httpMethod == "DELETE")
+		if (error == null)
 		{
-			Hashtable session = load_session();
-			((ArrayList)session["deleted"]).Add(graphPath);
-			save_session(session);
-			result = true;
+			if (httpMethod == "DELETE")
+			{
+				Hashtable session = load_session();
+				((ArrayList)session["deleted"]).Add(graphPath);
+				save_session(session);
+				result = true;
+			}
+			else if (graphPath == "me")
+				result = account["user"];
+			else if (graphPath == "me/friends")
+				result = graph_list(account["friends"] as ArrayList);
+			else if (graphPath == "me/apprequests")
+				result = graph_list(pending_requests(account));
+			else
+				error = "unknown graph path " + graphPath;
 		}
-		else if (error == null && graphPath == "me")
-			result = account["user"];
-		else if (error == null && graphPath == "me/friends")
-			result = graph_list(account["friends"] as ArrayList);
-		else if (error == null && graphPath == "me/apprequests")
-			result = graph_list(pending_requests(account));
-		else if (error == null)
-			error = "unknown graph path " + graphPath;
 		Debug.Log("Facebook.graphRequest(" + httpMethod + " " + graphPath + "): " + (error ?? describe(result)));
 		PluginCallbacks.later(() => completionHandler(error, result));
 	}
@@ -149,12 +157,8 @@ public static class FacebookAndroid
 	/// Prints the dialog and its parameters, then answers through FacebookManager as if the user sent it.
 	public static void showDialog(string dialogType, Dictionary<string, string> parameters)
 	{
-		string line = "Facebook.showDialog(" + dialogType + ", {" + string.Join(", ", parameters.Select(p => p.Key + "=" + p.Value)) + "})";
-		string error = null;
-		if (!isSessionValid())
-			error = "not signed in";
-		else if (offline())
-			error = "offline";
+		string line = "Facebook.showDialog(" + dialogType + ", " + PluginCallbacks.describe(parameters) + ")";
+		string error = session_error();
 		if (error != null)
 		{
 			Debug.Log(line + ": failed: " + error);

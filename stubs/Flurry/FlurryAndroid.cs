@@ -1,6 +1,5 @@
 // Stand-in for the Flurry Android analytics plug-in (FlurryAndroid): each call prints one line with its name and parameters.
 using System.Collections.Generic;
-using System.Linq;
 using UnityEngine;
 
 public static class FlurryAndroid
@@ -32,13 +31,6 @@ public static class FlurryAndroid
 
 	public static void logEvent(string eventName, Dictionary<string, string> parameters)
 	{
-		Debug.Log("Flurry.logEvent(" + eventName + ", " + format(parameters) + ")");
-	}
-
-	private static string format(Dictionary<string, string> parameters)
-	{
-		if (parameters == null)
-			return "null";
-		return "{" + string.Join(", ", parameters.Select(p => p.Key + "=" + p.Value)) + "}";
+		Debug.Log("Flurry.logEvent(" + eventName + ", " + PluginCallbacks.describe(parameters) + ")");
 	}
 }

@@ -1,6 +1,5 @@
 // Stand-in for the Kontagent analytics plug-in (KontagentBinding): each call prints one line with its name and parameters.
 using System.Collections.Generic;
-using System.Linq;
 using UnityEngine;
 
 public static class KontagentBinding
@@ -17,23 +16,16 @@ public static class KontagentBinding
 
 	public static void customEvent(string eventName, Dictionary<string, string> parameters)
 	{
-		Debug.Log("Kontagent.customEvent(" + eventName + ", " + format(parameters) + ")");
+		Debug.Log("Kontagent.customEvent(" + eventName + ", " + PluginCallbacks.describe(parameters) + ")");
 	}
 
 	public static void sendDeviceInformation(Dictionary<string, string> parameters)
 	{
-		Debug.Log("Kontagent.sendDeviceInformation(" + format(parameters) + ")");
+		Debug.Log("Kontagent.sendDeviceInformation(" + PluginCallbacks.describe(parameters) + ")");
 	}
 
 	public static void disableDebug()
 	{
 		Debug.Log("Kontagent.disableDebug()");
-	}
-
-	private static string format(Dictionary<string, string> parameters)
-	{
-		if (parameters == null)
-			return "null";
-		return "{" + string.Join(", ", parameters.Select(p => p.Key + "=" + p.Value)) + "}";
 	}
 }

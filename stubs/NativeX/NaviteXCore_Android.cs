@@ -1,18 +1,11 @@
 // Stand-in for the NativeX Android offer-wall plug-in (NaviteXCore_Android, spelled as the game calls it): the wall is shown; redeeming transfers the balance, which starts at the setting GAME_OFFERWALL_POINTS (default 0).
-using System;
 using System.Collections.Generic;
 using UnityEngine;
 
 public static class NaviteXCore_Android
 {
 	// Read once per process; redeeming transfers it all.
-	private static int s_balance = read_points_setting();
-
-	private static int read_points_setting()
-	{
-		int points;
-		return int.TryParse(Environment.GetEnvironmentVariable("GAME_OFFERWALL_POINTS"), out points) ? Math.Max(points, 0) : 0;
-	}
+	private static int s_balance = PluginCallbacks.offerwall_points();
 
 	public static void initialization(int appId, string displayName, string packageName, string publisherId, bool testMode)
 	{

@@ -1,6 +1,7 @@
-// Stand-in for the native side of the phone plug-ins: delivers their answers to the game on a later frame, as UnitySendMessage does.
+// Stand-in for the native side of the phone plug-ins: delivers their answers to the game on a later frame, as UnitySendMessage does; the offer walls' points setting; the parameters as the plug-ins' log lines print them.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 
 public class PluginCallbacks : MonoBehaviour
@@ -21,6 +22,21 @@ public class PluginCallbacks : MonoBehaviour
 			s_instance = holder.AddComponent<PluginCallbacks>();
 		}
 		s_waiting.Add(action);
+	}
+
+	/// The offer walls' points: the setting GAME_OFFERWALL_POINTS, default 0.
+	public static int offerwall_points()
+	{
+		int points;
+		return int.TryParse(Environment.GetEnvironmentVariable("GAME_OFFERWALL_POINTS"), out points) ? Math.Max(points, 0) : 0;
+	}
+
+	/// {key=value, ...}, or null.
+	public static string describe(Dictionary<string, string> parameters)
+	{
+		if (parameters == null)
+			return "null";
+		return "{" + string.Join(", ", parameters.Select(p => p.Key + "=" + p.Value)) + "}";
 	}
 
 	private void Update()

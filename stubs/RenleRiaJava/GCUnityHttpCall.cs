@@ -92,7 +92,7 @@ namespace RenleRiaJava
 						int status = (int)response.StatusCode;
 						string headers = headers_of(response);
 						store = () => _renleria_set_http_call_result(call_id, status, text, headers);
-						line += " -> " + (int)response.StatusCode + " " + clip(text);
+						line += " -> " + status + " " + clip(text);
 					}
 					reply = "http_call_finished";
 				}

@@ -10,7 +10,6 @@ namespace RenleRiaJava
 		private static PluginUtilities s_instance;
 
 		private int m_log_level;
-		private string m_default_target;
 
 		public static PluginUtilities instance()
 		{
@@ -25,9 +24,9 @@ namespace RenleRiaJava
 			m_log_level = level;
 		}
 
+		// the stand-in sends no messages of its own, so it keeps no target
 		public void set_default_message_target(string target)
 		{
-			m_default_target = target;
 		}
 
 		// a line for each message at or above the level; NONE and above print nothing

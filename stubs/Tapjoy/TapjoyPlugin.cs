@@ -21,12 +21,6 @@ public static class TapjoyPlugin
 	// The player's point balance on the Tapjoy server; each visit of the wall adds the setting's points.
 	private static int s_balance = 0;
 
-	private static int read_points_setting()
-	{
-		int points;
-		return int.TryParse(Environment.GetEnvironmentVariable("GAME_OFFERWALL_POINTS"), out points) ? Math.Max(points, 0) : 0;
-	}
-
 	private static bool offline()
 	{
 		return Application.internetReachability == NetworkReachability.NotReachable;
@@ -44,7 +38,7 @@ public static class TapjoyPlugin
 	public static void ShowOffers()
 	{
 		if (!offline())
-			s_balance += read_points_setting();
+			s_balance += PluginCallbacks.offerwall_points();
 		Debug.Log("TapjoyPlugin.ShowOffers: " + (offline() ? "failed, offline" : "offer wall shown, then closed; balance " + s_balance));
 		if (offline())
 			PluginCallbacks.later(() => { if (showOffersFailed != null) showOffersFailed(); });

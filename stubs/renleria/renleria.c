@@ -354,34 +354,6 @@ static http_entry *find_entry(int call_id, int create)
 	return e;
 }
 
-/* Copy of a JSON text whose object keys are lower-cased. */
-static char *lower_json_keys(const char *json)
-{
-	char *r = dup_str(json);
-	if (!r)
-		return NULL;
-	for (char *p = r; *p; p++) {
-		if (*p != '"')
-			continue;
-		char *start = ++p;
-		while (*p && *p != '"') {
-			if (*p == '\\' && p[1])
-				p++;
-			p++;
-		}
-		if (!*p)
-			break;
-		char *q = p + 1;
-		while (*q == ' ' || *q == '\t' || *q == '\r' || *q == '\n')
-			q++;
-		if (*q == ':')
-			for (char *k = start; k < p; k++)
-				if (*k >= 'A' && *k <= 'Z')
-					*k = (char)(*k - 'A' + 'a');
-	}
-	return r;
-}
-
 static size_t json_escaped(char *out, const char *s)
 {
 	size_t n = 0;
@@ -415,7 +387,7 @@ void _renleria_set_http_call_result(int call_id, int status, const char *data, c
 		free(e->headers);
 		e->status = status;
 		e->data = data ? dup_str(data) : NULL;
-		e->headers = headers_json ? lower_json_keys(headers_json) : NULL;
+		e->headers = headers_json ? dup_str(headers_json) : NULL;
 	}
 	pthread_mutex_unlock(&s_calls_lock);
 }

@@ -30,6 +30,7 @@ namespace RenleRiaServer
 		private const string SUCCESS_TRUE = "1";
 		private const string SUCCESS_FALSE = "0";
 		private const string SUCCESS_ALREADY = "-1";
+		private const int HTTP_FAILED = 599;
 
 		private class PostedScore
 		{
@@ -60,9 +61,7 @@ namespace RenleRiaServer
 		private List<PostedScore> m_scores = new List<PostedScore>();
 		private HashSet<string> m_post_ids = new HashSet<string>();
 		private HttpListener m_listener;
-		private Thread m_thread;
 		private int m_fail_count;
-		private int m_fail_status;
 
 		public Action<string> Log = Console.WriteLine;
 
@@ -97,9 +96,9 @@ namespace RenleRiaServer
 			m_listener = new HttpListener();
 			m_listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
 			m_listener.Start();
-			m_thread = new Thread(accept_loop);
-			m_thread.IsBackground = true;
-			m_thread.Start();
+			Thread thread = new Thread(accept_loop);
+			thread.IsBackground = true;
+			thread.Start();
 		}
 
 		public void Stop()
@@ -111,22 +110,21 @@ namespace RenleRiaServer
 			m_listener = null;
 		}
 
-		// test switch: the next `count` requests are answered with `status` (599 asks the SDK to retry)
-		public void fail_next(int count, int status = 599)
+		// test switch: the next `count` requests are answered with 599, which asks the SDK to retry
+		public void fail_next(int count)
 		{
 			lock (m_lock) {
 				m_fail_count = count;
-				m_fail_status = status;
 			}
 		}
 
-		// the score total the server holds for one user and board (0 = every board)
+		// the score total the server holds for one user and board
 		public long get_lifetime_score(string user_id, string user_type, int type)
 		{
 			long total = 0;
 			lock (m_lock) {
 				foreach (PostedScore s in m_scores) {
-					if (s.user_id == user_id && s.user_type == user_type && (type == 0 || s.type == type)) {
+					if (s.user_id == user_id && s.user_type == user_type && s.type == type) {
 						total += s.score;
 					}
 				}
@@ -190,7 +188,7 @@ namespace RenleRiaServer
 					return null;
 				}
 				--m_fail_count;
-				return error_reply(m_fail_status, m_fail_status.ToString(), "failure asked by the test switch");
+				return error_reply(HTTP_FAILED, HTTP_FAILED.ToString(), "failure asked by the test switch");
 			}
 		}
 
