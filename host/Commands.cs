@@ -147,14 +147,16 @@ namespace Host
 		void Run(int frames)
 		{
 			for (int i = 0; i < frames && !EngineHost.QuitRequested; i++) EngineHost.Frame();
-			Output("ran " + frames + " frames, game time " + Time.time.ToString("0.00", CultureInfo.InvariantCulture) + " s");
+			Output("ran " + frames + " frames, game time " + GameTime());
 		}
 
 		void Wait(float seconds)
 		{
 			EngineHost.RunSeconds(seconds);
-			Output("waited " + seconds.ToString(CultureInfo.InvariantCulture) + " s, game time " + Time.time.ToString("0.00", CultureInfo.InvariantCulture) + " s");
+			Output("waited " + seconds.ToString(CultureInfo.InvariantCulture) + " s, game time " + GameTime());
 		}
+
+		static string GameTime() { return Time.time.ToString("0.00", CultureInfo.InvariantCulture) + " s"; }
 
 		void Sleep(float seconds)
 		{
@@ -168,7 +170,7 @@ namespace Host
 				double ahead = frames / (double)rate - watch.Elapsed.TotalSeconds;
 				if (ahead > 0) System.Threading.Thread.Sleep(TimeSpan.FromSeconds(ahead));
 			}
-			Output("slept " + seconds.ToString(CultureInfo.InvariantCulture) + " s of real time, game time " + Time.time.ToString("0.00", CultureInfo.InvariantCulture) + " s");
+			Output("slept " + seconds.ToString(CultureInfo.InvariantCulture) + " s of real time, game time " + GameTime());
 		}
 
 		void SdkLog(string level)
@@ -184,51 +186,38 @@ namespace Host
 		void Touch(string[] args)
 		{
 			GameObject go = Resolve(Arg(args, 1));
-			Collider collider = go.GetComponent<Collider>();
-			if (collider == null) throw new CommandError(PathOf(go) + " has no collider to touch");
-			if (!go.activeInHierarchy || !collider.enabled) throw new CommandError(PathOf(go) + " is not active, a touch can't reach it");
 			Vector3 point = go.transform.position;
 			if (args.Length >= 5) point = new Vector3(Float(args, 2, 0f), Float(args, 3, 0f), Float(args, 4, 0f));
-			Vector2 screen = ScreenPoint(point);
-			UICamera.hoveredObject = null;
-			Physics.SetRaycastHit(collider, point);
-			try
-			{
-				Input.SetTouches(new UnityEngine.Touch { fingerId = 0, position = screen, phase = TouchPhase.Began, tapCount = 1 });
-				EngineHost.Frame();
-				Input.SetTouches(new UnityEngine.Touch { fingerId = 0, position = screen, phase = TouchPhase.Ended, tapCount = 1 });
-				EngineHost.Frame();
-			}
-			finally
-			{
-				Input.SetTouches();
-				Physics.ClearRaycastHit();
-			}
+			Finger(go, point, Vector2.zero, 0);
 			Output("touched " + PathOf(go) + " at " + Format(point));
 		}
 
 		void Drag(string path, float dx, float dy, int frames)
 		{
 			GameObject go = Resolve(path);
+			Finger(go, go.transform.position, new Vector2(dx / Math.Max(frames, 1), dy / Math.Max(frames, 1)), Math.Max(frames, 1));
+			Output("dragged " + PathOf(go) + " by " + Format(new Vector2(dx, dy)));
+		}
+
+		// A finger down on the object's collider at the point, moved `step` screen pixels in each of `moves` frames, then up.
+		static void Finger(GameObject go, Vector3 point, Vector2 step, int moves)
+		{
 			Collider collider = go.GetComponent<Collider>();
 			if (collider == null) throw new CommandError(PathOf(go) + " has no collider to touch");
 			if (!go.activeInHierarchy || !collider.enabled) throw new CommandError(PathOf(go) + " is not active, a touch can't reach it");
-			if (frames < 1) frames = 1;
-			Vector3 point = go.transform.position;
 			Vector2 start = ScreenPoint(point);
-			Vector2 step = new Vector2(dx / frames, dy / frames);
 			UICamera.hoveredObject = null;
 			Physics.SetRaycastHit(collider, point);
 			try
 			{
 				Input.SetTouches(new UnityEngine.Touch { fingerId = 0, position = start, phase = TouchPhase.Began, tapCount = 1 });
 				EngineHost.Frame();
-				for (int i = 1; i <= frames; i++)
+				for (int i = 1; i <= moves; i++)
 				{
 					Input.SetTouches(new UnityEngine.Touch { fingerId = 0, position = start + step * i, deltaPosition = step, phase = TouchPhase.Moved, tapCount = 1 });
 					EngineHost.Frame();
 				}
-				Input.SetTouches(new UnityEngine.Touch { fingerId = 0, position = start + step * frames, phase = TouchPhase.Ended, tapCount = 1 });
+				Input.SetTouches(new UnityEngine.Touch { fingerId = 0, position = start + step * moves, phase = TouchPhase.Ended, tapCount = 1 });
 				EngineHost.Frame();
 			}
 			finally
@@ -236,7 +225,6 @@ namespace Host
 				Input.SetTouches();
 				Physics.ClearRaycastHit();
 			}
-			Output("dragged " + PathOf(go) + " by " + Format(new Vector2(dx, dy)));
 		}
 
 		static Vector2 ScreenPoint(Vector3 world)
@@ -381,21 +369,20 @@ namespace Host
 			return all;
 		}
 
-		static IEnumerable<GameObject> InactiveRoots()
+		static List<GameObject> InactiveRoots()
 		{
 			// The engine keeps every object in one list; inactive roots are only reachable there.
 			FieldInfo f = typeof(EngineHost).GetField("s_objects", BindingFlags.Static | BindingFlags.NonPublic);
-			FieldInfo prefab = typeof(GameObject).GetField("m_prefab", BindingFlags.Instance | BindingFlags.NonPublic);
-			if (f == null) yield break;
 			List<GameObject> roots = new List<GameObject>();
+			if (f == null) return roots;
 			foreach (object o in (IEnumerable)f.GetValue(null))
 			{
 				GameObject go = o as GameObject;
 				if (go == null || go.transform.parent != null) continue;
-				if (prefab != null && (bool)prefab.GetValue(go)) continue;
+				if (s_prefab_flag != null && (bool)s_prefab_flag.GetValue(go)) continue;
 				roots.Add(go);
 			}
-			foreach (GameObject go in roots) yield return go;
+			return roots;
 		}
 
 		static readonly FieldInfo s_prefab_flag = typeof(GameObject).GetField("m_prefab", BindingFlags.Instance | BindingFlags.NonPublic);
@@ -430,7 +417,6 @@ namespace Host
 			int index = 0;
 			int hash = path.LastIndexOf('#');
 			if (hash > 0 && int.TryParse(path.Substring(hash + 1), NumberStyles.Integer, CultureInfo.InvariantCulture, out index)) path = path.Substring(0, hash);
-			else index = 0;
 			if (index == 0)
 			{
 				GameObject found = GameObject.Find(path);
@@ -442,31 +428,26 @@ namespace Host
 			throw new CommandError("no object " + path + (index > 0 ? "#" + index : string.Empty));
 		}
 
+		/// <summary>Every object of the scene in scene order, active ones first.</summary>
+		static List<GameObject> ActiveFirst()
+		{
+			List<GameObject> all = AllObjects();
+			List<GameObject> ordered = all.FindAll(go => go.activeInHierarchy);
+			ordered.AddRange(all.FindAll(go => !go.activeInHierarchy));
+			return ordered;
+		}
+
 		/// <summary>The objects at that path, in scene order, active ones first.</summary>
 		static List<GameObject> Matches(string path)
 		{
-			List<GameObject> all = AllObjects();
-			List<GameObject> matches = new List<GameObject>();
-			foreach (bool active in new[] { true, false })
-				foreach (GameObject go in all)
-				{
-					if (go.activeInHierarchy != active) continue;
-					string full = PathOf(go);
-					if (path.StartsWith("/") ? full == path : (full.EndsWith("/" + path)))
-						matches.Add(go);
-				}
-			return matches;
+			return ActiveFirst().FindAll(go => path.StartsWith("/") ? PathOf(go) == path : PathOf(go).EndsWith("/" + path));
 		}
 
 		void Find(string name)
 		{
 			int count = 0;
 			Dictionary<string, int> seen = new Dictionary<string, int>();
-			List<GameObject> all = AllObjects();
-			List<GameObject> ordered = new List<GameObject>();
-			foreach (bool active in new[] { true, false })
-				foreach (GameObject go in all)
-					if (go.activeInHierarchy == active) ordered.Add(go);
+			List<GameObject> ordered = ActiveFirst();
 			Dictionary<string, int> totals = new Dictionary<string, int>();
 			foreach (GameObject go in ordered)
 			{

@@ -204,7 +204,7 @@ namespace Host
 			public GameObject coin_box, prize_sparkle, puzzle_piece_fx, giant_coin_fx;
 			public GameObject[][] prizes;
 			public ParticleSystem prize_box_particles;
-			public GameObject popup_out_of_coins, popup_out_of_coins_no_free, popup_iap_sale, popup_buy_dozer_dollars;
+			public GameObject popup_out_of_coins, popup_out_of_coins_no_free, popup_iap_sale;
 			public GameObject popup_prize_tier_upgrade, popup_puzzle_screen_locked, popup_insufficient_dd;
 			public GameObject popup_piece_collected, popup_piece_uncollected, popup_ride_piece_collected;
 			public GameObject popup_puzzle_locked, popup_pay_to_unlock;
@@ -239,8 +239,7 @@ namespace Host
 				if (i < 0 || p.special_coins[i] != null) continue;
 				p.special_coins[i] = t == Coin.Type.Gold ? p.gold_coin : CoinPrefab("Coin_" + t, t, false);
 			}
-			foreach (GameObject giant in new[] { p.special_coins[Coin.type_to_index(Coin.Type.Giant)] })
-				giant.transform.localScale = new Vector3(3f, 3f, 1.5f);
+			p.special_coins[Coin.type_to_index(Coin.Type.Giant)].transform.localScale = new Vector3(3f, 3f, 1.5f);
 			p.gift_coin = p.special_coins[Coin.type_to_index(Coin.Type.Orange)];
 
 			p.coin_box = Prefab("CoinBox");
@@ -292,7 +291,6 @@ namespace Host
 			p.popup_out_of_coins_no_free = Popup<PopupWindowOutOfCoins>("Popup_OutOfCoinsNoFree");
 			OutOfCoinsButtons(p.popup_out_of_coins_no_free, false);
 			p.popup_iap_sale = Popup<PopupWindowIAPSale>("Popup_IAPSale", "Yes", "No");
-			p.popup_buy_dozer_dollars = p.popup_insufficient_dd;
 			p.popup_prize_tier_upgrade = Popup<PopupWindowPrizeTierUpgrade>("Popup_PrizeTierUpgrade", "Yes", "No");
 			{
 				PopupWindowPrizeTierUpgrade c = p.popup_prize_tier_upgrade.GetComponent<PopupWindowPrizeTierUpgrade>();
@@ -490,7 +488,7 @@ namespace Host
 			Set(coin_wall, "m_active_position_z", Value<PlatformFloat>("m_default", -2.5f));
 			Set(coin_wall, "m_inactive_position_z", Value<PlatformFloat>("m_default", -2.2f));
 
-			m.floor = Child(m.root, PuzzleManagerFloorName(), new Vector3(0f, 0f, -0.5f));
+			m.floor = Child(m.root, "MBP_Floor", new Vector3(0f, 0f, -0.5f));
 			BoxCollider floor_collider = Box(m.floor, new Vector3(2.8f, 0.1f, 4.5f));
 			floor_collider.material = new PhysicMaterial();
 			Renderer(m.floor);
@@ -543,8 +541,6 @@ namespace Host
 			Set(pan, "m_coin_drop_limiter", m.coin_drop_limiter);
 			return m;
 		}
-
-		static string PuzzleManagerFloorName() { return "MBP_Floor"; }
 
 		// =====================================================================================================
 		// Level bonuses, case studies, notifications
@@ -612,22 +608,18 @@ namespace Host
 			Type kind = typeof(NotificationsManager).GetNestedType("NotificationType", System.Reflection.BindingFlags.NonPublic);
 			Func<string, string, string, bool, object> param = (body, sent, success, dd) =>
 				Value(parameters, "alertBody", body, "sentValue", sent, "successValue", success, "rewardsDozerDollar", dd);
+			// Set turns the object arrays into the fields' array types.
 			Func<string, string, string, bool, bool, object[], object> make = (type, offset, event_name, after_max, clamp, ps) =>
-			{
-				Array arr = Array.CreateInstance(parameters, ps.Length);
-				for (int i = 0; i < ps.Length; i++) arr.SetValue(ps[i], i);
-				return Value(notification, "type", Enum.Parse(kind, type), "parameters", arr, "timeOffset", offset, "eventName", event_name,
+				Value(notification, "type", Enum.Parse(kind, type), "parameters", ps, "timeOffset", offset, "eventName", event_name,
 					"parameterName", "notification", "onlyAfterMaxRegen", after_max, "clampTimeRange", clamp);
-			};
-			Array list = Array.CreateInstance(notification, 3);
-			list.SetValue(make("MaxRegen", "00:00:00", "MaxRegenNotification", false, false,
-				new[] { param("Your coins are back to {0}! Come and drop them.", "max_regen_sent", "max_regen_opened", true) }), 0);
-			list.SetValue(make("Timed", "1.00:00:00", "DailyNotification", false, true,
-				new[] { param("Your prizes are waiting. Come back and play!", "daily_sent", "daily_opened", true),
-					param("A free dozer dollar is waiting for you!", "daily_dd_sent", "daily_dd_opened", true) }), 1);
-			list.SetValue(make("Timed", "3.00:00:00", "ComeBackNotification", true, true,
-				new[] { param("The machine is full of coins. Come back and play!", "comeback_sent", "comeback_opened", false) }), 2);
-			Set(manager, "m_notifications", list);
+			Set(manager, "m_notifications", new[] {
+				make("MaxRegen", "00:00:00", "MaxRegenNotification", false, false,
+					new[] { param("Your coins are back to {0}! Come and drop them.", "max_regen_sent", "max_regen_opened", true) }),
+				make("Timed", "1.00:00:00", "DailyNotification", false, true,
+					new[] { param("Your prizes are waiting. Come back and play!", "daily_sent", "daily_opened", true),
+						param("A free dozer dollar is waiting for you!", "daily_dd_sent", "daily_dd_opened", true) }),
+				make("Timed", "3.00:00:00", "ComeBackNotification", true, true,
+					new[] { param("The machine is full of coins. Come back and play!", "comeback_sent", "comeback_opened", false) }) });
 			Set(manager, "m_minimum_notification_time_weekday", "09:00:00");
 			Set(manager, "m_maximum_notification_time_weekday", "21:00:00");
 			Set(manager, "m_minimum_notification_time_weekend", "10:00:00");

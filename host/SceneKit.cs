@@ -47,11 +47,6 @@ namespace Host
 			return c != null && typeof(T) == c.GetType() && !(c is MonoBehaviour) ? c : go.AddComponent<T>();
 		}
 
-		public static Component Add(GameObject go, Type type)
-		{
-			return go.AddComponent(type);
-		}
-
 		/// <summary>A box collider (a trigger when asked).</summary>
 		public static BoxCollider Box(GameObject go, Vector3 size, bool trigger = false)
 		{

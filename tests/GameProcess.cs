@@ -2,9 +2,13 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.IO;
 using System.Reflection;
 using System.Runtime.CompilerServices;
+using System.Threading;
+using Host;
 using UnityEngine;
+using Xunit;
 
 /// <summary>
 /// The game keeps loaded-once flags, caches, singletons and event lists in static fields, which a phone clears by
@@ -84,5 +88,47 @@ public static class GameProcess
 			if (!s.field.IsInitOnly) s.field.SetValue(null, v);
 		}
 		EngineHost.DataPath = data_dir;
+	}
+
+	/// <summary>A saved logoff time far ahead: an existing player with no offline coins due.</summary>
+	public const string LOGOFF_LATER = "662380416000000000";
+
+	/// <summary>A new data folder (not made yet) for one test's game.</summary>
+	public static string NewDataDir(string name) { return Path.Combine(Path.GetTempPath(), name + "-" + Guid.NewGuid().ToString("N")); }
+
+	/// <summary>A test's end: the engine reset and the test's data folder deleted.</summary>
+	public static void End(string data_dir)
+	{
+		EngineHost.Reset();
+		try { Directory.Delete(data_dir, true); } catch (IOException) { }
+	}
+
+	/// <summary>Sets these key, value pairs as player prefs (int, float or string; null deletes the key).</summary>
+	public static void SetPrefs(params object[] key_value)
+	{
+		for (int i = 0; i < key_value.Length; i += 2)
+			if (key_value[i + 1] is int n) PlayerPrefs.SetInt((string)key_value[i], n);
+			else if (key_value[i + 1] is float f) PlayerPrefs.SetFloat((string)key_value[i], f);
+			else if (key_value[i + 1] == null) PlayerPrefs.DeleteKey((string)key_value[i]);
+			else PlayerPrefs.SetString((string)key_value[i], (string)key_value[i + 1]);
+	}
+
+	/// <summary>The first moments of a started game: an existing player passes the welcome screen.</summary>
+	public static void PassWelcome(Commands commands, bool existing_player)
+	{
+		commands.Execute(existing_player ? "wait 2" : "run 3");
+		if (existing_player) commands.Execute("touch /Menus/WelcomeScreen/B_Continue");
+	}
+
+	/// <summary>Frames of the player loop (the HTTP calls run on their own threads) until done; fails after 15 s of real time.</summary>
+	public static void RunUntil(Func<bool> done, Func<string> timeout_message)
+	{
+		DateTime deadline = DateTime.UtcNow.AddSeconds(15);
+		while (!done())
+		{
+			Assert.True(DateTime.UtcNow < deadline, timeout_message());
+			EngineHost.Frame();
+			Thread.Sleep(2);
+		}
 	}
 }

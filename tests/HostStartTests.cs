@@ -11,7 +11,7 @@ public class HostStartTests
 	[Fact]
 	public void start_reaches_main_initializes_every_system_and_a_second_start_restores_the_saved_game()
 	{
-		string data = Path.Combine(Path.GetTempPath(), "host-start-" + Guid.NewGuid().ToString("N"));
+		string data = GameProcess.NewDataDir("host-start");
 		try
 		{
 			GameProcess.Fresh(data);
@@ -56,8 +56,7 @@ public class HostStartTests
 		}
 		finally
 		{
-			EngineHost.Reset();
-			try { Directory.Delete(data, true); } catch (IOException) { }
+			GameProcess.End(data);
 		}
 	}
 }

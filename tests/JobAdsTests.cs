@@ -14,7 +14,7 @@ public class JobAdsTests : IDisposable
 		"\"floats\":{\"s_sp_coin_x0\":-0.3,\"s_sp_coin_y0\":0.17,\"s_sp_coin_z0\":-1.9,\"s_sp_coin_ax0\":90.0}," +
 		"\"strings\":{\"logoff_time\":\"662380416000000000\"}}";
 
-	readonly string m_data = Path.Combine(Path.GetTempPath(), "job-ads-" + Guid.NewGuid().ToString("N"));
+	readonly string m_data = GameProcess.NewDataDir("job-ads");
 	readonly List<string> m_log = new List<string>();
 	Commands m_commands;
 

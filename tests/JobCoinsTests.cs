@@ -1,8 +1,5 @@
 // Coin play through the start: drop, plow, pan payouts and specials, gutter and shake, streaks, XP and level bonuses, coin box and tips.
 using System;
-using System.Collections.Generic;
-using System.IO;
-using System.Reflection;
 using Host;
 using UnityEngine;
 using Xunit;
@@ -10,29 +7,18 @@ using Xunit;
 [Collection("Game engine")]
 public class JobCoinsTests : IDisposable
 {
-	readonly string m_data = Path.Combine(Path.GetTempPath(), "job-coins-" + Guid.NewGuid().ToString("N"));
+	readonly string m_data = GameProcess.NewDataDir("job-coins");
 	readonly Commands m_commands = new Commands { Output = _ => { } };
 
-	// Far in the future: an existing player with no offline coins due.
-	const string LOGOFF_LATER = "662380416000000000";
-
-	public void Dispose()
-	{
-		EngineHost.Reset();
-		try { Directory.Delete(m_data, true); } catch (IOException) { }
-	}
+	public void Dispose() { GameProcess.End(m_data); }
 
 	/// <summary>Boots Main on a saved game made of these prefs; an existing player (a logoff time) passes the welcome screen.</summary>
-	void boot(Dictionary<string, object> prefs = null, bool existing_player = false, params Coin.Type[] specials)
+	void boot(object[] prefs = null, bool existing_player = false, params Coin.Type[] specials)
 	{
 		GameProcess.Fresh(m_data);
 		PlayerPrefs.SetInt("got_coin-attack_once", 1);
-		if (existing_player) PlayerPrefs.SetString("logoff_time", LOGOFF_LATER);
-		if (prefs != null)
-			foreach (KeyValuePair<string, object> p in prefs)
-				if (p.Value is int i) PlayerPrefs.SetInt(p.Key, i);
-				else if (p.Value is float f) PlayerPrefs.SetFloat(p.Key, f);
-				else PlayerPrefs.SetString(p.Key, (string)p.Value);
+		if (existing_player) PlayerPrefs.SetString("logoff_time", GameProcess.LOGOFF_LATER);
+		if (prefs != null) GameProcess.SetPrefs(prefs);
 		PlayerPrefs.SetInt("sp_coins_saved", specials.Length);
 		for (int i = 0; i < specials.Length; i++)
 		{
@@ -42,8 +28,7 @@ public class JobCoinsTests : IDisposable
 			PlayerPrefs.SetFloat("s_sp_coin_z" + i, -1.9f);
 		}
 		Commands.StartGame();
-		run(existing_player ? "wait 2" : "run 3");
-		if (existing_player) run("touch /Menus/WelcomeScreen/B_Continue");
+		GameProcess.PassWelcome(m_commands, existing_player);
 		Assert.Equal(ScreenType.Main, Menus.CurrentScreen);
 	}
 
@@ -52,12 +37,8 @@ public class JobCoinsTests : IDisposable
 		foreach (string line in lines) m_commands.Execute(line);
 	}
 
-	static Dictionary<string, object> Prefs(params object[] kv)
-	{
-		Dictionary<string, object> d = new Dictionary<string, object>();
-		for (int i = 0; i < kv.Length; i += 2) d[(string)kv[i]] = kv[i + 1];
-		return d;
-	}
+	// The saved game's prefs: key, value pairs.
+	static object[] Prefs(params object[] kv) { return kv; }
 
 	static int count(string name_part)
 	{

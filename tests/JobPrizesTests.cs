@@ -1,7 +1,6 @@
 // Prizes and collections through the start: won and collected, tiers and their bonuses, the prize screen, selling, the tier upgrade.
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Reflection;
 using Host;
 using UnityEngine;
@@ -10,20 +9,11 @@ using Xunit;
 public class JobPrizesTests : IDisposable
 {
 	const BindingFlags ANY = BindingFlags.Static | BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
-	readonly string m_data = Path.Combine(Path.GetTempPath(), "job-prizes-" + Guid.NewGuid().ToString("N"));
+	readonly string m_data = GameProcess.NewDataDir("job-prizes");
 	readonly List<string> m_out = new List<string>();
 	Commands m_commands;
 
-	// A returning player whose last logoff lies ahead: no offline coins due.
-	const string LOGOFF_LATER = "662380416000000000";
-
-	public void Dispose()
-	{
-		EngineHost.Reset();
-		try { Directory.Delete(m_data, true); } catch (IOException) { }
-	}
-
-
+	public void Dispose() { GameProcess.End(m_data); }
 
 	// A new app process on a fresh data folder, the saved game (a returning player's, when given), the start up to Main.
 	void Start(Action save = null, int seed = 7)
@@ -33,7 +23,7 @@ public class JobPrizesTests : IDisposable
 		UnityEngine.Random.seed = seed;
 		if (save != null)
 		{
-			PlayerPrefs.SetString("logoff_time", LOGOFF_LATER);
+			PlayerPrefs.SetString("logoff_time", GameProcess.LOGOFF_LATER);
 			save();
 		}
 		Commands.StartGame();

@@ -1,14 +1,13 @@
 // Puzzles: pieces dropped by the counters and collected or lost, boards completed, the puzzle screen, locked and timer boards.
 using System;
 using System.Collections.Generic;
-using System.IO;
 using Host;
 using UnityEngine;
 using Xunit;
 
 public class JobPuzzlesTests : IDisposable
 {
-	readonly string m_data = Path.Combine(Path.GetTempPath(), "job-puzzles-" + Guid.NewGuid().ToString("N"));
+	readonly string m_data = GameProcess.NewDataDir("job-puzzles");
 	readonly List<string> m_out = new List<string>();
 	Commands m_commands;
 
@@ -29,11 +28,7 @@ public class JobPuzzlesTests : IDisposable
 		Run("run 30");
 	}
 
-	public void Dispose()
-	{
-		EngineHost.Reset();
-		try { Directory.Delete(m_data, true); } catch (IOException) { }
-	}
+	public void Dispose() { GameProcess.End(m_data); }
 
 	void Run(params string[] lines) { foreach (string l in lines) m_commands.Execute(l); }
 

@@ -1,7 +1,6 @@
 // Screens through the start: menus, back and menu keys, quit, options, sound, prompts and tips, metrics, A/B cases, network state, debug menu.
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using Host;
 using UnityEngine;
@@ -9,18 +8,14 @@ using Xunit;
 
 public class JobScreensTests : IDisposable
 {
-	readonly string m_data = Path.Combine(Path.GetTempPath(), "job-screens-" + Guid.NewGuid().ToString("N"));
+	readonly string m_data = GameProcess.NewDataDir("job-screens");
 	readonly List<string> m_log = new List<string>();
 	Commands m_commands;
-
-	// Far in the future: an existing player with no offline coins due.
-	const string LOGOFF_LATER = "662380416000000000";
 
 	public void Dispose()
 	{
 		EngineHost.Log = Console.WriteLine;
-		EngineHost.Reset();
-		try { Directory.Delete(m_data, true); } catch (IOException) { }
+		GameProcess.End(m_data);
 	}
 
 	/// <summary>
@@ -35,15 +30,10 @@ public class JobScreensTests : IDisposable
 		m_commands = new Commands { Output = m_log.Add };
 		foreach (string study in new[] { "HUD", "IAPScreen", "NewPlayerSale", "PhysicsSolverCount", "WelcomeInterstitial" })
 			PlayerPrefs.SetInt("CaseStudy::" + study, 1);
-		if (existing_player) PlayerPrefs.SetString("logoff_time", LOGOFF_LATER);
-		for (int i = 0; i < prefs.Length; i += 2)
-			if (prefs[i + 1] is int n) PlayerPrefs.SetInt((string)prefs[i], n);
-			else if (prefs[i + 1] is float f) PlayerPrefs.SetFloat((string)prefs[i], f);
-			else if (prefs[i + 1] == null) PlayerPrefs.DeleteKey((string)prefs[i]);
-			else PlayerPrefs.SetString((string)prefs[i], (string)prefs[i + 1]);
+		if (existing_player) PlayerPrefs.SetString("logoff_time", GameProcess.LOGOFF_LATER);
+		GameProcess.SetPrefs(prefs);
 		Commands.StartGame();
-		run(existing_player ? "wait 2" : "run 3");
-		if (existing_player) run("touch /Menus/WelcomeScreen/B_Continue");
+		GameProcess.PassWelcome(m_commands, existing_player);
 	}
 
 	void run(params string[] lines) { foreach (string line in lines) m_commands.Execute(line); }
@@ -240,7 +230,7 @@ public class JobScreensTests : IDisposable
 	[Fact]
 	public void the_welcome_screens_why_shows_the_coin_limit_prompt_for_four_seconds_on_the_hud()
 	{
-		boot(false, false, "logoff_time", LOGOFF_LATER);
+		boot(false, false, "logoff_time", GameProcess.LOGOFF_LATER);
 		run("wait 2", "touch /Menus/WelcomeScreen/B_Why");
 		Assert.True(Commands.Resolve("HUD_Old/WhyCoinLimitPrompt").activeSelf);
 		run("touch /Menus/WelcomeScreen/B_Continue", "wait 3.8");
@@ -281,7 +271,7 @@ public class JobScreensTests : IDisposable
 	public void an_existing_player_gets_no_new_player_case_but_the_all_players_case_on_an_update()
 	{
 		GameProcess.Fresh(m_data);
-		PlayerPrefs.SetString("logoff_time", LOGOFF_LATER);
+		PlayerPrefs.SetString("logoff_time", GameProcess.LOGOFF_LATER);
 		PlayerPrefs.SetFloat("Version", 5.0f);
 		Commands.StartGame();
 		Assert.False(PlayerPrefs.HasKey("CaseStudy::HUD"));

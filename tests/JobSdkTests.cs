@@ -23,7 +23,7 @@ using Xunit;
 public class JobSdkTests : IDisposable
 {
 	private const BindingFlags ANY = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Static | BindingFlags.Instance;
-	private readonly string m_data = Path.Combine(Path.GetTempPath(), "job-sdk-" + Guid.NewGuid().ToString("N"));
+	private readonly string m_data = GameProcess.NewDataDir("job-sdk");
 	private readonly List<string> m_requests = new List<string>();
 	private readonly Server m_server;
 	private readonly Commands m_commands = new Commands { Output = _ => { } };
@@ -46,9 +46,8 @@ public class JobSdkTests : IDisposable
 	public void Dispose()
 	{
 		m_server.Stop();
-		EngineHost.Reset();
+		GameProcess.End(m_data);
 		Environment.SetEnvironmentVariable("GAME_FACEBOOK_FILE", null);
-		try { Directory.Delete(m_data, true); } catch (IOException) { }
 	}
 
 	[Fact]
@@ -258,13 +257,8 @@ public class JobSdkTests : IDisposable
 		}
 	}
 
-	private void run_until(Func<bool> done, double seconds = 15)
+	private void run_until(Func<bool> done)
 	{
-		DateTime deadline = DateTime.UtcNow.AddSeconds(seconds);
-		while (!done()) {
-			Assert.True(DateTime.UtcNow < deadline, "timed out waiting for the SDK; the server saw: " + string.Join(" | ", m_requests));
-			EngineHost.Frame();
-			Thread.Sleep(2);
-		}
+		GameProcess.RunUntil(done, () => "timed out waiting for the SDK; the server saw: " + string.Join(" | ", m_requests));
 	}
 }

@@ -12,15 +12,14 @@ using Xunit;
 public class JobSessionsTests : IDisposable
 {
 	const BindingFlags ANY = BindingFlags.Static | BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
-	readonly string m_data = Path.Combine(Path.GetTempPath(), "sessions-" + Guid.NewGuid().ToString("N"));
+	readonly string m_data = GameProcess.NewDataDir("sessions");
 	readonly List<string> m_log = new List<string>();
 	Commands m_commands;
 
 	public void Dispose()
 	{
 		EngineHost.Log = Console.WriteLine;
-		EngineHost.Reset();
-		try { Directory.Delete(m_data, true); } catch (IOException) { }
+		GameProcess.End(m_data);
 	}
 
 	// A start of the program on the data folder, as a new process (GameProcess.Fresh: the engine and the statics as

@@ -1,22 +1,20 @@
 // The shops, purchases, dozer dollars and bonus items (issue 11), through the start's Main scene and its commands.
 using System;
 using System.Collections.Generic;
-using System.IO;
 using Host;
 using UnityEngine;
 using Xunit;
 
 public class JobShopTests : IDisposable
 {
-	readonly string m_data = Path.Combine(Path.GetTempPath(), "job-shop-" + Guid.NewGuid().ToString("N"));
+	readonly string m_data = GameProcess.NewDataDir("job-shop");
 	readonly List<string> m_lines = new List<string>();
 	Commands m_commands;
 
 	public void Dispose()
 	{
 		EngineHost.Log = Console.WriteLine;
-		EngineHost.Reset();
-		try { Directory.Delete(m_data, true); } catch (IOException) { }
+		GameProcess.End(m_data);
 	}
 
 	// A first start of the game with these case-study picks (1 = case A, 2 = case B), then one second of play.

@@ -4,7 +4,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
-using System.Threading;
 using Host;
 using RenleRia.Errors;
 using RenleRia.Leaderboards;
@@ -17,7 +16,7 @@ public class JobSocialTests : IDisposable
 	const BindingFlags ANY = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Static | BindingFlags.Instance;
 	const string GIFT = "{\"rt\":\"GIFT\",\"gv\":1,\"gt\":0,\"ga\":1}";
 
-	readonly string m_data = Path.Combine(Path.GetTempPath(), "job-social-" + Guid.NewGuid().ToString("N"));
+	readonly string m_data = GameProcess.NewDataDir("job-social");
 	readonly Commands m_commands = new Commands { Output = _ => { } };
 	readonly List<string> m_lines = new List<string>();
 	readonly Action<string> m_log = EngineHost.Log;
@@ -73,7 +72,7 @@ public class JobSocialTests : IDisposable
 		FacebookAndroid.logout();
 		if (prefs != null) prefs(m_data);
 		Commands.StartGame();
-		run("wait 2", "touch /Menus/WelcomeScreen/B_Continue");
+		GameProcess.PassWelcome(m_commands, true);
 		Assert.Equal(ScreenType.Main, Menus.CurrentScreen);
 	}
 
@@ -103,16 +102,7 @@ public class JobSocialTests : IDisposable
 		lock (m_lines) return m_lines.FindAll(l => l.Contains(part)).Count;
 	}
 
-	static void run_until(Func<bool> done, double seconds = 15)
-	{
-		DateTime deadline = DateTime.UtcNow.AddSeconds(seconds);
-		while (!done())
-		{
-			Assert.True(DateTime.UtcNow < deadline, "timed out");
-			EngineHost.Frame();
-			Thread.Sleep(2);
-		}
-	}
+	static void run_until(Func<bool> done) { GameProcess.RunUntil(done, () => "timed out"); }
 
 	// ---- The jobs
 

@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using System.IO;
-using System.Threading;
 using RenleRia;
 using RenleRia.ApiActions;
 using RenleRia.ApiActions.Internal;
@@ -15,7 +14,7 @@ using Xunit;
 // The SDK's own actions against the server stand-in, through the Java-side stand-in and the engine's player loop.
 public class ServerTests : IDisposable
 {
-	private readonly string m_data = Path.Combine(Path.GetTempPath(), "server-test-" + Guid.NewGuid().ToString("N"));
+	private readonly string m_data = GameProcess.NewDataDir("server-test");
 	private readonly Server m_server;
 
 	public ServerTests()
@@ -32,8 +31,7 @@ public class ServerTests : IDisposable
 	public void Dispose()
 	{
 		m_server.Stop();
-		EngineHost.Reset();
-		try { Directory.Delete(m_data, true); } catch (IOException) { }
+		GameProcess.End(m_data);
 	}
 
 	[Fact]
@@ -120,13 +118,5 @@ public class ServerTests : IDisposable
 	}
 
 	// frames of the player loop while the HTTP calls run on their own threads
-	private static void run_until(Func<bool> done, double seconds = 15)
-	{
-		DateTime deadline = DateTime.UtcNow.AddSeconds(seconds);
-		while (!done()) {
-			Assert.True(DateTime.UtcNow < deadline, "timed out waiting for the SDK");
-			EngineHost.Frame();
-			Thread.Sleep(2);
-		}
-	}
+	private static void run_until(Func<bool> done) { GameProcess.RunUntil(done, () => "timed out waiting for the SDK"); }
 }
