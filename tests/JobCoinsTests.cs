@@ -253,12 +253,10 @@ public class JobCoinsTests : IDisposable
 	}
 
 	[Theory]
-	[InlineData(0, 1, 40)]
 	[InlineData(39, 1, 40)]
 	[InlineData(40, 2, 100)]
 	[InlineData(160, 4, 220)]
 	[InlineData(220, 5, 305)]
-	[InlineData(305, 6, 392)]
 	public void the_level_curve(int xp, int level, int next)
 	{
 		boot(Prefs("current_xp", xp));

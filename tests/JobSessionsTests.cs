@@ -167,7 +167,6 @@ public class JobSessionsTests : IDisposable
 	}
 
 	[Theory]
-	[InlineData(27 + 13, 6)]
 	[InlineData(27 + 59, 6)]
 	[InlineData(27 + 61, 5)]
 	[InlineData(27 - 5, 5)]

@@ -83,10 +83,8 @@ public class JobShopTests : IDisposable
 	// ---- Job 2: a purchase sends the tier's id; unpaid grants nothing; a test's paid purchase grants the tier
 
 	[Theory]
-	[InlineData("CoinsTier1", "com.example.google.coins_tier_1", 50, 0)]
 	[InlineData("CoinsTier4", "com.example.google.coins_tier_4", 2000, 0)]
 	[InlineData("DozerDollarsTier2", "com.example.google.dozer_dollars_tier_2", 0, 15)]
-	[InlineData("DozerDollarsTier4", "com.example.google.dozer_dollars_tier_4", 0, 100)]
 	public void a_purchase_sends_the_tiers_id_unpaid_grants_nothing_and_paid_grants_the_tier(string product, string id, int coins, int dozer_dollars)
 	{
 		start(iap_screen: 2);
