@@ -73,6 +73,8 @@ namespace Host
 			string command = args[0].ToLowerInvariant();
 			try
 			{
+				if (EngineHost.Paused && Array.IndexOf(PLAYER_INPUT, command) >= 0)
+					throw new CommandError("the app is in the background (pause): " + command + " reaches nothing until resume");
 				switch (command)
 				{
 					case "run": Run(Int(args, 1, 1)); break;
@@ -118,6 +120,9 @@ namespace Host
 			return true;
 		}
 
+		// What the player does to the game: nothing of it reaches an app in the background.
+		static readonly string[] PLAYER_INPUT = { "touch", "drag", "click", "trigger", "collide", "slide", "select", "key", "tilt" };
+
 		class CommandError : Exception { public CommandError(string message) : base(message) { } }
 
 		static string Arg(string[] args, int i)
@@ -146,12 +151,14 @@ namespace Host
 
 		void Run(int frames)
 		{
+			if (EngineHost.Away) { Output("paused: no frame runs until resume, game time " + GameTime()); return; }
 			for (int i = 0; i < frames && !EngineHost.QuitRequested; i++) EngineHost.Frame();
 			Output("ran " + frames + " frames, game time " + GameTime());
 		}
 
 		void Wait(float seconds)
 		{
+			if (EngineHost.Away) { Output("paused: no game time passes until resume, game time " + GameTime()); return; }
 			EngineHost.RunSeconds(seconds);
 			Output("waited " + seconds.ToString(CultureInfo.InvariantCulture) + " s, game time " + GameTime());
 		}
@@ -170,7 +177,7 @@ namespace Host
 				double ahead = frames / (double)rate - watch.Elapsed.TotalSeconds;
 				if (ahead > 0) System.Threading.Thread.Sleep(TimeSpan.FromSeconds(ahead));
 			}
-			Output("slept " + seconds.ToString(CultureInfo.InvariantCulture) + " s of real time, game time " + GameTime());
+			Output("slept " + seconds.ToString(CultureInfo.InvariantCulture) + " s of real time" + (EngineHost.Paused ? " in the background" : string.Empty) + ", game time " + GameTime());
 		}
 
 		void SdkLog(string level)

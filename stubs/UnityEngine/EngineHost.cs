@@ -87,10 +87,16 @@ namespace UnityEngine
 		public static void Frame()
 		{
 			if (s_in_frame) throw new InvalidOperationException("EngineHost.Frame called inside a frame");
+			int rate = Application.targetFrameRate > 0 ? Application.targetFrameRate : 30;
+			if (Paused)
+			{
+				// In the background the app runs no frame; a screen of another app's closes after its time.
+				if (s_background_left < 0.0 || (s_background_left -= 1.0 / rate) > 1e-7) return;
+				Pause(false);
+			}
 			s_in_frame = true;
 			try
 			{
-				int rate = Application.targetFrameRate > 0 ? Application.targetFrameRate : 30;
 				Time.s_delta = Time.timeScale / rate;
 				Time.s_time += Time.s_delta;
 				Time.s_real += 1.0 / rate;
@@ -131,15 +137,31 @@ namespace UnityEngine
 		{
 			double end = Time.s_time + gameSeconds - 1e-7;
 			int guard = 0;
-			while (Time.s_time < end && guard++ < 10000000)
+			while (Time.s_time < end && !Away && guard++ < 10000000)
 			{
 				if (Time.timeScale <= 0f) { Frame(); break; }
 				Frame();
 			}
 		}
 
+		/// <summary>True from OnApplicationPause(true) to OnApplicationPause(false): the app is in the background.</summary>
+		public static bool Paused { get; private set; }
+		/// <summary>In the background until resumed (not behind another app's screen that closes by itself).</summary>
+		public static bool Away { get { return Paused && s_background_left < 0.0; } }
+		// The frames' time left before the other app's screen that paused this one (an offer wall) closes; -1: none.
+		static double s_background_left = -1.0;
+
+		/// <summary>Another app's screen comes up (pauses the app) and closes after that many seconds of frames.</summary>
+		public static void PauseFor(float seconds)
+		{
+			Pause(true);
+			s_background_left = seconds;
+		}
+
 		public static void Pause(bool paused)
 		{
+			Paused = paused;
+			s_background_left = -1.0;
 			foreach (MonoBehaviour mb in live_behaviours()) send(mb, "OnApplicationPause", paused, true);
 			if (paused) PlayerPrefs.Save();
 		}
@@ -163,6 +185,7 @@ namespace UnityEngine
 			s_defer = 0; s_pending_level = null; s_level_name = ""; s_level_index = -1;
 			s_placeholder_root = null;
 			QuitRequested = false;
+			Paused = false; s_background_left = -1.0;
 			Time.reset();
 			Input.reset();
 			Physics.reset();
