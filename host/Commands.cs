@@ -38,7 +38,7 @@ namespace Host
 			"ads reward coins|dozer_dollars N  the reward the ad SDK gives with its next content shown\n" +
 			"ads review later|never|rate  the player's answer to the next review prompt (default later)\n" +
 			"sdklog LEVEL     the SDK's log level: Off, General_Critical, Error_Warning, Debug, Trace (its lines go to standard error)\n" +
-			"PATH: /Root/Child/... or a name; inactive objects are found too.";
+			"PATH: /Root/Child/... or a name; inactive objects are found too; in double quotes it may hold spaces (\"/Main Camera\").";
 
 		const BindingFlags INSTANCE = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
 
@@ -69,12 +69,14 @@ namespace Host
 			if (Quitted) return false;
 			line = (line ?? string.Empty).Trim();
 			if (line.Length == 0 || line.StartsWith("#")) return true;
-			string[] args = line.Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
+			string[] args = Words(line);
 			string command = args[0].ToLowerInvariant();
 			try
 			{
 				if (EngineHost.Paused && Array.IndexOf(PLAYER_INPUT, command) >= 0)
 					throw new CommandError("the app is in the background (pause): " + command + " reaches nothing until resume");
+				if (args.Length > 2 && Array.IndexOf(ONE_PATH, command) >= 0)
+					throw new CommandError(command + " takes one PATH: write a path with spaces in double quotes (\"" + string.Join(" ", args, 1, args.Length - 1) + "\")");
 				switch (command)
 				{
 					case "run": Run(Int(args, 1, 1)); break;
@@ -123,7 +125,18 @@ namespace Host
 		// What the player does to the game: nothing of it reaches an app in the background.
 		static readonly string[] PLAYER_INPUT = { "touch", "drag", "click", "trigger", "collide", "slide", "select", "key", "tilt" };
 
+		static readonly string[] ONE_PATH = { "click", "show", "find" };
+
 		class CommandError : Exception { public CommandError(string message) : base(message) { } }
+
+		// The line's words; a word in double quotes may hold spaces ("/Main Camera").
+		static string[] Words(string line)
+		{
+			List<string> words = new List<string>();
+			foreach (System.Text.RegularExpressions.Match m in System.Text.RegularExpressions.Regex.Matches(line, "\"([^\"]*)\"|\\S+"))
+				words.Add(m.Groups[1].Success ? m.Groups[1].Value : m.Value);
+			return words.ToArray();
+		}
 
 		static string Arg(string[] args, int i)
 		{

@@ -57,8 +57,6 @@ namespace Host
 			Add<RenleRiaStarter>(Root("RenleRia"));
 			GameObject network = Root("NetworkStateManager");
 			Add<NetworkStateManager>(network);
-			GameObject notifications = Root("NotificationsManager");
-			BuildNotifications(Add<NotificationsManager>(notifications));
 			GameObject metrics = Root("Metrics");
 			Metrics metrics_script = Add<Metrics>(metrics);
 			Add<MetricsManager>(metrics);
@@ -96,6 +94,8 @@ namespace Host
 			// ---- The game's systems
 			GameObject main = Root("Main");
 			Main main_script = Add<Main>(main);
+			// Started after Main (which loads the state): a fired notification's dozer dollar is paid to a loaded State.
+			BuildNotifications(Add<NotificationsManager>(Root("NotificationsManager")));
 
 			State state = Add<State>(Root("State"));
 
