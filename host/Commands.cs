@@ -222,9 +222,7 @@ namespace Host
 		// A finger down on the object's collider at the point, moved `step` screen pixels in each of `moves` frames, then up.
 		static void Finger(GameObject go, Vector3 point, Vector2 step, int moves)
 		{
-			Collider collider = go.GetComponent<Collider>();
-			if (collider == null) throw new CommandError(PathOf(go) + " has no collider to touch");
-			if (!go.activeInHierarchy || !collider.enabled) throw new CommandError(PathOf(go) + " is not active, a touch can't reach it");
+			Collider collider = OnScreen(go);
 			Vector2 start = ScreenPoint(point);
 			UICamera.hoveredObject = null;
 			Physics.SetRaycastHit(collider, point);
@@ -247,6 +245,30 @@ namespace Host
 			}
 		}
 
+		// Menus slides its screens, 5 apart, along x: the one in view lies within this distance of the camera's x.
+		// (The NGUI interface has its own camera: its screens follow the current screen through their bindings.)
+		const float VIEW_HALF_WIDTH = 2.5f;
+
+		/// <summary>
+		/// The object's collider when a tap on the phone could reach it: active, its collider on, not hidden by a visibility
+		/// binding (its own or a parent's), on the screen in view. Otherwise the command says so and nothing happens.
+		/// </summary>
+		static Collider OnScreen(GameObject go)
+		{
+			Collider collider = go.GetComponent<Collider>();
+			bool hidden = false, slid = false;
+			for (Transform t = go.transform; t != null; t = t.parent)
+			{
+				hidden |= t.GetComponent<NguiVisibilityBinding>() is NguiVisibilityBinding view && !view.Visible;
+				slid |= t.GetComponent<Menus>() != null;
+			}
+			Camera camera = Camera.main;
+			string why = !go.activeInHierarchy ? "not active" : collider == null ? "no collider" : !collider.enabled || hidden ? "hidden"
+				: slid && Mathf.Abs(go.transform.position.x - (camera != null ? camera.transform.position.x : 0f)) > VIEW_HALF_WIDTH ? "its screen is out of view" : null;
+			if (why != null) throw new CommandError(PathOf(go) + " is not on screen (" + why + "): a tap can't reach it");
+			return collider;
+		}
+
 		static Vector2 ScreenPoint(Vector3 world)
 		{
 			Camera camera = Camera.main;
@@ -261,7 +283,7 @@ namespace Host
 		void Click(string path)
 		{
 			GameObject go = Resolve(path);
-			if (!go.activeInHierarchy) throw new CommandError(PathOf(go) + " is not active, it can't be clicked");
+			OnScreen(go);
 			string clicked = PathOf(go);
 			UICamera.hoveredObject = go;
 			try

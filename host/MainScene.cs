@@ -980,6 +980,12 @@ namespace Host
 			return go;
 		}
 
+		/// <summary>A screen of the interface, shown while Menus shows that screen (the view binds the current screen).</summary>
+		static GameObject ScreenView(GameObject screen, ScreenType type)
+		{
+			return View(screen, "CurrentScreenInt", (int)type);
+		}
+
 		static UILabel Label(GameObject parent, string name, string text = "")
 		{
 			UILabel label = Add<UILabel>(Child(parent, name));
@@ -1059,12 +1065,12 @@ namespace Host
 				Set(prompts, "m_why_coin_limit_prompt" + suffix, h.why_coin_limit);
 			}
 
-			// The menu (options) screen, the info screen, the quit screen
-			GameObject options = Child(root, "OptionsScreen");
+			// The menu (options) screen, the info screen, the quit screen, each shown while Menus shows its screen
+			GameObject options = ScreenView(Child(root, "OptionsScreen"), ScreenType.Menu);
 			OptionsScreen options_script = Add<OptionsScreen>(options);
 			Set(options_script, "m_volume_slider", Add<UISlider>(Child(options, "VolumeSlider")));
-			Set(options_script, "m_notification_checkbox", Add<UICheckbox>(Child(options, "NotificationsCheckbox")));
-			Set(options_script, "m_game_center_checkbox", Add<UICheckbox>(Child(options, "GameCenterCheckbox")));
+			Set(options_script, "m_notification_checkbox", Add<UICheckbox>(Button(options, "NotificationsCheckbox", null, null)));
+			Set(options_script, "m_game_center_checkbox", Add<UICheckbox>(Button(options, "GameCenterCheckbox", null, null)));
 			Set(options_script, "m_facebook_logout_button", Button(options, "B_FacebookLogout", options, "on_facebook_logout_button_up"));
 			Button(options, "B_MoreGames", options, "on_more_games_button_click");
 			Button(options, "B_Back", options, "on_back_button_click");
@@ -1073,9 +1079,10 @@ namespace Host
 			Button(options, "B_Social", options, "on_social_button_click");
 			Button(options, "B_SpecialCoins", options, "on_special_coins_button_click");
 			Set(Add<NguiSetScreenOnClick>(Button(options, "B_Info", null, null)), "m_screen", ScreenType.Info);
-			Set(Add<NguiSetScreenOnClick>(Button(options, "B_InfoBack", null, null)), "m_screen", ScreenType.Menu);
+			GameObject info = ScreenView(Child(root, "InfoScreen"), ScreenType.Info);
+			Set(Add<NguiSetScreenOnClick>(Button(info, "B_InfoBack", null, null)), "m_screen", ScreenType.Menu);
 
-			GameObject exit = Child(root, "ExitScreen");
+			GameObject exit = ScreenView(Child(root, "ExitScreen"), ScreenType.Quit);
 			Add<ExitScreen>(exit);
 			Button(exit, "B_Yes", exit, "on_yes_button_click");
 			Button(exit, "B_MoreGames", exit, "on_more_games_button_click");
@@ -1083,7 +1090,7 @@ namespace Host
 
 			// The shops: the old screens (buttons wired to InAppPurchasing) and the new one (IapShopManager)
 			GameObject iap_go = iap.gameObject;
-			GameObject old_coin_shop = Child(root, "CoinShop_Old");
+			GameObject old_coin_shop = ScreenView(Child(root, "CoinShop_Old"), ScreenType.CoinShop);
 			Button(old_coin_shop, "B_Tier1", iap_go, "on_tier_1_coins_button_click");
 			Button(old_coin_shop, "B_Tier2", iap_go, "on_tier_2_coins_button_click");
 			Button(old_coin_shop, "B_Tier3", iap_go, "on_tier_3_coins_button_click");
@@ -1091,7 +1098,7 @@ namespace Host
 			Button(old_coin_shop, "B_RemoveAds", iap_go, "on_remove_ads_button_click");
 			Button(old_coin_shop, "B_GetDozerDollars", iap_go, "on_get_dozer_dollars_button_click");
 			Button(old_coin_shop, "B_Back", iap_go, "on_coin_shop_back_button_click");
-			GameObject old_dd_shop = Child(root, "DozerDollarShop_Old");
+			GameObject old_dd_shop = ScreenView(Child(root, "DozerDollarShop_Old"), ScreenType.DozerDollarShop);
 			Button(old_dd_shop, "B_Tier1", iap_go, "on_tier_1_dozer_dollars_button_click");
 			Button(old_dd_shop, "B_Tier2", iap_go, "on_tier_2_dozer_dollars_button_click");
 			Button(old_dd_shop, "B_Tier3", iap_go, "on_tier_3_dozer_dollars_button_click");
@@ -1123,6 +1130,11 @@ namespace Host
 			ui.bonus_confirmation = Add<BonusItemConfirmationDialog>(confirmation);
 			GameObject not_enough = Child(root, "BonusItemNotEnoughDDDialog");
 			ui.bonus_not_enough = Add<BonusItemNotEnoughDDDialog>(not_enough);
+			foreach (MonoBehaviour dialog in new MonoBehaviour[] { ui.bonus_items, ui.bonus_confirmation, ui.bonus_not_enough })
+			{
+				Add<NguiRootContext>(dialog.gameObject).SetContext(new ScriptContext(dialog));
+				View(dialog.gameObject, "Script.Visible");
+			}
 			Button(bonus, "B_GetDozerDollars", bonus, "get_dozer_dollars_button_on_click");
 			Button(bonus, "B_PrizeBox", bonus, "tap_to_purchase_prize_box_button_on_click");
 			Button(bonus, "B_CoinBox", bonus, "tap_to_purchase_coins_box_button_on_click");
@@ -1145,6 +1157,7 @@ namespace Host
 			Set(ui.bonus_items, "m_bonus_item_not_enough_dd_dialog", ui.bonus_not_enough);
 			Set(ui.bonus_items, "m_prize_box_bonus_item", ui.prize_box);
 			Set(ui.bonus_items, "m_bonus_item", ui.prize_box);
+			Set(ui.bonus_items, "m_coin_box_bonus_item", ui.coin_box);
 			Set(screens.menus, "m_social_screen", ui.social);
 			Set(screens.menus, "m_bonus_items_popup", ui.bonus_items);
 
@@ -1216,9 +1229,17 @@ namespace Host
 			GameObject go = Child(ui_root, "SocialScreen");
 			Add<UIPanel>(go);
 			SocialScreen social = Add<SocialScreen>(go);
+			// The view: shown while the screen is; the tabs' panels while signed in, each in its mode; buttons by their flags
+			Add<NguiRootContext>(go).SetContext(new ScriptContext(social));
+			View(go, "Script.SocialScreenVisible");
+			GameObject signed_in = View(Child(go, "SignedIn"), "Script.FacebookLoggedIn");
+			Dictionary<SocialScreenModeOptions, GameObject> modes = new Dictionary<SocialScreenModeOptions, GameObject>();
+			foreach (SocialScreenModeOptions mode in Enum.GetValues(typeof(SocialScreenModeOptions)))
+				modes[mode] = View(Child(signed_in, mode + "Mode"), "Script.SocialScreenMode", (int)mode);
 			foreach (string list in new[] { "gift", "invite", "leaderboard" })
 			{
-				GameObject panel = Child(go, char.ToUpperInvariant(list[0]) + list.Substring(1) + "ScrollList");
+				GameObject parent = modes[list == "gift" ? SocialScreenModeOptions.Gifting : list == "invite" ? SocialScreenModeOptions.Invite : SocialScreenModeOptions.Leaderboard];
+				GameObject panel = Child(parent, char.ToUpperInvariant(list[0]) + list.Substring(1) + "ScrollList");
 				UIPanel ui_panel = Add<UIPanel>(panel);
 				ui_panel.clipRange = new Vector4(0f, 0f, 600f, 400f);
 				Set(social, "m_" + list + "_scroll_list_panel", Add<UIDraggablePanel>(panel));
@@ -1232,16 +1253,17 @@ namespace Host
 			Button(go, "B_LeaderboardTab", go, "leaderboard_tab_on_click");
 			Button(go, "B_Exit", go, "exit_button_on_click");
 			Button(go, "B_Login", go, "login");
-			Button(go, "B_OpenAllGifts", go, "open_all_gifts");
-			Button(go, "B_SelectAllGifting", go, "select_all_toggle_gifting");
-			Button(go, "B_SelectAllInviting", go, "select_all_toggle_inviting");
-			Button(go, "B_SendGifts", go, "send_gift_to_selected_friends");
-			Button(go, "B_InviteFriends", go, "invite_selected_friends");
-			Button(go, "B_Share", go, "share_button");
-			Button(go, "B_LeaderboardInvite", go, "leaderboard_invite_friends_button_on_click");
-			Button(go, "B_LeaderboardBrag", go, "leaderboard_brag_button_on_click");
-			Button(go, "B_LeaderboardJumpToMe", go, "leaderboard_jump_to_current_user_on_click");
-			Button(go, "B_LeaderboardJumpToTop", go, "leaderboard_jump_to_top_button_on_click");
+			View(Button(modes[SocialScreenModeOptions.Inbox], "B_OpenAllGifts", go, "open_all_gifts"), "Script.InboxHasGifts");
+			Button(modes[SocialScreenModeOptions.Gifting], "B_SelectAllGifting", go, "select_all_toggle_gifting");
+			Button(modes[SocialScreenModeOptions.Invite], "B_SelectAllInviting", go, "select_all_toggle_inviting");
+			Button(modes[SocialScreenModeOptions.Gifting], "B_SendGifts", go, "send_gift_to_selected_friends");
+			Button(modes[SocialScreenModeOptions.Invite], "B_InviteFriends", go, "invite_selected_friends");
+			Button(signed_in, "B_Share", go, "share_button");
+			GameObject leaderboard = modes[SocialScreenModeOptions.Leaderboard];
+			View(Button(leaderboard, "B_LeaderboardInvite", go, "leaderboard_invite_friends_button_on_click"), "Script.LeaderboardShowInviteFriendsButton");
+			View(Button(leaderboard, "B_LeaderboardBrag", go, "leaderboard_brag_button_on_click"), "Script.LeaderboardShowBragButton");
+			View(Button(leaderboard, "B_LeaderboardJumpToMe", go, "leaderboard_jump_to_current_user_on_click"), "Script.LeaderboardShowJumpToCurrentButton");
+			View(Button(leaderboard, "B_LeaderboardJumpToTop", go, "leaderboard_jump_to_top_button_on_click"), "Script.LeaderboardShowJumpToTopButton");
 			SceneSocial.BuildLists(social);
 			return social;
 		}

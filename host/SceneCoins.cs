@@ -17,7 +17,7 @@ namespace Host
 
 	public static class SceneCoins
 	{
-		/// <summary>The popups Progression raises (level up, then +1 regen limit), each with its OK button.</summary>
+		/// <summary>The popups Progression raises (level up, then +1 regen limit), each shown while its flag is up, with its OK button.</summary>
 		public static void BuildPopups(GameObject ui_root)
 		{
 			Popup(ui_root, "LevelUpPopup", Progression.LevelUpPopupActiveProperty);
@@ -26,7 +26,8 @@ namespace Host
 
 		static void Popup(GameObject ui_root, string name, EZData.Property<bool> flag)
 		{
-			GameObject popup = Child(ui_root, name);
+			GameObject popup = View(Child(ui_root, name), name + "Active");
+			Add<UISprite>(popup);
 			GameObject ok = Child(popup, "B_Ok");
 			Box(ok, new Vector3(0.2f, 0.1f, 0.01f));
 			Add<PopupOkButton>(ok).flag = flag;

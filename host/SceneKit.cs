@@ -7,6 +7,14 @@ using UnityEngine;
 
 namespace Host
 {
+	/// <summary>The data a script's view binds: the script's own properties, as "Script.Name".</summary>
+	public class ScriptContext : EZData.Context
+	{
+		public readonly MonoBehaviour Script;
+
+		public ScriptContext(MonoBehaviour script) { Script = script; }
+	}
+
 	/// <summary>
 	/// Small helpers the scene builders use. The engine holds Awake back while a scene is built (Application.LoadLevel),
 	/// so every Awake sees the values a scene file would have given its component.
@@ -130,6 +138,15 @@ namespace Host
 		}
 
 		public static T Value<T>(params object[] name_value) { return (T)Value(typeof(T), name_value); }
+
+		/// <summary>A view shown while the value at the path is true (a number: equal to the reference).</summary>
+		public static GameObject View(GameObject go, string path, int reference = 0)
+		{
+			NguiVisibilityBinding binding = Add<NguiVisibilityBinding>(go);
+			binding.Path = path;
+			binding.Reference = reference;
+			return go;
+		}
 
 		/// <summary>An array of T from the given elements.</summary>
 		public static T[] Arr<T>(params T[] items) { return items; }

@@ -4,13 +4,15 @@ using static Host.SceneKit;
 
 namespace Host
 {
-	/// <summary>The data the interface binds: the pan's coin-streak popup flags, the current screen, the currency bar.</summary>
+	/// <summary>The data the interface binds: the pan's coin-streak popup flags, the level-up popups' flags, the current screen, the currency bar.</summary>
 	public class InterfaceContext : EZData.Context
 	{
 		public EZData.Property<bool> CoinPopupActiveProperty { get { return Pan_Player.CoinPopupActiveProperty; } }
 		public EZData.Property<bool> DoubleCoinPopupActiveProperty { get { return Pan_Player.DoubleCoinPopupActiveProperty; } }
 		public EZData.Property<bool> TripleCoinPopupActiveProperty { get { return Pan_Player.TripleCoinPopupActiveProperty; } }
 		public EZData.Property<bool> CoinAttackPopupActiveProperty { get { return Pan_Player.CoinAttackPopupActiveProperty; } }
+		public EZData.Property<bool> LevelUpPopupActiveProperty { get { return Progression.LevelUpPopupActiveProperty; } }
+		public EZData.Property<bool> PlusOneRegenPopupActiveProperty { get { return Progression.PlusOneRegenPopupActiveProperty; } }
 		public EZData.Property<int> CurrentScreenIntProperty { get { return Menus.CurrentScreenIntProperty; } }
 		public EZData.Property<bool> ResourceBarVisibilityProperty { get { return ResourceBar.VisibilityProperty; } }
 	}

@@ -110,14 +110,14 @@ namespace Host
 		/// <summary>The tables' row lists: gifts and invites in rows of 3, the leaderboard one a row, and the inbox.</summary>
 		public static void BuildLists(SocialScreen social)
 		{
-			GameObject go = social.gameObject;
-			Rows(go.transform.Find("GiftScrollList/Table").gameObject, 3, new Vector3(150f, 80f, 1f), social.GiftComponents, true);
-			Rows(go.transform.Find("InviteScrollList/Table").gameObject, 3, new Vector3(150f, 80f, 1f), social.InviteComponents, true);
-			Rows(go.transform.Find("LeaderboardScrollList/Table").gameObject, 1, new Vector3(500f, 80f, 1f), social.LeaderboardComponents, true);
-			Rows(Child(Child(go, "InboxList"), "Table"), 1, new Vector3(500f, 80f, 1f), social.InboxComponents, false);
+			Transform signed_in = social.transform.Find("SignedIn");
+			Rows(signed_in.Find("GiftingMode/GiftScrollList/Table").gameObject, 3, new Vector3(150f, 80f, 1f), social.GiftComponents, true);
+			Rows(signed_in.Find("InviteMode/InviteScrollList/Table").gameObject, 3, new Vector3(150f, 80f, 1f), social.InviteComponents, true);
+			Rows(signed_in.Find("LeaderboardMode/LeaderboardScrollList/Table").gameObject, 1, new Vector3(500f, 80f, 1f), social.LeaderboardComponents, true);
+			Rows(Child(Child(signed_in.Find("InboxMode").gameObject, "InboxList"), "Table"), 1, new Vector3(500f, 80f, 1f), social.InboxComponents, false);
 			// The leaderboard's clip (5 rows of 80) has its top-left corner at the table's origin: at the top of the
 			// list the panel stays where it is, as the screen's jump buttons expect.
-			go.transform.Find("LeaderboardScrollList").GetComponent<UIPanel>().clipRange = new Vector4(300f, -200f, 600f, 400f);
+			signed_in.Find("LeaderboardMode/LeaderboardScrollList").GetComponent<UIPanel>().clipRange = new Vector4(300f, -200f, 600f, 400f);
 		}
 
 		static void Rows(GameObject table, int columns, Vector3 row_size, object collection, bool with_picture)

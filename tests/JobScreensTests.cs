@@ -49,12 +49,12 @@ public class JobScreensTests : IDisposable
 	[InlineData("HUD_Old/B_CoinShop", ScreenType.CoinShop, 10f)]
 	[InlineData("HUD_Old/B_DozerDollarShop", ScreenType.DozerDollarShop, 30f)]
 	[InlineData("HUD_Old/B_Menu", ScreenType.Menu, 15f)]
-	[InlineData("OptionsScreen/B_Info", ScreenType.Info, 20f)]
-	[InlineData("OptionsScreen/B_Social", ScreenType.Social, 15f)]
+	[InlineData("HUD_Old/B_Menu OptionsScreen/B_Info", ScreenType.Info, 20f)]
+	[InlineData("HUD_Old/B_Menu OptionsScreen/B_Social", ScreenType.Social, 15f)]
 	public void a_screen_button_slides_its_screen_into_view(string button, ScreenType screen, float x)
 	{
 		boot(true);
-		run("click " + button);
+		foreach (string b in button.Split(' ')) run("click " + b);
 		Assert.Equal(screen, Menus.CurrentScreen);
 		Assert.Equal(x, Commands.Resolve("/Menus").transform.position.x);
 	}

@@ -92,7 +92,7 @@ public class JobSdkTests : IDisposable
 	public void a_score_is_posted_at_its_interval_and_the_scores_fetched_are_cached_broadcast_and_saved_encrypted()
 	{
 		launch();
-		m_commands.Execute("click B_Login");
+		foreach (string click in new[] { "B_Menu", "OptionsScreen/B_Social", "B_Login" }) m_commands.Execute("click " + click);
 		run_until(() => Leaderboards.Instance.ActiveUserId == "u1");
 		// a collected coin's value, as Pan_Player posts it
 		Assert.True(Leaderboards.Instance.post_score(5, 1));

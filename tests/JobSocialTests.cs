@@ -133,7 +133,7 @@ public class JobSocialTests : IDisposable
 		account();
 		boot();
 		sign_in();
-		run("click SocialScreen/B_GiftingTab", "click GiftScrollList/Table/Alice", "click GiftScrollList/Table/Bob", "click SocialScreen/B_SendGifts", "run 3");
+		run("click SocialScreen/B_GiftingTab", "click GiftScrollList/Table/Alice", "click GiftScrollList/Table/Bob", "click GiftingMode/B_SendGifts", "run 3");
 		Assert.Equal(1, printed("showDialog(apprequests, {title=Send a Gift, message=Here's a Gift Coin just for you!, to=101,102, data={\"ga\":1,\"gt\":0,\"gv\":1,\"rt\":\"GIFT\"}}): sent"));
 		Assert.True(gift_row("Alice").Gifted);
 		Assert.False(gift_row("Carol").Gifted);
@@ -142,7 +142,7 @@ public class JobSocialTests : IDisposable
 		// A gifted friend's row doesn't select; select-all takes everyone else.
 		run("click GiftScrollList/Table/Alice");
 		Assert.False(gift_row("Alice").Selected);
-		run("click SocialScreen/B_SelectAllGifting");
+		run("click GiftingMode/B_SelectAllGifting");
 		Assert.Equal(new[] { "Carol", "Dan", "Eve", "Fay" }, items(social.GiftComponents).FindAll(g => g.Selected).ConvertAll(g => g.Name).ToArray());
 	}
 
@@ -156,7 +156,7 @@ public class JobSocialTests : IDisposable
 		run("click InboxList/Table/Alice");
 		Assert.Equal(1, Pan_Player.GiftCoinAmount);
 		Assert.Equal(new[] { "Bob" }, items(social.InboxComponents).ConvertAll(i => i.Name).ToArray());
-		run("click SocialScreen/B_OpenAllGifts");
+		run("click InboxMode/B_OpenAllGifts");
 		Assert.Equal(2, Pan_Player.GiftCoinAmount);
 		Assert.False(social.InboxHasGifts);
 
@@ -174,7 +174,7 @@ public class JobSocialTests : IDisposable
 		account();
 		boot();
 		sign_in();
-		run("click SocialScreen/B_InviteTab", "click InviteScrollList/Table/Eve", "click InviteScrollList/Table/Fay", "click SocialScreen/B_InviteFriends", "run 3");
+		run("click SocialScreen/B_InviteTab", "click InviteScrollList/Table/Eve", "click InviteScrollList/Table/Fay", "click InviteMode/B_InviteFriends", "run 3");
 		Assert.Equal(1, printed("showDialog(apprequests, {title=Invite Friends, message=Come and push some coins with me!, to=105,106}): sent"));
 		Assert.All(items(social.InviteComponents), i => Assert.False(i.Selected));
 	}
@@ -194,7 +194,7 @@ public class JobSocialTests : IDisposable
 		Assert.True(social.LeaderboardShowBragButton);
 		Assert.False(social.LeaderboardShowJumpToCurrentButton);
 
-		run("click SocialScreen/B_LeaderboardBrag", "click SocialScreen/B_Share", "run 3");
+		run("click LeaderboardMode/B_LeaderboardBrag", "click SignedIn/B_Share", "run 3");
 		Assert.Equal(1, printed("showDialog(feed, {name=Leaderboard,"));
 		Assert.Equal(1, printed("showDialog(feed, {name=Coin pushing with friends,"));
 	}
@@ -224,11 +224,11 @@ public class JobSocialTests : IDisposable
 		account();
 		boot();
 		sign_in();
-		run("click SocialScreen/B_GiftingTab", "click GiftScrollList/Table/Alice", "offline", "click SocialScreen/B_SendGifts", "run 3", "online");
+		run("click SocialScreen/B_GiftingTab", "click GiftScrollList/Table/Alice", "offline", "click GiftingMode/B_SendGifts", "run 3", "online");
 		Assert.Equal(1, printed("to=101, data={\"ga\":1,\"gt\":0,\"gv\":1,\"rt\":\"GIFT\"}}): failed: offline"));
 		Assert.False(gift_row("Alice").Gifted);
 		Assert.True(GiftManager.get_instance().can_send_gifts());
-		run("click GiftScrollList/Table/Alice", "click SocialScreen/B_SendGifts", "run 3");
+		run("click GiftScrollList/Table/Alice", "click GiftingMode/B_SendGifts", "run 3");
 		Assert.True(gift_row("Alice").Gifted);
 	}
 

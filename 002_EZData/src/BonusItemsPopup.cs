@@ -14,6 +14,7 @@ public class BonusItemsPopup : MonoBehaviour
   [SerializeField] private BonusItemNotEnoughDDDialog m_bonus_item_not_enough_dd_dialog;
   [SerializeField] private PrizeBoxBonusItem m_prize_box_bonus_item;
   [SerializeField] private BonusItem m_bonus_item;
+  [SerializeField] private CoinBoxBonusItem m_coin_box_bonus_item;
   #endregion
 
   #region Data-bound properties
@@ -139,6 +140,8 @@ public class BonusItemsPopup : MonoBehaviour
   #region Callbacks
   public void tap_to_purchase_coins_box_button_on_click()
   {
+    m_bonus_item_confirmation_dialog.show_dialog(m_coin_box_bonus_item.DozerDollarCost, m_coin_box_bonus_item);
+    Visible = false;
   }
 
   public void hardware_back_button_up()

@@ -11,6 +11,9 @@ public class NguiVisibilityBinding : NguiBinding
 	private EZData.Property m_property;
 	private bool m_visible = true;
 
+	/// <summary>What the bound value says: shown or hidden.</summary>
+	public bool Visible { get { return m_visible; } }
+
 	public override void UpdateBinding()
 	{
 		unbind();
