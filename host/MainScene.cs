@@ -831,8 +831,12 @@ namespace Host
 				Set(timer, "m_player_pref_saving_interval", 60);
 				PuzzleUnlockCallbackUpdateTimer timer_callback = Add<PuzzleUnlockCallbackUpdateTimer>(Child(board.gameObject, "UnlockCallback"));
 				Set(timer_callback, "m_puzzle_board_with_timer", board);
-				Set(board, "m_unlock_callbacks", Arr<PuzzleUnlockCallback>(timer_callback));
+				Set(board, "m_unlock_callbacks", Arr<PuzzleUnlockCallback>(timer_callback, board.transform.Find("LockOverlay").GetComponent<PuzzleUnlockCallback>()));
 			}
+			// The Pegs board's unlock (paid in dozer dollars) opens the North board: a flag on the Pegs board's UnlockCallback
+			// object (the board calls every callback there) copies its state into North's flag. North comes after Pegs in the
+			// boards' order (so the flag is set before North reads it) and shares Paplinko's links with it
+			Set(Add<PuzzleUnlockCallbackPrereqFlag>(timer_board.transform.Find("UnlockCallback").gameObject), "m_prerequisite_unlock_flag", Add<PrerequisiteUnlockFlag>(last_board.gameObject));
 			Set(ride, "m_popup_window_piece_collected", prefabs.popup_ride_piece_collected);
 
 			Set(manager, "m_puzzle_boards", Arr<PuzzleBoard>(ride, first_board, second_board, stable_board, arcade_board, timer_board, last_board));
@@ -925,7 +929,10 @@ namespace Host
 			Set(open_callback, "m_puzzle_board", board);
 			TouchChild(open_callback.gameObject, "B_Area");
 			Set(board, "m_button_callbacks", Arr<ButtonCallback>(open_callback));
-			Set(board, "m_unlock_callbacks", new PuzzleUnlockCallback[0]);
+			// The lock overlay: shown while the board is locked, hidden by the board's unlock callback once it unlocks
+			GameObject lock_overlay = Child(go, "LockOverlay");
+			Renderer(lock_overlay);
+			Set(board, "m_unlock_callbacks", Arr<PuzzleUnlockCallback>(Add<PuzzleUnlockCallbackDisableObject>(lock_overlay)));
 			return board;
 		}
 

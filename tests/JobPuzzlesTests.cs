@@ -206,6 +206,24 @@ public class JobPuzzlesTests : IDisposable
 		Assert.False(Board(6).are_conditions_satisfied());
 	}
 
+	[Fact]
+	public void a_board_unlocking_hides_its_lock_overlay_and_opens_the_board_waiting_for_it()
+	{
+		List<string> save = new List<string>(MACHINE_DONE) { "current_xp=900", "total_dozer_dollars=10" };   // level 12
+		for (int i = 0; i < 4; i++) save.Add("Puzzle_0_" + i + "=5");     // the Ride board done
+		Boot(save.ToArray());
+		GameObject pegs_lock = Commands.Resolve("PuzzleBoard_Pegs/LockOverlay"), north_lock = Commands.Resolve("PuzzleBoard_North/LockOverlay");
+		Assert.True(pegs_lock.activeSelf && north_lock.activeSelf);
+		Assert.False(Board(6).are_conditions_satisfied());     // North waits for the Pegs board's unlock
+		Run("click B_Prizes", "run 10", "touch /Menus/PrizeScreen/B_GoToPuzzleScreen", "run 10",
+			"touch /Menus/PuzzleScreen/Boards/PuzzleBoard_Pegs/B_OpenPuzzleCallback/B_Area", "touch Popup_TimerPuzzleLocked(Clone)/Yes",
+			"touch Popup_PayToUnlockPuzzle(Clone)/Yes", "run 5");
+		Assert.False(pegs_lock.activeSelf);
+		Assert.True(Board(6).are_conditions_satisfied());
+		Run("trigger /Machine/Pan_Player /Pegs_Piece0(Clone)", "run 5");     // a piece scored: the boards read their locks again
+		Assert.False(north_lock.activeSelf);
+	}
+
 	[Theory]
 	[InlineData(false, 23, 10)]
 	[InlineData(true, 23, 10)]
