@@ -119,6 +119,17 @@ public class JobScreensTests : IDisposable
 	}
 
 	[Fact]
+	public void a_button_of_a_screen_out_of_view_or_hidden_does_nothing()
+	{
+		boot(true);
+		run("touch /Menus/PrizeScreen/B_PrizesScreenBack", "click ExitScreen/B_Yes", "offline", "click ExitScreen/B_Yes", "click OptionsScreen/B_Social");
+		Assert.Equal(ScreenType.Main, Menus.CurrentScreen);
+		Assert.False(Menus.QuitOnInterstitial);
+		Assert.False(EngineHost.QuitRequested);
+		Assert.Equal(4, m_log.Count(l => l.Contains("is not on screen")));
+	}
+
+	[Fact]
 	public void quit_screen_yes_offline_quits_at_once_and_no_returns_to_the_game()
 	{
 		boot(true);

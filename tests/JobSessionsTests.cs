@@ -116,6 +116,17 @@ public class JobSessionsTests : IDisposable
 	}
 
 	[Fact]
+	public void in_the_background_no_frame_runs_so_no_coin_regenerates_and_no_touch_drops_one_until_resume()
+	{
+		start();
+		drop(8);
+		run("pause", "wait 120", "run 30", "touch /Machine/DropArea");
+		Assert.Equal(37, State.PlayerCoins);
+		run("resume", "wait 120");
+		Assert.Equal(40, State.PlayerCoins);
+	}
+
+	[Fact]
 	public void coming_back_after_time_away_pays_the_offline_coins_and_the_welcome_screen_shows_them_with_working_buttons()
 	{
 		start();
@@ -177,6 +188,7 @@ public class JobSessionsTests : IDisposable
 		run("quit");
 		start(() => pass_minutes(minutes_away));
 		Assert.Equal(dozer_dollars, State.PlayerDozerDollars);
+		Assert.DoesNotContain(m_log, l => l.Contains("before load"));
 	}
 
 	[Fact]

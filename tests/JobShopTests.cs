@@ -203,18 +203,22 @@ public class JobShopTests : IDisposable
 		Assert.Equal(ScreenType.DozerDollarShop, Menus.CurrentScreen);
 	}
 
-	// The coin box has no button of its own in this build (the popup's handler is empty): the debug menu runs it.
+	// The popup's coin-box button opens the confirmation dialog with the box's cost (back closes it); Confirm buys the box.
 	[Theory]
 	[InlineData(5, 3, 1)]
 	[InlineData(1, 1, 0)]
-	public void the_coin_box_spends_its_dozer_dollars_and_lands_on_the_field_or_is_refused_when_short(int dd, int dd_after, int boxes)
+	public void the_coin_box_button_asks_to_confirm_its_cost_and_confirm_spends_and_lands_a_box_or_is_refused_when_short(int dd, int dd_after, int boxes)
 	{
-		start(debug: true);
+		start();
 		State.PlayerDozerDollars = dd;
-		GameObject debug_menu = find("DebugMenu");
-		debug_menu.SendMessage("OnSelectionChange", "[EFFECTS]");
-		debug_menu.SendMessage("OnSelectionChange", "Coin Box Bonus Item");
-		run("wait 1");
+		BonusItemConfirmationDialog dialog = find("BonusItemConfirmationDialog").GetComponent<BonusItemConfirmationDialog>();
+		run("click B_BonusItems", "click BonusItemsPopup/B_CoinBox");
+		Assert.True(dialog.Visible);
+		Assert.Equal(2, dialog.Cost);
+		run("key back");
+		Assert.False(dialog.Visible);
+		Assert.Equal(dd, State.PlayerDozerDollars);
+		run("click B_BonusItems", "click BonusItemsPopup/B_CoinBox", "click BonusItemConfirmationDialog/B_Confirm", "wait 1");
 		Assert.Equal(dd_after, State.PlayerDozerDollars);
 		Assert.Equal(boxes, UnityEngine.Object.FindObjectsOfType<CoinBox>().Length);
 	}
