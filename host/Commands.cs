@@ -21,7 +21,7 @@ namespace Host
 			"sleep S          run frames at the frame rate for S seconds of real time (the clock the SDK's timers read; replies from the server arrive)\n" +
 			"touch PATH [x y z]  a finger down and up on the object (its collider, at the point; default its position)\n" +
 			"drag PATH DX DY [N]  a finger down on the object, moved DX, DY screen pixels over N frames (default 6), then up\n" +
-			"click PATH       an NGUI press and click on the object\n" +
+			"click PATH       an NGUI press and click on the object (touch, drag, click: only on what is on screen)\n" +
 			"trigger PATH OTHER  OnTriggerEnter(OTHER's collider) sent to the object\n" +
 			"collide PATH OTHER  OnCollisionEnter(contact with OTHER) sent to the object\n" +
 			"slide PATH V     drag the NGUI slider on the object to V (0..1)\n" +
@@ -29,7 +29,7 @@ namespace Host
 			"key back|menu    the device's back or menu key\n" +
 			"tilt X Y Z       the device's acceleration (stays until the next tilt; 0 0 -1 is at rest)\n" +
 			"offline | online the network\n" +
-			"pause | resume   the app goes to the background and comes back\n" +
+			"pause | resume   the app goes to the background (no frame runs, no input reaches it) and comes back\n" +
 			"quit             the app quits (saves), the start ends\n" +
 			"show PATH        the object's components and their fields\n" +
 			"find NAME        the paths of the objects whose name contains NAME\n" +
