@@ -149,6 +149,25 @@ public class JobSdkTests : IDisposable
 		Assert.Equal(2, requests("putScore"));
 	}
 
+	// offline the SDK's call fails as a failed connect, without a request; the score stays queued until online
+	[Fact]
+	public void a_score_stays_queued_while_offline_and_is_posted_once_online()
+	{
+		launch();
+		Leaderboards.Instance.set_active_user("u4", "fb");
+		Leaderboards.Instance.post_score(4, 1);
+		m_commands.Execute("offline");
+		set_ago(Leaderboards.Instance, "m_last_posted", 61);
+		pump(0.5);
+		Assert.Equal(0, requests("putScore"));
+		Assert.False((bool)Leaderboards.Instance.GetType().GetField("m_running_post", ANY).GetValue(Leaderboards.Instance));
+
+		m_commands.Execute("online");
+		set_ago(Leaderboards.Instance, "m_last_posted", 61);
+		run_until(() => m_server.get_lifetime_score("u4", "fb", 1) == 4);
+		Assert.Equal(1, requests("putScore 1/1 taken"));
+	}
+
 	// a 599 is requeued and sent again after the retry wait, at most 5 times (slip: the retry re-ran prep_action,
 	// whose m_body.Add threw inside run_fixed_update and stopped the SDK's loop)
 	[Theory]

@@ -1,4 +1,4 @@
-// Stand-in for the SDK's Java HTTP call on the phone (not rebuilt): the call made with HttpClient off the main thread, its result put into the native store, then the SDK's object told; a log line a call.
+// Stand-in for the SDK's Java HTTP call on the phone (not rebuilt): the call made with HttpClient off the main thread, its result put into the native store, then the SDK's object told (offline: a connect failure, no request); a log line a call.
 using System;
 using System.Collections.Generic;
 using System.Net.Http;
@@ -44,6 +44,13 @@ namespace RenleRiaJava
 			}
 			TimeSpan limit = TimeSpan.FromSeconds(timeout > 0 ? timeout : DEFAULT_TIMEOUT_SEC);
 			string line = "[renleria java] http call " + call_id + ": " + method + " " + request.RequestUri.AbsolutePath + " " + clip(body);
+			if (Application.internetReachability == NetworkReachability.NotReachable) {
+				request.Dispose();
+				_renleria_set_http_call_error(call_id, CONNECT_CODE, "java.net.ConnectException");
+				Console.Error.WriteLine(line + " -> connection_failed, offline");
+				RenleRiaManagerBindings.send("connection_failed", call_id.ToString());
+				return;
+			}
 			int generation = EngineHost.Generation;
 			Task.Run(() => run(request, limit, call_id, line, generation));
 		}
