@@ -95,7 +95,7 @@ public class JobAdsTests : IDisposable
 	public void no_banner_nor_interstitial_once_ads_are_removed()
 	{
 		boot(RETURNING_PLAYER);
-		run("touch /Menus/WelcomeScreen/B_Continue", "run 10");
+		run("touch /Menus/WelcomeScreen/B_Continue", "wait 5");
 		buy(() => State.s_iap_script.on_remove_ads_button_click());
 		Assert.Equal(1, PlayerPrefs.GetInt("remove_ads_purchased", 0));
 		Assert.Equal(1, count(m_log, "AdMobAndroid.destroyBanner"));
@@ -115,20 +115,20 @@ public class JobAdsTests : IDisposable
 	public void interstitials_at_launch_menu_shop_exit_and_idle_never_closer_than_the_gap()
 	{
 		boot(RETURNING_PLAYER);
-		Assert.Equal(1, interstitials(run("touch /Menus/WelcomeScreen/B_Continue", "run 10")));
+		Assert.Equal(1, interstitials(run("touch /Menus/WelcomeScreen/B_Continue", "wait 5")));
 		// Within 90 s of it: the menu shows none.
 		Assert.Equal(0, count(run("click B_Menu", "run 5", "key back"), "ContentRequest"));
 		run_past_gap();
 		Assert.Contains(run("click B_Menu", "run 5"), l => l.Contains("ContentRequest(enters_menu)") && l.Contains("shown"));
 		run("key back");
 		run_past_gap();
-		Assert.Contains(run("click B_CoinShop", "run 5", "key back", "run 5"), l => l.Contains("ContentRequest(exits_shop_without_purchase)"));
+		Assert.Contains(run("click B_CoinShop", "run 5", "key back", "wait 5"), l => l.Contains("ContentRequest(exits_shop_without_purchase)"));
 		// Idle: 90 s without a touch (the interstitial before is more than 90 s back by then).
 		Assert.Equal(0, interstitials(run("touch /Machine/MBP_Floor", "wait 89")));
 		Assert.Equal(1, interstitials(run("wait 2", "run 5")));
 		// Quitting: the quit interstitial, then the app quits once it is closed.
 		run_past_gap();
-		List<string> printed = run("key back", "click ExitScreen/B_Yes", "run 10");
+		List<string> printed = run("key back", "click ExitScreen/B_Yes", "wait 5");
 		Assert.Contains(printed, l => l.Contains("ContentRequest(quit_interstitial)"));
 		Assert.Contains("the game asked to quit", printed);
 	}
@@ -151,7 +151,7 @@ public class JobAdsTests : IDisposable
 			UnityEngine.Random.seed = seed;
 			State.s_ad_system_script.show_interstitial("interstitial_02", use_fallback);
 		}
-		run("run 10");
+		run("wait 5");
 		List<string> printed = m_log.GetRange(from, m_log.Count - from);
 		Assert.Equal(1, count(printed, "no fill"));
 		if (fallback == null) Assert.Equal(0, interstitials(printed));
@@ -164,7 +164,7 @@ public class JobAdsTests : IDisposable
 	{
 		boot(RETURNING_PLAYER);
 		// A new session after the launch interstitial (none shown in it yet), past the gap.
-		run("touch /Menus/WelcomeScreen/B_Continue", "run 10", "pause", "resume", "run 5");
+		run("touch /Menus/WelcomeScreen/B_Continue", "wait 5", "pause", "resume", "run 5");
 		run_past_gap();
 		State.PlayerCoins = 0;
 		State.s_ad_system_script.out_of_coins_interstitial_android();
@@ -206,7 +206,7 @@ public class JobAdsTests : IDisposable
 	{
 		boot(RETURNING_PLAYER);
 		Environment.SetEnvironmentVariable("GAME_OFFERWALL_POINTS", "40");
-		run("touch /Menus/WelcomeScreen/B_Continue", "run 10");
+		run("touch /Menus/WelcomeScreen/B_Continue", "wait 5");
 		int coins = State.PlayerCoins;
 		List<string> printed = run("click B_FreeCoins", "run 5");
 		Assert.Contains(printed, l => l.Contains("TapjoyPlugin.ShowOffers") && l.Contains("balance 40"));
@@ -253,9 +253,9 @@ public class JobAdsTests : IDisposable
 	public void more_games_opens_its_screen_for_a_paying_player_and_a_tap_opens_that_game()
 	{
 		boot(RETURNING_PLAYER);
-		run("touch /Menus/WelcomeScreen/B_Continue", "run 10");
+		run("touch /Menus/WelcomeScreen/B_Continue", "wait 5");
 		// A player who never paid gets the ad SDK's More Games content.
-		Assert.Contains(run("click B_MoreGames", "run 5"), l => l.Contains("ContentRequest(more_games_01)"));
+		Assert.Contains(run("click B_MoreGames", "wait 5"), l => l.Contains("ContentRequest(more_games_01)"));
 		buy(() => State.s_iap_script.on_tier_1_coins_button_click());
 		Assert.True(State.get_spending_quota_complete());
 		run("click B_MoreGames", "run 5");
@@ -273,13 +273,13 @@ public class JobAdsTests : IDisposable
 	public void rewards_of_the_ad_sdk_are_paid(string reward, int coins, int dozer_dollars)
 	{
 		boot(RETURNING_PLAYER);
-		run("touch /Menus/WelcomeScreen/B_Continue", "run 10");
+		run("touch /Menus/WelcomeScreen/B_Continue", "wait 5");
 		int coins_before = State.PlayerCoins, dd_before = State.PlayerDozerDollars;
-		run("ads reward " + reward + " " + (coins + dozer_dollars), "click B_MoreGames", "run 5");
+		run("ads reward " + reward + " " + (coins + dozer_dollars), "click B_MoreGames", "wait 5");
 		Assert.Equal(coins_before + coins, State.PlayerCoins);
 		Assert.Equal(dd_before + dozer_dollars, State.PlayerDozerDollars);
 		// Given once: the next content gives nothing.
-		run("key back", "click ExitScreen/B_MoreGames", "run 5");
+		run("key back", "click ExitScreen/B_MoreGames", "wait 5");
 		Assert.Equal(coins_before + coins, State.PlayerCoins);
 		Assert.Equal(dd_before + dozer_dollars, State.PlayerDozerDollars);
 	}

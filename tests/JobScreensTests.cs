@@ -114,7 +114,7 @@ public class JobScreensTests : IDisposable
 		run("wait 60", "touch /Machine/DropArea", "wait 35", "click ExitScreen/B_Yes");
 		Assert.True(Menus.QuitOnInterstitial);
 		Assert.Equal(1, logged("ContentRequest(quit"));
-		run("run 5");
+		run("wait 5");
 		Assert.True(EngineHost.QuitRequested);
 	}
 

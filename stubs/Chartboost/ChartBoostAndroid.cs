@@ -1,4 +1,4 @@
-// Stand-in for the Chartboost Android interstitial plug-in (ChartBoostAndroid): an interstitial is shown then dismissed when online, fails to load offline or with no fill.
+// Stand-in for the Chartboost Android interstitial plug-in (ChartBoostAndroid): an interstitial is shown then, a few seconds later, dismissed when online, fails to load offline or with no fill.
 using UnityEngine;
 
 public static class ChartBoostAndroid
@@ -42,7 +42,7 @@ public static class ChartBoostAndroid
 		bool online = Application.internetReachability != NetworkReachability.NotReachable && !s_no_fill;
 		Debug.Log("ChartBoostAndroid.showInterstitial(" + shown_location + "): " + (online ? "shown, then dismissed" : s_no_fill ? "failed to load, no fill" : "failed to load, offline"));
 		if (online)
-			PluginCallbacks.later(() => ChartBoostAndroidManager.raise_did_finish_interstitial(shown_location));
+			PluginCallbacks.after(PluginCallbacks.AD_SECONDS, () => ChartBoostAndroidManager.raise_did_finish_interstitial(shown_location));
 		else
 			PluginCallbacks.later(() => ChartBoostAndroidManager.raise_did_fail_to_load_interstitial(shown_location));
 	}

@@ -1,4 +1,4 @@
-// Stand-in for the native side of the phone plug-ins: delivers their answers to the game on a later frame, as UnitySendMessage does; the offer walls' points setting; the parameters as the plug-ins' log lines print them.
+// Stand-in for the native side of the phone plug-ins: delivers their answers to the game on a later frame, as UnitySendMessage does, or once an ad's screen has been up a while; the offer walls' points setting; the parameters as the plug-ins' log lines print them.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -22,6 +22,16 @@ public class PluginCallbacks : MonoBehaviour
 			s_instance = holder.AddComponent<PluginCallbacks>();
 		}
 		s_waiting.Add(action);
+	}
+
+	/// How long a full-screen ad stays up before the viewer closes it (seconds).
+	public const float AD_SECONDS = 4f;
+
+	/// Runs the action as later does, once that many seconds of the frames' real time have passed.
+	public static void after(float seconds, Action action)
+	{
+		float due = Time.realtimeSinceStartup + seconds;
+		later(() => { if (Time.realtimeSinceStartup >= due) action(); else after(due - Time.realtimeSinceStartup, action); });
 	}
 
 	/// The offer walls' points: the setting GAME_OFFERWALL_POINTS, default 0.

@@ -1,4 +1,4 @@
-// Stand-in for the ValneRo ad SDK's manager (ValneRoManager): content is shown then dismissed when online (with a reward if one is set), an error is raised offline or with no fill.
+// Stand-in for the ValneRo ad SDK's manager (ValneRoManager): content is shown then, a few seconds later, dismissed when online (with a reward if one is set), an error is raised offline or with no fill.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -79,7 +79,7 @@ namespace ValneRo
 				if (OnRewardGiven != null)
 					OnRewardGiven(request_id, reward);
 			}
-			PluginCallbacks.later(() => { if (OnDismissContent != null) OnDismissContent(request_id, DismissType.CloseButton); });
+			PluginCallbacks.after(PluginCallbacks.AD_SECONDS, () => { if (OnDismissContent != null) OnDismissContent(request_id, DismissType.CloseButton); });
 		}
 
 		public void OpenNotification()
