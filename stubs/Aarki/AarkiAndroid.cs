@@ -1,4 +1,4 @@
-// Stand-in for the Aarki Android offer-wall plug-in (AarkiAndroid): the wall is shown; the user's balance (a running total) is the setting GAME_OFFERWALL_POINTS (default 0).
+// Stand-in for the Aarki Android offer-wall plug-in (AarkiAndroid): the wall's own screen pauses the app and closes a moment later (offline it fails to show); the user's balance (a running total) is the setting GAME_OFFERWALL_POINTS (default 0).
 using UnityEngine;
 
 public static class AarkiAndroid
@@ -13,7 +13,10 @@ public static class AarkiAndroid
 
 	public static void showOfferWall(string placementId)
 	{
-		Debug.Log("AarkiAndroid.showOfferWall(" + placementId + "): offer wall shown, then closed");
+		bool offline = Application.internetReachability == NetworkReachability.NotReachable;
+		Debug.Log("AarkiAndroid.showOfferWall(" + placementId + "): " + (offline ? "failed, offline" : "offer wall shown, then closed"));
+		if (!offline)
+			EngineHost.PauseFor(PluginCallbacks.OFFERWALL_SECONDS);
 	}
 
 	public static void checkBalance(string placementId)

@@ -1,4 +1,4 @@
-// Stand-in for the NativeX Android offer-wall plug-in (NaviteXCore_Android, spelled as the game calls it): the wall is shown; redeeming transfers the balance, which starts at the setting GAME_OFFERWALL_POINTS (default 0).
+// Stand-in for the NativeX Android offer-wall plug-in (NaviteXCore_Android, spelled as the game calls it): the wall's own screen pauses the app and closes a moment later (offline it fails to show); redeeming transfers the balance, which starts at the setting GAME_OFFERWALL_POINTS (default 0).
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -19,8 +19,11 @@ public static class NaviteXCore_Android
 
 	public static void showOfferWall()
 	{
-		Debug.Log("NativeX.showOfferWall: offer wall shown, then closed");
-		PluginCallbacks.later(() => NativeXHandler_Android.raise_show_dialog(true));
+		bool shown = Application.internetReachability != NetworkReachability.NotReachable;
+		Debug.Log("NativeX.showOfferWall: " + (shown ? "offer wall shown, then closed" : "failed, offline"));
+		if (shown)
+			EngineHost.PauseFor(PluginCallbacks.OFFERWALL_SECONDS);
+		PluginCallbacks.later(() => NativeXHandler_Android.raise_show_dialog(shown));
 	}
 
 	public static void redeemCurrency()

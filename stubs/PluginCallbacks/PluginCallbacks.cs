@@ -1,4 +1,4 @@
-// Stand-in for the native side of the phone plug-ins: delivers their answers to the game on a later frame, as UnitySendMessage does, or once an ad's screen has been up a while; the offer walls' points setting; the parameters as the plug-ins' log lines print them.
+// Stand-in for the native side of the phone plug-ins: delivers their answers to the game on a later frame, as UnitySendMessage does, or once an ad's or offer wall's screen has been up a while; the offer walls' points setting; the parameters as the plug-ins' log lines print them.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -24,8 +24,9 @@ public class PluginCallbacks : MonoBehaviour
 		s_waiting.Add(action);
 	}
 
-	/// How long a full-screen ad stays up before the viewer closes it (seconds).
+	/// How long a full-screen ad stays up before the viewer closes it, and an offer wall's own screen before the player leaves it (seconds).
 	public const float AD_SECONDS = 4f;
+	public const float OFFERWALL_SECONDS = 1.5f;
 
 	/// Runs the action as later does, once that many seconds of the frames' real time have passed.
 	public static void after(float seconds, Action action)

@@ -1,4 +1,4 @@
-// Stand-in for the Tapjoy offer-wall plug-in (TapjoyPlugin): the wall is shown then closed, and each visit earns the player the setting GAME_OFFERWALL_POINTS (default 0) in points.
+// Stand-in for the Tapjoy offer-wall plug-in (TapjoyPlugin): the wall's own screen pauses the app and closes a moment later (offline it fails to show), and each visit earns the player the setting GAME_OFFERWALL_POINTS (default 0) in points.
 using System;
 using UnityEngine;
 
@@ -43,7 +43,10 @@ public static class TapjoyPlugin
 		if (offline())
 			PluginCallbacks.later(() => { if (showOffersFailed != null) showOffersFailed(); });
 		else
+		{
+			EngineHost.PauseFor(PluginCallbacks.OFFERWALL_SECONDS);
 			PluginCallbacks.later(() => { if (viewClosed != null) viewClosed(TapjoyViewType.AllOffers); });
+		}
 	}
 
 	public static void GetTapPoints()
