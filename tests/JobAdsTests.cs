@@ -208,8 +208,13 @@ public class JobAdsTests : IDisposable
 		Environment.SetEnvironmentVariable("GAME_OFFERWALL_POINTS", "40");
 		run("touch /Menus/WelcomeScreen/B_Continue", "wait 5");
 		int coins = State.PlayerCoins;
-		List<string> printed = run("click B_FreeCoins", "wait 2");
+		List<string> printed = run("click B_FreeCoins", "run 40");
 		Assert.Contains(printed, l => l.Contains("TapjoyPlugin.ShowOffers") && l.Contains("balance 40"));
+		// The wall's own screen pauses the game for 1.5 s of frames; its points are paid once it closes.
+		Assert.True(EngineHost.Paused);
+		Assert.Equal(coins, State.PlayerCoins);
+		run("wait 1");
+		Assert.False(EngineHost.Paused);
 		Assert.Equal(coins + 40, State.PlayerCoins);
 		Assert.Equal(coins + 40, PlayerPrefs.GetInt("total_coins", 0));
 		Assert.Equal(0, PlayerPrefs.GetInt("ACCUMULATED_POINTS", -1));
@@ -217,22 +222,7 @@ public class JobAdsTests : IDisposable
 		printed = run("pause", "resume", "run 10");
 		Assert.Equal(1, count(printed, "TapjoyPlugin.GetTapPoints: 0"));
 		Assert.Equal(coins + 40, State.PlayerCoins);
-	}
-
-	// The wall's own screen pauses the game for 1.5 s of frames; its points are paid once it closes. Offline it isn't shown.
-	[Fact]
-	public void an_offer_wall_pauses_the_game_until_it_closes_by_itself()
-	{
-		boot(RETURNING_PLAYER);
-		Environment.SetEnvironmentVariable("GAME_OFFERWALL_POINTS", "40");
-		run("touch /Menus/WelcomeScreen/B_Continue", "wait 5");
-		int coins = State.PlayerCoins;
-		run("click B_FreeCoins", "run 40");
-		Assert.True(EngineHost.Paused);
-		Assert.Equal(coins, State.PlayerCoins);
-		run("wait 1");
-		Assert.False(EngineHost.Paused);
-		Assert.Equal(coins + 40, State.PlayerCoins);
+		// Offline the wall isn't shown: nothing pauses.
 		run("offline", "click B_FreeCoins");
 		Assert.False(EngineHost.Paused);
 	}
