@@ -1194,8 +1194,7 @@ namespace Host
 				GameObject banner = Child(banners, "Banner_" + type);
 				Box(banner, new Vector3(1f, 0.2f, 0.01f));
 				Set(Add<AdBanner>(banner), "m_internal_ad_type", type);
-				NguiVisibilityBinding binding = Add<NguiVisibilityBinding>(banner);
-				binding.Path = "BannerIndex";
+				View(banner, "BannerIndex");
 				house_ads.Add(banner);
 			}
 			Set(banner_count, "m_internal_banners", house_ads.ToArray());

@@ -31,7 +31,7 @@ namespace Host
 			{
 				GameObject popup = Child(root, name);
 				Add<UISprite>(popup);
-				Add<NguiVisibilityBinding>(popup).Path = name + "Active";
+				View(popup, name + "Active");
 				GameObject close = Child(popup, "B_Close");
 				Box(close, new Vector3(0.2f, 0.1f, 0.01f));
 				Add<NguiOnClickBinding>(close).Path = "Close" + name;

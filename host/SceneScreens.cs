@@ -31,7 +31,7 @@ namespace Host
 				{
 					GameObject popup = Child(hud, name);
 					Add<UISprite>(popup);
-					Add<NguiVisibilityBinding>(popup).Path = name + "Active";
+					View(popup, name + "Active");
 					if (name != "TripleCoinPopup" && name != "CoinAttackPopup") continue;
 					NguiSendMessageBooleanBinding tip = Add<NguiSendMessageBooleanBinding>(popup);
 					tip.Path = name + "Active";
@@ -41,7 +41,7 @@ namespace Host
 				}
 			GameObject bar = ui_root.transform.Find("ResourceBar").gameObject;
 			Add<UISprite>(bar);
-			Add<NguiVisibilityBinding>(bar).Path = "ResourceBarVisibility";
+			View(bar, "ResourceBarVisibility");
 		}
 	}
 }
