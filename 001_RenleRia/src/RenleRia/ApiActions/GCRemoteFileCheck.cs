@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Globalization;
 using RenleRia.ApiActions.Internal;
 using RenleRia.Net;
 using RenleRia.Utility;
@@ -137,8 +138,15 @@ namespace RenleRia.ApiActions
 				last_mod = response.ResponseHeader( LAST_MOD_HEADER );
 				GCLogging.log_debug( "Modified Header:" + last_mod );
 
-				DateTime dt_remote = Convert.ToDateTime( last_mod );
-				m_remote_mod_time = DateTimeUtils.get_timestamp_from_epoch_double( dt_remote );
+				DateTime dt_remote;
+				if( DateTime.TryParse( last_mod, CultureInfo.InvariantCulture, DateTimeStyles.None, out dt_remote ) )
+					m_remote_mod_time = DateTimeUtils.get_timestamp_from_epoch_double( dt_remote );
+				else
+				{
+					// Can't read the header so treat it as not modified
+					m_local_mod_time = 0;
+					m_remote_mod_time = 0;
+				}
 			}
 			
 			GCLogging.log_debug( "Queueing callback" );
