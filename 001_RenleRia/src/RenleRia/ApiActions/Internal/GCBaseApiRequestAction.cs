@@ -100,7 +100,7 @@ namespace RenleRia.ApiActions.Internal
 	
 	    m_query[KEY_KEY] = hash;
 	    string urlWithQuery = m_server_url + QUERY_DELIMITER + build_query_params();
-	    GCHttpCall httpCall = new GCHttpCall(urlWithQuery, Encoding.UTF8.GetBytes(jsonString), myHttpMethod, this.GetType().Name);
+	    GCHttpCall httpCall = new GCHttpCall(urlWithQuery, jsonString == null ? null : Encoding.UTF8.GetBytes(jsonString), myHttpMethod, this.GetType().Name);
 	    httpCall.set_header(ACCEPTS_HEADER, ACCEPTS_TYPE);
 	    httpCall.set_header(CONTENT_HEADER, CONTENT_TYPE);
 			return httpCall;
