@@ -48,6 +48,7 @@ namespace RenleRia.File
 				if( m_settings == null )
 				{
 					GCLogging.log_error( "Failed to decode json data into objects." );
+					m_settings = new System.Collections.Hashtable();
 					return false;
 				}
 				
@@ -262,7 +263,10 @@ namespace RenleRia.File
 				return;
 			
 			if( m_settings.ContainsKey( key ) )
+			{
 				m_settings.Remove( key );
+				m_dirty = true;
+			}
 		}
 		
 		public System.Collections.ICollection get_keys()
