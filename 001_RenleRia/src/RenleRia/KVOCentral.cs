@@ -149,7 +149,7 @@ public class KVOCentral {
 		}
 		
 		//alert the observers
-		foreach(KeyValuePair<Action<string, object>, Observer > pair in s_observers[obj][key]){
+		foreach(KeyValuePair<Action<string, object>, Observer > pair in new List<KeyValuePair<Action<string, object>, Observer>>(s_observers[obj][key])){
 			if(pair.Value.m_notification_type == NotificationTypes.WillChange){
 				pair.Key(key, value);
 			}
@@ -174,7 +174,7 @@ public class KVOCentral {
 		}
 		
 		//alert the observers
-		foreach(KeyValuePair<Action<string, object>, Observer > pair in s_observers[obj][key]){
+		foreach(KeyValuePair<Action<string, object>, Observer > pair in new List<KeyValuePair<Action<string, object>, Observer>>(s_observers[obj][key])){
 			if(pair.Value.m_notification_type == NotificationTypes.DidChange){
 				pair.Key(key, value);
 			}
