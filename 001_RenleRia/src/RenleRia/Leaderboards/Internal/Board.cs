@@ -86,17 +86,17 @@ namespace RenleRia.Leaderboards.Internal
             new_score.score = in_score;
             // IDs count up from the current next ID, so a board holding IDs 0 and 1 gives the next
             // score ID 2. The ID also keys the pending dictionary, and the counter is read and
-            // bumped outside the lock.
-            new_score.score_id = m_next_score_id++;
+            // bumped inside the lock.
             new_score.score_ts = timestamp;
             lock (m_scores_lock)
             {
+                new_score.score_id = m_next_score_id++;
                 m_scores.Add (new_score.score_id, new_score);
+                // The aggregate grows by every accepted score but never shrinks when a score is
+                // removed. Adding 5 then 7 gives 12, and it stays 12 after both are posted and
+                // removed.
+                m_aggregate_score += in_score;
             }
-            // The aggregate grows by every accepted score but never shrinks when a score is
-            // removed. Adding 5 then 7 gives 12, and it stays 12 after both are posted and
-            // removed.
-            m_aggregate_score += in_score;
             return new_score.score_id;
         }
 
@@ -183,7 +183,11 @@ namespace RenleRia.Leaderboards.Internal
             }
 
             // A missing scores entry is still a successful load with no pending scores. Scores
-            // loaded this way are added to whatever the board already holds.
+            // loaded this way replace whatever the board already holds.
+            lock (m_scores_lock)
+            {
+                m_scores.Clear ();
+            }
             if (board.ContainsKey (SCORES_KEY))
             {
                 Hashtable scores = board [SCORES_KEY] as Hashtable;
@@ -217,9 +221,11 @@ namespace RenleRia.Leaderboards.Internal
                         Utility.GCLogging.log_debug ("score Parsing failed.", null);
                         continue;
                     }
-                    // Dictionary.Add throws if two saved entries carry the same ID or the ID is
-                    // already pending, and this call is outside both the try block and the lock.
-                    m_scores.Add (score.score_id, score);
+                    // A later saved entry carrying the same ID replaces the earlier one.
+                    lock (m_scores_lock)
+                    {
+                        m_scores [score.score_id] = score;
+                    }
                 }
             }
             return true;
