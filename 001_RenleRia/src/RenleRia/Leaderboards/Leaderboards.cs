@@ -558,9 +558,8 @@ namespace RenleRia.Leaderboards
 							if (score_entry.ContainsKey(SCORE_DAILY_KEY))
 							{
 								GCLogging.log_debug("Parsing daily");
-								// The daily values are appended to the board's existing list,
-								// which is not cleared first, so repeated fetches add to what is
-								// already there.
+								// The board's existing daily list is cleared and then refilled
+								// with the values from the server.
 								List<int> day_list = b.DailyScores;
 								ArrayList daily_scores = score_entry[SCORE_DAILY_KEY] as ArrayList;
 								if (daily_scores == null)
@@ -570,6 +569,7 @@ namespace RenleRia.Leaderboards
 									// rest of this one's daily data.
 									continue;
 								}
+								day_list.Clear();
 								for(int dayindex = 0; dayindex < daily_scores.Count; ++dayindex)
 								{
 									string day_score = daily_scores[dayindex] as string;
