@@ -86,6 +86,7 @@ namespace RenleRia.Net
 						else
 						{
 							m_buffer.Position--;
+							lEndOfLinePosition--;
 						}
 					}
 		      	}
