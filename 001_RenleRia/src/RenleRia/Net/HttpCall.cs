@@ -133,7 +133,7 @@ namespace RenleRia.Net
         {
             // The key is looked up exactly as given, so a caller must pass it lower-cased and
             // trimmed to match what add_header stored.
-            if (!m_headers.ContainsKey(hkey))
+            if (!m_headers.ContainsKey(hkey) || m_headers[hkey].Count == 0)
             {
                 return  string.Empty;
             }
