@@ -133,7 +133,7 @@ namespace RenleRia
 		public bool get_setting_int( string key, out int val )
 		{
 			val = GCConstants.ZERO;
-			string str = get_setting( key ) as string;
+			string str = Convert.ToString( get_setting( key ) );
 
 			if( str == null )
 				return false;
@@ -144,7 +144,7 @@ namespace RenleRia
 		public bool get_setting_double( string key, out double val )
 		{
 			val = GCConstants.ZERO_DOUBLE;
-			string str = get_setting( key ) as string;
+			string str = Convert.ToString( get_setting( key ) );
 
 			if( str == null )
 				return false;
