@@ -64,6 +64,7 @@ namespace RenleRia.Utility
                         // If the first move succeeded and the second failed, this restores the
                         // original file; the temp file is left on disk.
                         File.Move(path_to_move, path_to_file);
+                        return  false;
                     }
                     else {
                         File.Delete(path_to_move);
