@@ -35,12 +35,19 @@ public class AdMobScript : MonoBehaviour
 	{
         State.s_admob_script	= this;
 
-		// Handlers are attached in Awake and never removed, so every instance of this component
-		// keeps receiving plugin events.
+		// Handlers are attached in Awake and removed in OnDestroy, so only live instances of this
+		// component receive plugin events.
 		AdMobAndroidManager.failedToReceiveAdEvent	+= failed_to_receive_ad_event;
 		AdMobAndroidManager.receivedAdEvent			+= received_ad_event;
 		
 		NetworkStateManager.add_connected_event(connection_changed_event);
+	}
+
+	private void OnDestroy()
+	{
+		AdMobAndroidManager.failedToReceiveAdEvent	-= failed_to_receive_ad_event;
+		AdMobAndroidManager.receivedAdEvent			-= received_ad_event;
+		NetworkStateManager.remove_connected_event(connection_changed_event);
 	}
 
 	private void received_ad_event()
