@@ -298,9 +298,9 @@ public class AdSystem : MonoBehaviour {
 		{
 			// With no stored install time, the current date is used.
 			System.DateTime install_date = TimeUtility.get_date_from_key("install_time", System.DateTime.Now);
-			if (MathHelper.within_inclusive(install_date.Year, s_show_ads_start_year, s_show_ads_end_year) &&
-				MathHelper.within_inclusive(install_date.Month, s_show_ads_start_month, s_show_ads_end_month) &&
-				MathHelper.within_inclusive(install_date.Day, s_show_ads_start_day, s_show_ads_end_day))
+			System.DateTime start_date = new System.DateTime(s_show_ads_start_year, s_show_ads_start_month, s_show_ads_start_day);
+			System.DateTime end_date = new System.DateTime(s_show_ads_end_year, s_show_ads_end_month, s_show_ads_end_day);
+			if (install_date.Date >= start_date && install_date.Date <= end_date)
 			{
 				return true;
 			}
