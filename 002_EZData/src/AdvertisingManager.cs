@@ -64,9 +64,9 @@ public class AdvertisingManager : MonoBehaviour
       // little meaning.
      
       string provider_text = string.Empty;
-      // Random.Range with ints excludes the upper bound, so this yields 0, 1 or 2; the cast
-      // assumes those values are TapJoy, Aarki and NativeX.
-      Advertiser provider_dice_roll = (Advertiser)Random.Range(0, 3);
+      // For this release only TapJoy may be selected; the other cases are kept for later test
+      // rounds.
+      Advertiser provider_dice_roll = Advertiser.TapJoy;
       
       switch (provider_dice_roll)
       {
