@@ -39,7 +39,7 @@ public class MathHelper : MonoBehaviour
 	
 	public static bool approximate(float index, float target_value)
 	{
-		return ( ( index >= (( target_value - float.Epsilon ))) && ( index < ( target_value + float.Epsilon )) );
+		return ( ( index >= (( target_value - float.Epsilon ))) && ( index <= ( target_value + float.Epsilon )) );
 	}
 	
 	/// <summary>
