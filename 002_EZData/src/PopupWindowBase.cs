@@ -100,7 +100,7 @@ public class PopupWindowBase : MonoBehaviour {
 
         // An inactive or non-animating popup is destroyed at once; with animate-out it is
         // destroyed at the end of the animation.
-        if (m_animate_out && gameObject.activeSelf) {
+        if (m_animate_out && gameObject.activeSelf && m_transition_animation) {
             if (m_transition_animation) {
                 m_transition_animation.animate_out();
             }
