@@ -18,7 +18,6 @@ public class PopupWindowBuyDozerDollars : PopupWindowYesNoQuestionBase
         // Only declining brings back the previous popup; going to the shop hides this one without
         // restoring anything.
         m_show_last_popup_on_dismiss = true;
-        IapShopManager.ScreenToReturnTo = ScreenType.Default;
         dismiss();
     }
 
@@ -28,6 +27,10 @@ public class PopupWindowBuyDozerDollars : PopupWindowYesNoQuestionBase
         if (m_show_last_popup_on_dismiss && State.s_popup_window_manager)
         {
             State.s_popup_window_manager.show_last_popup();
+        }
+        if (m_show_last_popup_on_dismiss)
+        {
+            IapShopManager.ScreenToReturnTo = ScreenType.Default;
         }
     }
 
