@@ -201,6 +201,7 @@ public class Progression : MonoBehaviour
         // instead of reading prefs again.
         if (s_loaded_progression == true)
         {
+            loading_determine_level_and_level_reqs(CurrentXP);
             return;
         }
 
