@@ -414,12 +414,14 @@ public class PuzzleBoard : MonoBehaviour
 		}
 
 		int puzzles_collected = 0;
+		int capped_collected = 0;
 		
 		for (int i = 0; i < m_puzzle_pieces.Count; ++i)
 		{
 			if (m_puzzle_pieces[i].get_total_collected() > 0)
 			{
 				puzzles_collected += m_puzzle_pieces[i].get_total_collected();
+				capped_collected += Mathf.Min(m_puzzle_pieces[i].get_total_collected(), m_max_tiers);
 			}
 		}
 		
@@ -434,9 +436,9 @@ public class PuzzleBoard : MonoBehaviour
 		// Integer truncation, so a board reads 100 only when every piece reaches m_max_tiers.
 		// Example: 3 pieces, 5 tiers, 14 collected gives 14/15*100 = 93.33, shown as 93. Only 15
 		// gives 100.
-		int completion_percentage = (int)(((float)puzzles_collected/(float)num_pieces_to_complete)*100.0f);
-		// Counts above m_max_tiers per piece can push the ratio past 1. The value is clamped so
-		// that is_puzzle_board_complete() still sees exactly 100.
+		int completion_percentage = (int)(((float)capped_collected/(float)num_pieces_to_complete)*100.0f);
+		// Counts are capped at m_max_tiers per piece, so the ratio stays at most 1. The value is
+		// still clamped so that is_puzzle_board_complete() sees exactly 100.
 		if (completion_percentage > 100)
 		{
 			UnityEngine.Debug.LogError( gameObject.name + ": percentage complete is more than 100", this );
