@@ -768,6 +768,7 @@ public class PuzzleManager : MonoBehaviour
 				GameObject puzzle_prefab = m_puzzle_boards[board_id].m_puzzle_pieces[puzzle_id].get_prefab();
 				if(puzzle_prefab == null){
 					Debug.LogError("PuzzleManager: puzzle_prefab is null.", this);
+					return;
 				}
 				GameObject saved_puzzle_piece = (GameObject)Instantiate(puzzle_prefab);
 				if(saved_puzzle_piece == null){
