@@ -375,7 +375,7 @@ public class State : MonoBehaviour {
 		
 		if (Platforms.platform == Platform.kAmazon ||
 		    Platforms.platform == Platform.kBlackberry) {
-			if (s_drop_frequency_bonus_index > 0) {
+			if (s_silver_coin_collection_bonus_index > 0) {
 				s_initial_bonuses_unlocked++;
 			}
 			if (s_xp_bonus_index > 0) {
