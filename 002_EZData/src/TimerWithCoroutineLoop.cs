@@ -26,14 +26,17 @@ public class TimerWithCoroutineLoop : TimerBase
 		
 		m_timer_coroutine_active = true;
 		
-		// The wait length is fixed when the coroutine starts; WaitForSeconds counts scaled time,
-		// so multiplying by the start timeScale makes each step about one real second only while
-		// the scale stays the same.
-		float real_second = 1.0f * Time.timeScale;
+		// The wait counts realtimeSinceStartup, so each step lasts one real second whatever the
+		// timeScale is or becomes.
+		float real_second = 1.0f;
 		
 		while (true)
 		{
-			yield return new WaitForSeconds(real_second);		// a real second
+			float next_step = Time.realtimeSinceStartup + real_second;
+			while (Time.realtimeSinceStartup < next_step)
+			{
+				yield return null;		// a real second
+			}
 			
 			if (m_timer_active)
 			{
