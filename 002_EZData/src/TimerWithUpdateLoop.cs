@@ -14,8 +14,8 @@ public class TimerWithUpdateLoop : TimerBase
 		}
 		
 		// Dividing by timeScale turns scaled frame time back into real time; a timeScale of 0
-		// makes this divide by zero.
-		float curr_time_change = Time.deltaTime/Time.timeScale;		// regardless of time scale, you should always have realtime passed
+		// means the game is paused, so no time passes.
+		float curr_time_change = Time.timeScale > 0f ? Time.deltaTime/Time.timeScale : 0f;		// regardless of time scale, you should always have realtime passed
 		
 		add_time(-curr_time_change);
 		
