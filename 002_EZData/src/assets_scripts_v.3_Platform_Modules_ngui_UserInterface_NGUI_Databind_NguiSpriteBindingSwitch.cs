@@ -88,8 +88,8 @@ public class NguiSpriteBindingSwitch : NguiBinding
             value = property_value ? 1 : 0;
         }
 
-		// An index past the end of m_sprite_names leaves the current sprite unchanged.
-		if (_UiSpriteReceiver != null && value < m_sprite_names.Length)
+		// An index outside m_sprite_names leaves the current sprite unchanged.
+		if (_UiSpriteReceiver != null && value >= 0 && value < m_sprite_names.Length)
 		{
 			_UiSpriteReceiver.spriteName = MakeSpriteName(m_sprite_names[value]);
 		}
