@@ -289,6 +289,43 @@ public class JobPuzzlesTests : IDisposable
 	}
 
 	[Fact]
+	public void a_piece_counted_twice_does_not_stand_in_for_a_missing_one()
+	{
+		Boot(MACHINE_DONE[0], "Puzzle_1_0=2", "Puzzle_1_1=1", "Puzzle_1_2=1", "Puzzle_1_3=1", "Puzzle_1_4=1");
+		Assert.Equal(83, Board(1).get_percent_complete());
+		Assert.False(Board(1).is_puzzle_board_complete());
+	}
+
+	[Fact]
+	public void a_board_timer_stands_still_while_the_game_is_frozen_and_counts_on_after()
+	{
+		Boot(MACHINE_DONE[0], "PuzzleBoard[3]::unlocked=1", "PuzzleTimer[3]=900");
+		PuzzleBoardWithTimer stable = (PuzzleBoardWithTimer)Board(3);
+		float before = stable.TimerComponent.get_time();
+		Time.timeScale = 0f;     // as a tutorial tip freezes the game
+		Run("run 30");
+		Assert.Equal(before, stable.TimerComponent.get_time(), 0);
+		Time.timeScale = 1f;
+		Run("wait 10");
+		Assert.InRange(stable.TimerComponent.get_time(), before - 11f, before - 9f);
+	}
+
+	[Fact]
+	public void declining_dozer_dollars_after_a_trip_to_the_shop_brings_back_the_unlock_popup()
+	{
+		Boot(MACHINE_DONE);
+		Run("click B_Prizes", "run 10", "touch /Menus/PrizeScreen/B_GoToPuzzleScreen", "run 10",
+			"touch /Menus/PuzzleScreen/Boards/PuzzleBoard_Stable/B_OpenPuzzleCallback/B_Area", "touch Popup_TimerPuzzleLocked(Clone)/Yes",
+			"touch Popup_PayToUnlockPuzzle(Clone)/Yes", "touch Popup_NotEnoughDozerDollars(Clone)/Yes", "run 10");
+		Assert.Equal(ScreenType.DozerDollarShop, Menus.CurrentScreen);
+		Run("key back", "run 10");
+		Assert.True(Commands.Resolve("Popup_NotEnoughDozerDollars(Clone)").activeInHierarchy);
+		Run("touch Popup_NotEnoughDozerDollars(Clone)/No", "wait 1");
+		Assert.Null(Find("Popup_NotEnoughDozerDollars(Clone)"));
+		Assert.True(Commands.Resolve("Popup_PayToUnlockPuzzle(Clone)").activeInHierarchy);
+	}
+
+	[Fact]
 	public void a_piece_without_its_trinket_is_dropped_from_the_field_so_pieces_spawn_again()
 	{
 		Boot("current_xp=244");
