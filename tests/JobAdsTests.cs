@@ -227,7 +227,7 @@ public class JobAdsTests : IDisposable
 		Assert.False(EngineHost.Paused);
 	}
 
-	// GAPS §4: OfferWallTapjoy.initialize attached its handlers and restored its balance, then the manager did both again.
+	// OfferWallTapjoy.initialize attached its handlers and restored its balance, then the manager did both again.
 	[Fact]
 	public void tapjoy_handlers_answer_each_query_once()
 	{
@@ -236,7 +236,7 @@ public class JobAdsTests : IDisposable
 		Assert.Equal(1, count(m_log, "TapjoyPlugin.SpendTapPoints"));
 	}
 
-	// GAPS §4: the manager and its CoinDozer subclass each queried the points on resume.
+	// The manager and its CoinDozer subclass each queried the points on resume.
 	[Fact]
 	public void a_resume_queries_the_offer_wall_points_once()
 	{
@@ -244,7 +244,7 @@ public class JobAdsTests : IDisposable
 		Assert.Equal(1, count(run("pause", "resume", "run 10"), "TapjoyPlugin.GetTapPoints"));
 	}
 
-	// GAPS §4: a house banner skipped at setup left a gap in the index keys; the index loop then threw.
+	// A house banner skipped at setup left a gap in the index keys; the index loop then threw.
 	[Fact]
 	public void ads_removed_banner_is_found_when_a_house_banner_was_skipped()
 	{

@@ -42,7 +42,7 @@ public class JobPuzzlesTests : IDisposable
 	// ---- The jobs, from the start's commands
 
 	[Fact]
-	public void job1_a_streak_ends_in_the_ride_piece_the_counters_pick_and_the_pan_collects_it()
+	public void a_streak_ends_in_the_ride_piece_the_counters_pick_and_the_pan_collects_it()
 	{
 		Boot(MACHINE_DONE[0], MACHINE_DONE[1], MACHINE_DONE[2], MACHINE_DONE[3], MACHINE_DONE[4], MACHINE_DONE[5], MACHINE_DONE[6], MACHINE_DONE[7],
 			"Ride_Puzzle_spawn_counter=19", "Puzzle_0_0=1", "Puzzle_0_1=1", "Puzzle_0_2=1");
@@ -61,7 +61,7 @@ public class JobPuzzlesTests : IDisposable
 	}
 
 	[Fact]
-	public void job2_the_last_piece_completes_its_board_which_pays_once_its_popup_closes_and_a_ride_piece_bursts()
+	public void the_last_piece_completes_its_board_which_pays_once_its_popup_closes_and_a_ride_piece_bursts()
 	{
 		Boot("current_xp=505", "PuzzleBoard[3]::unlocked=1", "Puzzle_3_0=1", "Puzzle_3_1=1", "Puzzle_3_2=1", "Puzzle_3_3=1", "Puzzle_3_4=1");
 		Assert.NotNull(Find("Stable_Piece5(Clone)"));     // the unlocked board's timer starts at 0: its piece drops at once
@@ -76,7 +76,7 @@ public class JobPuzzlesTests : IDisposable
 	}
 
 	[Fact]
-	public void job2_a_ride_piece_landing_bursts_once_then_the_extra_floor_goes()
+	public void a_ride_piece_landing_bursts_once_then_the_extra_floor_goes()
 	{
 		Boot(MACHINE_DONE[0], MACHINE_DONE[2], MACHINE_DONE[3], MACHINE_DONE[4], MACHINE_DONE[5], MACHINE_DONE[6], MACHINE_DONE[7], "Ride_Puzzle_spawn_counter=19");
 		Streak();
@@ -94,7 +94,7 @@ public class JobPuzzlesTests : IDisposable
 	}
 
 	[Fact]
-	public void job3_the_puzzle_screen_opens_scrolls_and_shows_a_board_and_its_pieces()
+	public void the_puzzle_screen_opens_scrolls_and_shows_a_board_and_its_pieces()
 	{
 		Boot(MACHINE_DONE);
 		Run("click B_Prizes", "run 10", "touch /Menus/PrizeScreen/B_GoToPuzzleScreen", "run 10");
@@ -116,7 +116,7 @@ public class JobPuzzlesTests : IDisposable
 	}
 
 	[Fact]
-	public void job4_a_board_locked_by_dozer_dollars_is_paid_for_in_its_popup_then_its_timer_drops_pieces()
+	public void a_board_locked_by_dozer_dollars_is_paid_for_in_its_popup_then_its_timer_drops_pieces()
 	{
 		Boot(MACHINE_DONE);
 		PuzzleBoardWithTimer stable = (PuzzleBoardWithTimer)Board(3);

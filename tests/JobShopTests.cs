@@ -1,4 +1,4 @@
-// The shops, purchases, dozer dollars and bonus items (issue 11), through the start's Main scene and its commands.
+// The shops, purchases, dozer dollars and bonus items, through the start's Main scene and its commands.
 using System;
 using System.Collections.Generic;
 using Host;
