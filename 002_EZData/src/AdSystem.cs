@@ -26,7 +26,7 @@ public class AdSystem : MonoBehaviour {
 	[SerializeField] private string m_rate_us_dialog_title;
 	[SerializeField] private string m_rate_us_dialog_question;
 	
-	private int s_internal_banner_count = 0;
+	private int m_internal_banner_count = 0;
 	[SerializeField] private GameObject m_banner_collider;
 	[SerializeField] private GameObject m_banner;
 	[SerializeField] private PlatformInt m_internal_banner_cycle_time;
@@ -181,8 +181,8 @@ public class AdSystem : MonoBehaviour {
 		init_list_of_internal_ads(internal_banners);
 		// The count excludes the ads-removed entry, so random picks and rotation only cover the
 		// real banners.
-		s_internal_banner_count = internal_banners.Length;
-		if (s_internal_banner_count <= 0)
+		m_internal_banner_count = internal_banners.Length;
+		if (m_internal_banner_count <= 0)
 		{
 			Debug.LogError("No internal banners!", this);
 			return;
@@ -201,7 +201,7 @@ public class AdSystem : MonoBehaviour {
 			return;
 		}
 		
-		BannerIndex = UnityEngine.Random.Range(0, s_internal_banner_count);
+		BannerIndex = UnityEngine.Random.Range(0, m_internal_banner_count);
 		StartCoroutine(next_ad_coroutine());
 	}
 	
@@ -226,7 +226,7 @@ public class AdSystem : MonoBehaviour {
 				
 				// The modulo wraps the rotation; with 4 banners the index goes 3 -> 0. The
 				// ads-removed entry has index equal to the count, so it is never reached here.
-				BannerIndex = (BannerIndex + 1) % s_internal_banner_count;
+				BannerIndex = (BannerIndex + 1) % m_internal_banner_count;
 			}
 		}
 	}

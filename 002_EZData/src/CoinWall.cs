@@ -76,8 +76,8 @@ public class CoinWall : MonoBehaviour {
 		switch(m_state) {
 		case WallState.Rising:
 			// Moves at 1 unit per second toward lower z; at 60 fps that is about 0.0167 per frame.
-			float newX = (Time.deltaTime * WALL_MOVE_SPEED);
-			float position = transform.localPosition.z - newX;
+			float z_step = (Time.deltaTime * WALL_MOVE_SPEED);
+			float position = transform.localPosition.z - z_step;
 				
 			// Clamped to the target so the wall never overshoots, then switched to Active.
 			if (position <= m_active_position_z.Value) {
@@ -93,8 +93,8 @@ public class CoinWall : MonoBehaviour {
 			break;
 		
 		case WallState.Lowering:
-			newX = (Time.deltaTime * WALL_MOVE_SPEED);
-			position = transform.localPosition.z + newX;
+			z_step = (Time.deltaTime * WALL_MOVE_SPEED);
+			position = transform.localPosition.z + z_step;
 				
 			if (position >= m_inactive_position_z.Value) {
 				clone.z = m_inactive_position_z.Value;

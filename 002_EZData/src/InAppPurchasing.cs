@@ -335,7 +335,7 @@ public class InAppPurchasing : MonoBehaviour
 		}
 	}
 
-	private ProductData[] s_product_data;
+	private ProductData[] m_product_data;
 	private ValneRo.Purchase m_valnero_vgp_purchase;
 	private bool m_purchase_was_made = false;
 	private string[] m_iap_ids;
@@ -486,38 +486,38 @@ public class InAppPurchasing : MonoBehaviour
 		setup_iap_sale();
 		on_iap_sale_event += on_iap_sale;
 		
-        s_product_data = new ProductData[9];
-        s_product_data[(int)Product.CoinsTier1] = new ProductData(true, ProductType.Coins, IAPIDs.IAPCoinsTier1ID, 50, IAPIDs.IAPCoinsTier1SaleID, 60);
-		s_product_data[(int)Product.CoinsTier2] = new ProductData(true, ProductType.Coins, IAPIDs.IAPCoinsTier2ID, 300, IAPIDs.IAPCoinsTier2SaleID, 400);
-		s_product_data[(int)Product.CoinsTier3] = new ProductData(true, ProductType.Coins, IAPIDs.IAPCoinsTier3ID, 750, IAPIDs.IAPCoinsTier3SaleID, 1000);
-		s_product_data[(int)Product.CoinsTier4] = new ProductData(true, ProductType.Coins, IAPIDs.IAPCoinsTier4ID, 2000, IAPIDs.IAPCoinsTier4SaleID, 3000);
-		s_product_data[(int)Product.DozerDollarsTier1] = new ProductData(true, ProductType.DozerDollars, IAPIDs.IAPDozerDollarsTier1ID, 5);
-		s_product_data[(int)Product.DozerDollarsTier2] = new ProductData(true, ProductType.DozerDollars, IAPIDs.IAPDozerDollarsTier2ID, 15);
-		s_product_data[(int)Product.DozerDollarsTier3] = new ProductData(true, ProductType.DozerDollars, IAPIDs.IAPDozerDollarsTier3ID, 30);
-		s_product_data[(int)Product.DozerDollarsTier4] = new ProductData(true, ProductType.DozerDollars, IAPIDs.IAPDozerDollarsTier4ID, 100);
+        m_product_data = new ProductData[9];
+        m_product_data[(int)Product.CoinsTier1] = new ProductData(true, ProductType.Coins, IAPIDs.IAPCoinsTier1ID, 50, IAPIDs.IAPCoinsTier1SaleID, 60);
+		m_product_data[(int)Product.CoinsTier2] = new ProductData(true, ProductType.Coins, IAPIDs.IAPCoinsTier2ID, 300, IAPIDs.IAPCoinsTier2SaleID, 400);
+		m_product_data[(int)Product.CoinsTier3] = new ProductData(true, ProductType.Coins, IAPIDs.IAPCoinsTier3ID, 750, IAPIDs.IAPCoinsTier3SaleID, 1000);
+		m_product_data[(int)Product.CoinsTier4] = new ProductData(true, ProductType.Coins, IAPIDs.IAPCoinsTier4ID, 2000, IAPIDs.IAPCoinsTier4SaleID, 3000);
+		m_product_data[(int)Product.DozerDollarsTier1] = new ProductData(true, ProductType.DozerDollars, IAPIDs.IAPDozerDollarsTier1ID, 5);
+		m_product_data[(int)Product.DozerDollarsTier2] = new ProductData(true, ProductType.DozerDollars, IAPIDs.IAPDozerDollarsTier2ID, 15);
+		m_product_data[(int)Product.DozerDollarsTier3] = new ProductData(true, ProductType.DozerDollars, IAPIDs.IAPDozerDollarsTier3ID, 30);
+		m_product_data[(int)Product.DozerDollarsTier4] = new ProductData(true, ProductType.DozerDollars, IAPIDs.IAPDozerDollarsTier4ID, 100);
 		
 		if (Platforms.platform == Platform.Android_Market)
 		{
-			s_product_data[(int)Product.RemoveAds] = new ProductData(false, ProductType.RemoveAds, IAPIDs.IAPRemoveAdsID);
+			m_product_data[(int)Product.RemoveAds] = new ProductData(false, ProductType.RemoveAds, IAPIDs.IAPRemoveAdsID);
 		}
 
-		if (string.IsNullOrEmpty(s_product_data[(int)Product.CoinsTier1].id))
+		if (string.IsNullOrEmpty(m_product_data[(int)Product.CoinsTier1].id))
 		{
 			Debug.LogError("Could not get correct platform!", this);
 			return;
 		}
 		
 		string ids = string.Empty;
-		for (int i = 0; i < s_product_data.Length; ++i)
+		for (int i = 0; i < m_product_data.Length; ++i)
 		{
 			if (i != 0)
 			{
 				ids += ",";
 			}
-			ids += s_product_data[i].id;
-			if (string.IsNullOrEmpty(s_product_data[i].sale_id) == false)
+			ids += m_product_data[i].id;
+			if (string.IsNullOrEmpty(m_product_data[i].sale_id) == false)
 			{
-				ids += ("," + s_product_data[i].sale_id);
+				ids += ("," + m_product_data[i].sale_id);
 			}
 		}
 
@@ -579,23 +579,23 @@ public class InAppPurchasing : MonoBehaviour
 	{
 		int product_num = 0;
 		int amount = 0;
-		for (; product_num < s_product_data.Length; ++product_num)
+		for (; product_num < m_product_data.Length; ++product_num)
 		{
-			if (purchase == s_product_data[product_num].id)
+			if (purchase == m_product_data[product_num].id)
 			{
-				amount = s_product_data[product_num].amount;
+				amount = m_product_data[product_num].amount;
 				break;
 			}
-			if (purchase == s_product_data[product_num].sale_id)
+			if (purchase == m_product_data[product_num].sale_id)
 			{
-				amount = s_product_data[product_num].sale_amount;
+				amount = m_product_data[product_num].sale_amount;
 				break;
 			}
 		}
 		
-		if (MathHelper.within(product_num, 0, s_product_data.Length))
+		if (MathHelper.within(product_num, 0, m_product_data.Length))
 		{
-			ProductType product_type = s_product_data[product_num].type;
+			ProductType product_type = m_product_data[product_num].type;
 			if (amount > 0)
 			{
 				string message_to_player = "+" + amount + " " + PRODUCTS[(int)product_type] + "!";
@@ -781,7 +781,7 @@ public class InAppPurchasing : MonoBehaviour
 
 		m_last_purchase_attempt_time = TimeSpan.FromTicks(DateTime.Now.Ticks).TotalSeconds;
 
-		ProductData product_data = s_product_data[(int)product_num];
+		ProductData product_data = m_product_data[(int)product_num];
 		string product_id = product_data.id;
 		int product_quantity = product_data.amount;
 		if (SaleActive && string.IsNullOrEmpty(product_data.sale_id) == false)
@@ -959,9 +959,9 @@ public class InAppPurchasing : MonoBehaviour
 		m_valnero_vgp_purchase = purchase;
 		
 		//Find index in ID list
-		for (int i = 0; i < s_product_data.Length; ++i)
+		for (int i = 0; i < m_product_data.Length; ++i)
 		{
-			if (purchase.productIdentifier == s_product_data[i].id || purchase.productIdentifier == s_product_data[i].sale_id)
+			if (purchase.productIdentifier == m_product_data[i].id || purchase.productIdentifier == m_product_data[i].sale_id)
 			{
 				purchase_item((InAppPurchasing.Product)i);
 				break;
@@ -1093,16 +1093,16 @@ public class InAppPurchasing : MonoBehaviour
 			return;
 		}
 
-		for (int i = 0; i < s_product_data.Length; ++i)
+		for (int i = 0; i < m_product_data.Length; ++i)
 		{
-			if (s_product_data[i].id == product_id)
+			if (m_product_data[i].id == product_id)
 			{
-				s_product_data[i].price = formatted_price;
+				m_product_data[i].price = formatted_price;
 				return;
 			}
-			if (s_product_data[i].sale_id == product_id)
+			if (m_product_data[i].sale_id == product_id)
 			{
-				s_product_data[i].sale_price = formatted_price;
+				m_product_data[i].sale_price = formatted_price;
 				return;
 			}
 		}
@@ -1122,26 +1122,26 @@ public class InAppPurchasing : MonoBehaviour
 	{
 		if (SaleActive)
 		{
-			Tier1CoinProductPrice = s_product_data[(int)Product.CoinsTier1].sale_price;
-			Tier2CoinProductPrice = s_product_data[(int)Product.CoinsTier2].sale_price;
-			Tier3CoinProductPrice = s_product_data[(int)Product.CoinsTier3].sale_price;
-			Tier4CoinProductPrice = s_product_data[(int)Product.CoinsTier4].sale_price;
+			Tier1CoinProductPrice = m_product_data[(int)Product.CoinsTier1].sale_price;
+			Tier2CoinProductPrice = m_product_data[(int)Product.CoinsTier2].sale_price;
+			Tier3CoinProductPrice = m_product_data[(int)Product.CoinsTier3].sale_price;
+			Tier4CoinProductPrice = m_product_data[(int)Product.CoinsTier4].sale_price;
 		}
 		else
 		{
-			Tier1CoinProductPrice = s_product_data[(int)Product.CoinsTier1].price;
-			Tier2CoinProductPrice = s_product_data[(int)Product.CoinsTier2].price;
-			Tier3CoinProductPrice = s_product_data[(int)Product.CoinsTier3].price;
-			Tier4CoinProductPrice = s_product_data[(int)Product.CoinsTier4].price;
+			Tier1CoinProductPrice = m_product_data[(int)Product.CoinsTier1].price;
+			Tier2CoinProductPrice = m_product_data[(int)Product.CoinsTier2].price;
+			Tier3CoinProductPrice = m_product_data[(int)Product.CoinsTier3].price;
+			Tier4CoinProductPrice = m_product_data[(int)Product.CoinsTier4].price;
 		}
-		Tier1DozerDollarProductPrice = s_product_data[(int)Product.DozerDollarsTier1].price;
-		Tier2DozerDollarProductPrice = s_product_data[(int)Product.DozerDollarsTier2].price;
-		Tier3DozerDollarProductPrice = s_product_data[(int)Product.DozerDollarsTier3].price;
-		Tier4DozerDollarProductPrice = s_product_data[(int)Product.DozerDollarsTier4].price;
+		Tier1DozerDollarProductPrice = m_product_data[(int)Product.DozerDollarsTier1].price;
+		Tier2DozerDollarProductPrice = m_product_data[(int)Product.DozerDollarsTier2].price;
+		Tier3DozerDollarProductPrice = m_product_data[(int)Product.DozerDollarsTier3].price;
+		Tier4DozerDollarProductPrice = m_product_data[(int)Product.DozerDollarsTier4].price;
 
 		if (Platforms.platform == Platform.Android_Market)
 		{
-			RemoveAdsProductPrice = s_product_data[(int)Product.RemoveAds].price;
+			RemoveAdsProductPrice = m_product_data[(int)Product.RemoveAds].price;
 		}
 	}
 

@@ -324,14 +324,14 @@ public class Menus : MonoBehaviour
 	{
 		// Zero or fewer coins short means the limit is already reached, so the text is cleared
 		// rather than showing a time in the past.
-		int limit = State.get_regen_limit()-State.PlayerCoins;
-		if (limit < 1 || blank_string) {
+		int coins_short = State.get_regen_limit()-State.PlayerCoins;
+		if (coins_short < 1 || blank_string) {
 			ExpectedRegenTimeText = string.Empty;
 			return;
 		}
 		// Worked example: 30 coins short at 4 minutes per coin is 120 minutes, so 2 hours and 0
 		// minutes. At 22:50 that gives 23:50, shown as 11:50 PM.
-		int time_in_minutes = (int)(State.get_bonus_offline_minutes_per_coin() * limit);
+		int time_in_minutes = (int)(State.get_bonus_offline_minutes_per_coin() * coins_short);
 		int time_hours = time_in_minutes / 60;
 		time_in_minutes -= time_hours * 60;
 		int cur_hour = DateTime.Now.Hour;

@@ -31,7 +31,7 @@ public class MetricsManager : MonoBehaviour
         LOG_TO_KONTAGENT = 3
     }
     
-    private static LoggingStates m_logging_state = LoggingStates.LOG_TO_FLURRY;
+    private static LoggingStates s_logging_state = LoggingStates.LOG_TO_FLURRY;
     
     private const int MAX_EVENTS_PER_UPDATE = 5;
     private const float TIME_BETWEEN_UPDATES = 0.5f;
@@ -76,7 +76,7 @@ public class MetricsManager : MonoBehaviour
         }
         
 
-        m_logging_state = LoggingStates.LOG_TO_KONTAGENT;
+        s_logging_state = LoggingStates.LOG_TO_KONTAGENT;
         
     }
     
@@ -184,7 +184,7 @@ public class MetricsManager : MonoBehaviour
     
     private void log_event_to_file_internal(string category_name, string subcategory_name, string event_name, string evnt, bool needs_timestamp)
     {
-        if (m_metrics_enabled && m_logging_state == LoggingStates.LOG_TO_FILE)
+        if (m_metrics_enabled && s_logging_state == LoggingStates.LOG_TO_FILE)
         {
             evnt = evnt + " Timestamp: " + ((int)(Time.time * Time.timeScale)).ToString();
             log_event_to_file_internal(category_name, subcategory_name, event_name, evnt);
@@ -270,11 +270,11 @@ public class MetricsManager : MonoBehaviour
     
     private void log_metrics_internal()
     {
-        if (m_logging_state == LoggingStates.LOG_TO_FILE)
+        if (s_logging_state == LoggingStates.LOG_TO_FILE)
         {
             write_metrics_to_file();
         }
-        else if (m_logging_state == LoggingStates.LOG_TO_FLURRY)
+        else if (s_logging_state == LoggingStates.LOG_TO_FLURRY)
         {
             log_metrics_with_flurry();
         }
@@ -342,7 +342,7 @@ public class MetricsManager : MonoBehaviour
                         {
                             QueuedEvent queued_event = m_event_queue.Dequeue();
                             
-                            if (m_logging_state == LoggingStates.LOG_TO_FLURRY)
+                            if (s_logging_state == LoggingStates.LOG_TO_FLURRY)
                             {
                                 if (queued_event.parameters == null)
                                 {
@@ -353,7 +353,7 @@ public class MetricsManager : MonoBehaviour
                                     FlurryGeneric.logEvent(queued_event.name, queued_event.parameters);
                                 }
                             }
-                            else if (m_logging_state == LoggingStates.LOG_TO_KONTAGENT)
+                            else if (s_logging_state == LoggingStates.LOG_TO_KONTAGENT)
                             {
                                 if (s_ab_test_parameters_json_string != null)
                                 {

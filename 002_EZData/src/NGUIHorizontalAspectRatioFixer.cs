@@ -38,8 +38,8 @@ public class NGUIHorizontalAspectRatioFixer : MonoBehaviour {
 
 		// Height over width, divided by the base ratio. Example: 768x1024 portrait gives 1.333 /
 		// 1.778 = 0.75, so manualHeight becomes 768.
-		float wip_base_height = (float)m_camera.pixelHeight / (float)m_camera.pixelWidth;
-		float base_height_ratio = wip_base_height / m_base_aspect_ratio;
+		float aspect_ratio = (float)m_camera.pixelHeight / (float)m_camera.pixelWidth;
+		float base_height_ratio = aspect_ratio / m_base_aspect_ratio;
 
 		m_ui_root.manualHeight = Mathf.RoundToInt((float)m_base_height * base_height_ratio);
 	}

@@ -260,22 +260,22 @@ public class NotificationsManager : MonoBehaviour
 				// Each bound is the fire date's own calendar day plus a time of day; for example,
 				// firing at 07:10 on a Tuesday with a 09:00 minimum moves it to 09:00 that
 				// Tuesday.
-				System.DateTime minija_date = new System.DateTime(fireDate.Year, fireDate.Month, fireDate.Day).Add(System.TimeSpan.Parse(m_minimum_notification_time_weekday));
-				System.DateTime maxija_date = new System.DateTime(fireDate.Year, fireDate.Month, fireDate.Day).Add(System.TimeSpan.Parse(m_maximum_notification_time_weekday));
-				System.DateTime minakan_date = new System.DateTime(fireDate.Year, fireDate.Month, fireDate.Day).Add(System.TimeSpan.Parse(m_minimum_notification_time_weekend));
-				System.DateTime makimak_date = new System.DateTime(fireDate.Year, fireDate.Month, fireDate.Day).Add(System.TimeSpan.Parse(m_maximum_notification_time_weekend));
+				System.DateTime weekday_min_date = new System.DateTime(fireDate.Year, fireDate.Month, fireDate.Day).Add(System.TimeSpan.Parse(m_minimum_notification_time_weekday));
+				System.DateTime weekday_max_date = new System.DateTime(fireDate.Year, fireDate.Month, fireDate.Day).Add(System.TimeSpan.Parse(m_maximum_notification_time_weekday));
+				System.DateTime weekend_min_date = new System.DateTime(fireDate.Year, fireDate.Month, fireDate.Day).Add(System.TimeSpan.Parse(m_minimum_notification_time_weekend));
+				System.DateTime weekend_max_date = new System.DateTime(fireDate.Year, fireDate.Month, fireDate.Day).Add(System.TimeSpan.Parse(m_maximum_notification_time_weekend));
 				
 				// Only the first matching branch applies, so a date is never clamped twice; Friday
 				// uses the weekday minimum but the weekend maximum, and Sunday the weekend minimum
 				// but the weekday maximum.
-				if(fireDate.DayOfWeek != System.DayOfWeek.Saturday && fireDate.DayOfWeek != System.DayOfWeek.Sunday && fireDate < minija_date)
-					fireDate = minija_date;
-				else if (fireDate.DayOfWeek != System.DayOfWeek.Friday && fireDate.DayOfWeek != System.DayOfWeek.Saturday && fireDate > maxija_date)
-					fireDate = maxija_date;
-				else if ((fireDate.DayOfWeek == System.DayOfWeek.Saturday || fireDate.DayOfWeek == System.DayOfWeek.Sunday) && fireDate < minakan_date)
-					fireDate = minakan_date;
-				else if ((fireDate.DayOfWeek == System.DayOfWeek.Friday || fireDate.DayOfWeek == System.DayOfWeek.Saturday) && fireDate > makimak_date)
-					fireDate = makimak_date;
+				if(fireDate.DayOfWeek != System.DayOfWeek.Saturday && fireDate.DayOfWeek != System.DayOfWeek.Sunday && fireDate < weekday_min_date)
+					fireDate = weekday_min_date;
+				else if (fireDate.DayOfWeek != System.DayOfWeek.Friday && fireDate.DayOfWeek != System.DayOfWeek.Saturday && fireDate > weekday_max_date)
+					fireDate = weekday_max_date;
+				else if ((fireDate.DayOfWeek == System.DayOfWeek.Saturday || fireDate.DayOfWeek == System.DayOfWeek.Sunday) && fireDate < weekend_min_date)
+					fireDate = weekend_min_date;
+				else if ((fireDate.DayOfWeek == System.DayOfWeek.Friday || fireDate.DayOfWeek == System.DayOfWeek.Saturday) && fireDate > weekend_max_date)
+					fireDate = weekend_max_date;
 			}
 		}
 		catch(System.Exception e)

@@ -12,11 +12,11 @@ public class Plow : MonoBehaviour
 	}
 	[SerializeField] private float m_speed = 0.55f;		// speed multiplier
 	/// <summary>
-	/// The names look swapped relative to the values. The forward stroke goes down to m_max_z
-	/// (0.43) and the back stroke goes up to m_min_z (1.48). A const field is not serialized.
+	/// The forward stroke goes down to m_min_z (0.43) and the back stroke goes up to m_max_z
+	/// (1.48). A const field is not serialized.
 	/// </summary>
-	[SerializeField]  private const float m_max_z = 0.43f;
-	[SerializeField]  private const float m_min_z = 1.48f;
+	[SerializeField]  private const float m_min_z = 0.43f;
+	[SerializeField]  private const float m_max_z = 1.48f;
 	
 	private Transform m_cached_transform;
 	private Rigidbody m_cached_rigidbody;
@@ -50,11 +50,11 @@ public class Plow : MonoBehaviour
 		m_new_position.z = m_cached_transform.position.z + Time.deltaTime * m_speed * ((m_current_state == PlowState.Forward) ? -1 : 1);
 		m_cached_rigidbody.MovePosition(m_new_position);
 
-		if (m_cached_transform.position.z <= m_max_z && m_current_state == PlowState.Forward)
+		if (m_cached_transform.position.z <= m_min_z && m_current_state == PlowState.Forward)
 		{
 			m_current_state = PlowState.Back;
 		}
-		else if (m_cached_transform.position.z >= m_min_z && m_current_state == PlowState.Back)
+		else if (m_cached_transform.position.z >= m_max_z && m_current_state == PlowState.Back)
 		{
 			m_current_state = PlowState.Forward;
 			// Saves once for each full cycle, at the moment the plow turns around at the back.

@@ -2494,9 +2494,9 @@ public class Spawner : MonoBehaviour
 
     public void load_extras()
     {
-        int num_coins_saved = PlayerPrefs.GetInt(NUM_EXTRAS_SAVED_PREF, 0);
+        int num_extras_saved = PlayerPrefs.GetInt(NUM_EXTRAS_SAVED_PREF, 0);
 
-        for (int i = 0; i < num_coins_saved; ++i)
+        for (int i = 0; i < num_extras_saved; ++i)
         {
             string extra_pref_string = PlayerPrefs.GetString("extra" + i.ToString());
             // The type name is the text before the first '|' of the saved string. A missing key

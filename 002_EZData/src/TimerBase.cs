@@ -95,9 +95,9 @@ public class TimerBase : MonoBehaviour
 	/// <summary>
 	/// The parameter is stored as-is: true starts the countdown, false stops it.
 	/// </summary>
-	public void set_timer_active(bool paused)
+	public void set_timer_active(bool active)
 	{
-		m_timer_active = paused;
+		m_timer_active = active;
 	}
 	
 	/// <summary>

@@ -48,8 +48,8 @@ namespace RenleRia
 			if( s_plugin_class == null )
 				return;
 			
-			AndroidJavaClass unionClass = new AndroidJavaClass( JAVA_UNITY_PLAYER_CLASS );
-			AndroidJavaObject activity = unionClass.GetStatic<AndroidJavaObject>(JAVA_FUNC_CURRENT_ACTIVITY);
+			AndroidJavaClass unityPlayerClass = new AndroidJavaClass( JAVA_UNITY_PLAYER_CLASS );
+			AndroidJavaObject activity = unityPlayerClass.GetStatic<AndroidJavaObject>(JAVA_FUNC_CURRENT_ACTIVITY);
 			s_plugin_class.CallStatic( JAVA_FUNC_INIT, unity_obj_name, api_url, activity, Application.persistentDataPath );
 		}
 		

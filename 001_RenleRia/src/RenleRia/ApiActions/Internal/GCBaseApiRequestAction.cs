@@ -260,7 +260,7 @@ namespace RenleRia.ApiActions.Internal
 
     protected string extract_key(string the_str)
     {
-      string retVal;
+      string key_fragment;
       int start_pos = the_str.IndexOf(KEY_STR_COMMA);
       int length_to_remove = KEY_STR_COMMA.Length;
       if (start_pos == -1)
@@ -273,8 +273,8 @@ namespace RenleRia.ApiActions.Internal
         }
       }
       length_to_remove += KEY_STR_REMAINING_LENGTH;
-      retVal = the_str.Substring(start_pos, length_to_remove);
-      return the_str.Replace(retVal, string.Empty);
+      key_fragment = the_str.Substring(start_pos, length_to_remove);
+      return the_str.Replace(key_fragment, string.Empty);
     }
 	}
 }
