@@ -189,8 +189,7 @@ public class CaseStudy : MonoBehaviour {
     // else we need to select a new case for this player
     else {
       // we dont allow replacing the case if it's already saved!
-      bool are_conditions_met = are_case_study_conditions_met();
-      if (are_conditions_met) {
+      if (are_case_study_conditions_met()) {
         generate_new_profile_case();
         return true;
       }

@@ -961,7 +961,7 @@ public class CollectionsManager : MonoBehaviour {
 			
 			// Integer division walks the flat index through the sets. With COLLECTION_SIZE 4, i =
 			// 9 is set 2, member 1.
-			int collection_script_index = (int)(i / COLLECTION_SIZE);
+			int collection_script_index = i / COLLECTION_SIZE;
 			Collection collection_script = A_COLLECTION_SCRIPTS[collection_script_index];
 			
 			collection_script.attach_lock_icon();
@@ -981,7 +981,7 @@ public class CollectionsManager : MonoBehaviour {
 		for ( int i = 0; i < total_collectables; i++ ) {
 			string player_pref_string = "collectable" + (i / COLLECTION_SIZE).ToString() + (i % COLLECTION_SIZE).ToString();
 			int collectable_count = PlayerPrefs.GetInt(player_pref_string, 0);
-			A_COLLECTION_SCRIPTS[ (int)(i / COLLECTION_SIZE) ].A_COLLECTABLES_TEXT[i % COLLECTION_SIZE].text = "x" + collectable_count;
+			A_COLLECTION_SCRIPTS[ i / COLLECTION_SIZE ].A_COLLECTABLES_TEXT[i % COLLECTION_SIZE].text = "x" + collectable_count;
 		}
 	}
 
@@ -1153,7 +1153,7 @@ public class CollectionsManager : MonoBehaviour {
 						Destroy(m_object_being_displayed);
 					}
 					
-					((Component)TRANS_SELECTED_LOCK_BOX).gameObject.SetActive(true);
+					TRANS_SELECTED_LOCK_BOX.gameObject.SetActive(true);
 					TRANS_SELECTED_LOCK_BOX.position = touched_object.transform.position;
 					// A small z offset keeps the selection box from sitting exactly on the lock
 					// icon's plane.
@@ -1376,7 +1376,7 @@ public class CollectionsManager : MonoBehaviour {
 			// Movement of more than 11 pixels over two samples, or a scroll already in progress,
 			// drags the list.
 			if (Mathf.Abs(delta_position.y) > m_max_delta_y_for_button_press || m_scrolling ) {
-				float delta_y_normalized = (float)delta_position.y / (float)Screen.height;
+				float delta_y_normalized = delta_position.y / (float)Screen.height;
 				// The drag is scaled by screen height so it feels the same at any resolution. For
 				// example, 108 pixels on a 1080 pixel high screen moves the list 0.085 units.
 				float motion = delta_y_normalized * 0.85f; //Just a little bit of whatever that was needed to make scrolling acceptable

@@ -16,7 +16,7 @@ public class PuzzleTimer : TimerWithUpdateLoop
 		
 		// Needs a PuzzleBoard on the same GameObject; without one the timer still runs but spawns
 		// nothing.
-		my_puzzle_board = this.GetComponent<PuzzleBoard>() as PuzzleBoard;
+		my_puzzle_board = this.GetComponent<PuzzleBoard>();
 		if (my_puzzle_board == null)
 		{
 			Debug.LogError(this.gameObject.name + ": Timer has no PuzzleBoard to attach to", this);

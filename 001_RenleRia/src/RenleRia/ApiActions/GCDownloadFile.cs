@@ -58,8 +58,7 @@ namespace RenleRia.ApiActions
 				notify_failure_listeners(INVALID_LOCAL_PATH);
 				return null;
 			}
-			GCHttpCall retVal = new GCHttpCall(m_remote_url, HttpMethods.GET, null);
-			return retVal;
+			return new GCHttpCall(m_remote_url, HttpMethods.GET, null);
 		}
 
 		protected override void sub_handle_callback(GCHttpCall response, int status_error) {

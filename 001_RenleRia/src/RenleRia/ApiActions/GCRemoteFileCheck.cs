@@ -115,9 +115,7 @@ namespace RenleRia.ApiActions
 			DateTime local_time = File.GetLastWriteTimeUtc( m_local_path );
 			m_local_mod_time = DateTimeUtils.get_timestamp_from_epoch_double( local_time );
 			
-			GCHttpCall http_call = new GCHttpCall( m_remote_url, HttpMethods.HEAD, null );
-
-			return http_call;
+			return new GCHttpCall( m_remote_url, HttpMethods.HEAD, null );
 		}
 
 		protected override void sub_handle_callback(GCHttpCall response, int status_error)

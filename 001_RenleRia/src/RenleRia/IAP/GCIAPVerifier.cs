@@ -177,7 +177,7 @@ namespace RenleRia.IAP
 				//check specific values
 				GCLogging.log_debug("Checking GCErrorCodes");
 
-				GCErrorCodes code = (GCErrorCodes)((int)error);
+				GCErrorCodes code = (GCErrorCodes)error;
 
 				switch(code){
 				case GCErrorCodes.MalformedJSON:

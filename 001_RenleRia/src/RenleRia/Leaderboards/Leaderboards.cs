@@ -580,8 +580,7 @@ namespace RenleRia.Leaderboards
 									else
 									{
 										GCLogging.log_debug("score:"+day_score.ToString());
-										int ds = Int32.Parse(day_score);
-										day_list.Add(ds);
+										day_list.Add(Int32.Parse(day_score));
 									}
 								}
 							}
@@ -636,7 +635,7 @@ namespace RenleRia.Leaderboards
 					return;
 				}
 				if (callback != null)
-					callback(users, (GCErrorCodes)((int)data));
+					callback(users, (GCErrorCodes)data);
 			});
 			action.run_action();
 		}

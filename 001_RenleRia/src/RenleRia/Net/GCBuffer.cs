@@ -45,7 +45,6 @@ namespace RenleRia.Net
 		public string read_line()
 		{
 			// First set the stream position to the next byte to read
-			string tmp_str = null;
 			try
 			{
 				m_buffer.Position = this.m_read_pos;
@@ -102,8 +101,7 @@ namespace RenleRia.Net
 		      	// Update the read position so that we don't read it again.
 		      	m_read_pos = lEndOfLinePosition;
 		      	// Convert the bytes to a string and return it.
-		      	tmp_str = Encoding.ASCII.GetString(bytes);
-				return tmp_str;
+		      	return Encoding.ASCII.GetString(bytes);
 			}catch( Exception )
 			{
 		      	return null;

@@ -81,8 +81,7 @@ namespace RenleRia.Utility
 
         public static bool    safe_save(string path_to_file, string data)
         {
-            byte[]      rdata = Encoding.UTF8.GetBytes(data);
-            return  safe_save(path_to_file, rdata);
+            return  safe_save(path_to_file, Encoding.UTF8.GetBytes(data));
         }   // safe_save
     }   // FileUtils
 }
