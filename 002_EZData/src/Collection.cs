@@ -63,7 +63,7 @@ public class Collection : MonoBehaviour
 
 	CollectionsManager.PrizeLineIndex m_prize_line_index;
 
-	int m_tier_limit = 6;
+	int m_tier_limit = DOZER_DOLLAR_TIER;
 	public const int MAX_TIER = 9;
 	public const int DOZER_DOLLAR_TIER = 6;
 

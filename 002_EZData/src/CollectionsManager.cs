@@ -742,14 +742,12 @@ public class CollectionsManager : MonoBehaviour {
 		Transform trans_trinket = obj_trinket.transform;
 		//random entry angle
 		int random_angle = UnityEngine.Random.Range(0, 360);
-		// 9 and 10 are the Puppy and Cars values of PrizeLineIndex. They must change if the enum
-		// changes.
-		if(random_line_index == 9) {
+		if(random_line_index == (int)PrizeLineIndex.Puppy) {
 			// Puppy entry angle always 0, and from 0 to 180
 			int rand = 270 + UnityEngine.Random.Range(0, 180);
 			trans_trinket.eulerAngles = new Vector3(270.0f, (float)rand, 0.0f);
 		}
-		else if(random_line_index == 10) {
+		else if(random_line_index == (int)PrizeLineIndex.Cars) {
 			// Cars entry angle always 0, and from 0 to 180
 			int rand = 270 + UnityEngine.Random.Range(0, 180);
 			trans_trinket.eulerAngles = new Vector3(0.0f, (float)rand, 0.0f);
@@ -1776,6 +1774,6 @@ public class CollectionsManager : MonoBehaviour {
 	/// True once any line has reached tier 6 or higher.
 	/// </summary>
 	public bool dozer_dollar_tier_reached() {
-		return m_max_unlocked_tier >= 6;
+		return m_max_unlocked_tier >= Collection.DOZER_DOLLAR_TIER;
 	}
 }

@@ -466,7 +466,7 @@ public class GiftManager
 		// Only debug builds.
 		if (!Debug.isDebugBuild) { return; }
 		
-		if (s_gift_inbox.Count >= 5)
+		if (s_gift_inbox.Count >= MAX_GIFT_INBOX_SIZE)
 		{
 			return;
 		}

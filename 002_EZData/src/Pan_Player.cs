@@ -1133,7 +1133,7 @@ public class Pan_Player : MonoBehaviour
 			
 			// The leaderboard receives the coin value of each collected coin, not the running
 			// total.
-			Leaderboards.Instance.post_score(coin_value, 1);
+			Leaderboards.Instance.post_score(coin_value, SocialScreen.BOARD_ID_LEADERBOARD);
 			add_coin_to_player(coin_value, true);
 			pop_up_coin_income(coin_value);
 		}

@@ -246,7 +246,7 @@ public class Progression : MonoBehaviour
 		}
 		
 		// Apply caps here
-		if ( CurrentLevel <= 3 )
+		if ( CurrentLevel <= XP_REDUCTION_LEVEL_MAX )
 		{
 			return 1;
 		}

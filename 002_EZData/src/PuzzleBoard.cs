@@ -147,9 +147,9 @@ public class PuzzleBoard : MonoBehaviour
 			}
 		}
 
-		if (m_puzzle_board_id == 0)
+		if (m_puzzle_board_id == PuzzleManager.RIDE_PUZZLE_INDEX)
 		{
-			if (m_max_tiers != 5)
+			if (m_max_tiers != PuzzleManager.RIDE_PUZZLE_MAX_TIERS)
 			{
 				UnityEngine.Debug.LogError("m_max_tiers != RIDE_PUZZLE_MAX_TIERS", this);
 			}

@@ -775,7 +775,7 @@ public class sGame : MonoBehaviour
 
 				// When the tutorial triggers, time is frozen. That also freezes the regen
 				// countdown and the grace period timer.
-				if( S_TUTORIAL_POPUP.check_tutorial( -1, m_coin_drop_limiter.get_num_used_indicators() ) )
+				if( S_TUTORIAL_POPUP.check_tutorial( TutorialPopup.SINGLE_DROP_TIP, m_coin_drop_limiter.get_num_used_indicators() ) )
 				{
 					Time.timeScale = 0f;
 				}

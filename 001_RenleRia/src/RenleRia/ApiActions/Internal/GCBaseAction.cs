@@ -102,7 +102,7 @@ namespace RenleRia.ApiActions.Internal
 		  	Manager.Instance.remove_request_from_running(this);
 		  	
 		  	m_requeued = false;
-				if (response.ResponseStatus == 599) {
+				if (response.ResponseStatus == GCStatus.HTTP_FAILED) {
 					m_last_try = DateTime.Now;
 					Manager.Instance.add_request_to_waiting(this);
 					
@@ -134,7 +134,7 @@ namespace RenleRia.ApiActions.Internal
 		public virtual short rerun_action()
 		{
 			if( m_retry_count >= m_max_retries ) {
-				sub_handle_callback(null, 599);
+				sub_handle_callback(null, GCStatus.HTTP_FAILED);
 		    	return REMOVE_ACTION;
 			}
 
