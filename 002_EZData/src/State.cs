@@ -58,7 +58,7 @@ public class State : MonoBehaviour {
 	
 	public static event Action<int, DozerDollarSpendType, string> on_dozer_dollar_spent_event = null;
 
-	//Game speed measured such that 1 = normal, 0 = stopped.  Trivial change last minute to fix bug #2897
+	//Game speed measured such that 1 = normal, 0 = stopped.
 	public float GameSpeed {
 		get {return s_game_speed; }
 		set {s_game_speed = value; }

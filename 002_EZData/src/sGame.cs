@@ -657,7 +657,7 @@ public class sGame : MonoBehaviour
 		int modulo_seconds = coin_regen_seconds - num_seconds % coin_regen_seconds;
 
 		// the regen_limit_bonus_index has caps at 8, so doing this ensures
-		// you can hit it each time. #914
+		// you can hit it each time.
 		if( State.PlayerCoins < State.get_regen_limit() || State.s_regen_limit_bonus_index >= 7 )
 		{
 			CoinRegenSecondsRemaining = modulo_seconds;
