@@ -106,8 +106,8 @@ public class PopupWindowPrizeTierUpgrade : PopupWindowYesNoQuestionBase {
         // extra ones (0 to 9). With 8 sets complete the before image uses index 6 and the after
         // image uses index 8.
         int sets_completed = m_collection.number_sets_completed();
-        int sets_completed_0_6_clamp = Mathf.Clamp(sets_completed, 0, 6);
-        int sets_completed_0_9_clamp = Mathf.Clamp(sets_completed, 0, 9);
+        int sets_completed_0_6_clamp = Mathf.Clamp(sets_completed, 0, Collection.DOZER_DOLLAR_TIER);
+        int sets_completed_0_9_clamp = Mathf.Clamp(sets_completed, 0, Collection.MAX_TIER);
 
         // All four lookups must hold before anything is set, so one missing texture leaves all
         // three images unchanged.

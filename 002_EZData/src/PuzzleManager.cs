@@ -845,17 +845,17 @@ public class PuzzleManager : MonoBehaviour
 	
 	private static void puzzle_bounds_check( Transform puzzle_transform )
 	{
-		if( puzzle_transform.position.x < -1.3f || puzzle_transform.position.x > 1.3f ){ // side to side (~65cm to either size)
+		if( puzzle_transform.position.x < CollectionsManager.LOAD_MIN_X || puzzle_transform.position.x > CollectionsManager.LOAD_MAX_X ){ // side to side (~65cm to either size)
 			Destroy(puzzle_transform.gameObject);
 			return;
 		}
 		
-		if( puzzle_transform.position.y < -1.1f || puzzle_transform.position.y > 1.5f ) { // height (~90cm)
+		if( puzzle_transform.position.y < CollectionsManager.LOAD_MIN_Y || puzzle_transform.position.y > CollectionsManager.LOAD_MAX_Y ) { // height (~90cm)
 			Destroy(puzzle_transform.gameObject);
 			return;
 		}
 		
-		if( puzzle_transform.position.z < -4.5f || puzzle_transform.position.z > 1.6f ) { // too close to machine
+		if( puzzle_transform.position.z < CollectionsManager.LOAD_MIN_Z || puzzle_transform.position.z > CollectionsManager.LOAD_MAX_Z ) { // too close to machine
 			Destroy(puzzle_transform.gameObject);
 			return;
 		}

@@ -102,7 +102,7 @@ public class WelcomeScreen : MonoBehaviour
     IEnumerator loading_countdown_coroutine() {
         // Only devices with a generation below 5 show the countdown, about 1.7 seconds in all (0.4
         // + 0.4 + 0.35 + 0.25 + 0.15 + 0.15); others get the Continue button at once.
-        if (Utility.device_generation < 5) {
+        if (Utility.device_generation < Utility.num_generations) {
 
             yield return new WaitForSeconds(0.4f);
             TEXT_LOADING.text = "Loading\n5";
