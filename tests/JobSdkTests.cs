@@ -164,8 +164,9 @@ public class JobSdkTests : IDisposable
 
 		m_commands.Execute("online");
 		set_ago(Leaderboards.Instance, "m_last_posted", 61);
-		run_until(() => m_server.get_lifetime_score("u4", "fb", 1) == 4);
+		run_until(() => requests("putScore") == 1);
 		Assert.Equal(1, requests("putScore 1/1 taken"));
+		Assert.Equal(4, m_server.get_lifetime_score("u4", "fb", 1));
 	}
 
 	// a 599 is requeued and sent again after the retry wait, at most 5 times (slip: the retry re-ran prep_action,

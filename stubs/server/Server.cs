@@ -162,6 +162,8 @@ namespace RenleRiaServer
 			catch (Exception e) {
 				reply = error_reply(500, "500", e.Message);
 			}
+			// logged before the reply goes out, so whoever reads the reply finds its line already there
+			Log(req.HttpMethod + " " + req.Url.AbsolutePath + " " + reply.summary + "-> " + reply.status);
 			try {
 				res.StatusCode = reply.status;
 				res.ContentType = reply.content_type;
@@ -178,7 +180,6 @@ namespace RenleRiaServer
 			catch (Exception) {
 				res.Abort();
 			}
-			Log(req.HttpMethod + " " + req.Url.AbsolutePath + " " + reply.summary + "-> " + reply.status);
 		}
 
 		private Reply take_failure()
