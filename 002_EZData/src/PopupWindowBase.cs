@@ -101,9 +101,7 @@ public class PopupWindowBase : MonoBehaviour {
         // An inactive or non-animating popup is destroyed at once; with animate-out it is
         // destroyed at the end of the animation.
         if (m_animate_out && gameObject.activeSelf && m_transition_animation) {
-            if (m_transition_animation) {
-                m_transition_animation.animate_out();
-            }
+            m_transition_animation.animate_out();
         }
         else {
             Destroy(this.gameObject);
