@@ -24,12 +24,12 @@ public class PopupWindowBuyDozerDollars : PopupWindowYesNoQuestionBase
     protected override void on_dismiss_end()
     {
         ResourceBar.Visibility = false;
-        if (m_show_last_popup_on_dismiss && State.s_popup_window_manager)
-        {
-            State.s_popup_window_manager.show_last_popup();
-        }
         if (m_show_last_popup_on_dismiss)
         {
+            if (State.s_popup_window_manager)
+            {
+                State.s_popup_window_manager.show_last_popup();
+            }
             IapShopManager.ScreenToReturnTo = ScreenType.Default;
         }
     }
