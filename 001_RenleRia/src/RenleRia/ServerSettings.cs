@@ -135,9 +135,6 @@ namespace RenleRia
 			val = GCConstants.ZERO;
 			string str = Convert.ToString( get_setting( key ) );
 
-			if( str == null )
-				return false;
-
 			return int.TryParse( str, out val );
 		}
 
@@ -145,9 +142,6 @@ namespace RenleRia
 		{
 			val = GCConstants.ZERO_DOUBLE;
 			string str = Convert.ToString( get_setting( key ) );
-
-			if( str == null )
-				return false;
 
 			return double.TryParse( str, out val );
 		}
