@@ -233,7 +233,7 @@ public class JobSocialTests : IDisposable
 	}
 
 	// The inbox holds 5 gifts and takes at most 5 a day (counted from the earlier ones until the reset date);
-	// requests that aren't well-formed gifts are never taken.
+	// requests that aren't well-formed gifts, or that ask for more than one coin, are never taken.
 	[Theory]
 	[InlineData(6, 0, false, 5, "Your inbox is full!")]
 	[InlineData(2, 4, false, 1, "You can receive up to 5 gifts per day.")]
@@ -241,7 +241,7 @@ public class JobSocialTests : IDisposable
 	public void the_inbox_takes_gifts_within_its_size_and_daily_limits(int gifts, int earlier_today, bool reset_passed, int in_inbox, string subtitle)
 	{
 		List<string> requests = new List<string> { "103", "{\"rt\":\"GIFT\",\"gv\":1,\"gt\":7,\"ga\":1}", "103", "{\"rt\":\"GIFT\",\"gv\":1,\"gt\":0,\"ga\":0}",
-			"103", "{\"rt\":\"INVITE\",\"gt\":0,\"ga\":1}" };
+			"103", "{\"rt\":\"INVITE\",\"gt\":0,\"ga\":1}", "103", "{\"rt\":\"GIFT\",\"gv\":1,\"gt\":0,\"ga\":1000000}" };
 		for (int i = 0; i < gifts; i++) { requests.Add("101"); requests.Add(GIFT); }
 		account(requests.ToArray());
 		boot(_ =>

@@ -20,6 +20,8 @@ public class GiftManager
 	private const string GIFT_REQUEST_TITLE = "Send a Gift";
 	private const string GIFT_REQUEST_MESSAGE = "Here's a Gift Coin just for you!";
 	private const int MAX_GIFT_INBOX_SIZE = 5;
+	// A gift carries one Gift Coin, as the game sends it; a request asking for more is not taken.
+	private const int MAX_GIFT_AMOUNT = 1;
 
 	private bool m_enable_unlimited_gifting = false;
 
@@ -248,7 +250,7 @@ public class GiftManager
 			new_gift.gift_type = (GiftType) gift_type;
 			
 			int gift_amount = 0;
-			if (!int.TryParse(request_data[GIFT_REQUEST_AMOUNT_KEY].ToString(), out gift_amount) || gift_amount <= 0)
+			if (!int.TryParse(request_data[GIFT_REQUEST_AMOUNT_KEY].ToString(), out gift_amount) || gift_amount <= 0 || gift_amount > MAX_GIFT_AMOUNT)
 			{
 				return;
 			}
